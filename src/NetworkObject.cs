@@ -1,13 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using GalroVo;
-using TGUnityModules.Common;
-using TGUnityModules.Common.Utils;
-using TGUnityModules.UserInterface;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Network object is using for connecting server by http request.

@@ -2,14 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using TGUnityModules;
-using TGUnityModules.Common;
-using TGUnityModules.Common.Utils;
 using GalroVo;
-using WELTAREL.Localize;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
-using Vectrosity;
 
 /// <summary>
 /// Scene loader. Holds shared references to scene objects.

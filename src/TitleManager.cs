@@ -8,7 +8,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using GalroVo;
-using Networks.Classes.Http;
 using Etc.Classes.Lang;
 
 public class TitleManager : BaseObject
@@ -568,13 +567,13 @@ public class TitleManager : BaseObject
         {
             if (request_idx == REQUEST.CHECK_SERVER_0)
             {
-                Global.IP = "http://203.0.113.10:8284/AT_Online2/";
+                Global.IP = Global.FallbackIP;
                 request_idx = REQUEST.CHECK_SERVER_1;
                 RequestToServer("login/check_version.php", string.Empty);
             }
             else if (request_idx == REQUEST.CHECK_SERVER_1)
             {
-                Global.IP = "http://gameserver.example:8284/AT_Online2/";
+                Global.IP = Global.MainIP;
                 ij.MessageAdd = "[The request timed out]";
                 showMessageBox(2, 69);
             }
@@ -588,13 +587,13 @@ public class TitleManager : BaseObject
         {
             if (request_idx == REQUEST.CHECK_SERVER_0)
             {
-                Global.IP = "http://203.0.113.10:8284/AT_Online2/";
+                Global.IP = Global.FallbackIP;
                 request_idx = REQUEST.CHECK_SERVER_1;
                 RequestToServer("login/check_version.php", string.Empty);
             }
             else if (request_idx == REQUEST.CHECK_SERVER_1)
             {
-                Global.IP = "http://gameserver.example:8284/AT_Online2/";
+                Global.IP = Global.MainIP;
                 ij.MessageAdd = "[" + www.error.ToString() + "]";
                 showMessageBox(2, 69);
             }

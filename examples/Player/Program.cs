@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: does Unity's part for the built game. It holds the scene table (the root objects of each scene),
+/// drives the frame loop, takes typed input for what a touch would do and prints what the screen would show.
+/// </summary>
+public class Player
+{
+    readonly TextWriter output;
+    readonly HashSet<MessageBox> shownBoxes = new HashSet<MessageBox>();
+
+    public Player(TextWriter output)
+    {
+        this.output = output;
+        EngineHost.SceneRoots = SceneRoots;
+    }
+
+    /// <summary>
+    /// The scene table: the root objects Unity would create for each scene, with the names and tags the code looks up.
+    /// Scenes that the first commit's code names but whose content is not written (SelectChannel, RegisterCompany,
+    /// SelectMainHub, LandingSimulator) have no roots.
+    /// </summary>
+    GameObject[] SceneRoots(string scene)
+    {
+        output.WriteLine("[scene] " + scene);
+        switch (scene)
+        {
+            case "CompanyLogo":
+                return new[] { Root<Global>("Global", "Global"), Root<GameManager>("GameManager", "GameManager"), Root<CompanyLogoView>("CompanyLogoView", null) };
+            case "Title":
+                return new[] { Root<TitleManager>("TitleVC", null) };
+            case "GameMain":
+                return new[] { Root<MainButtonManager>("UICanvas", "GameMainCanvas"), Root<MoneyVC>("MoneyVC", null), Root<PlanetManager>("PlanetManager", null),
+                    Root<CameraManager>("CameraManager", null), Root<GameMainObjectManager>("GameMainObjectManager", null), Root<ReportVC>("ReportVC", null) };
+            case "Airport":
+                return new[] { Root<AirportObjectManager>("AirportObjectManager", null) };
+            default:
+                return new GameObject[0];
+        }
+    }
+
+    static GameObject Root<T>(string name, string tag) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        if (tag != null)
+        {
+            go.tag = tag;
+        }
+        go.AddComponent<T>();
+        return go;
+    }
+
+    public void Start()
+    {
+        EngineHost.LoadFirstScene("CompanyLogo");
+    }
+
+    /// <summary>One frame, then print what changed on the screen.</summary>
+    public void Frame()
+    {
+        EngineHost.Frame();
+        foreach (MessageBox box in EngineHost.AllObjects.SelectMany(o => o.GetComponents<MessageBox>()).ToList())
+        {
+            if (shownBoxes.Add(box))
+            {
+                output.WriteLine(string.Format("[message {0}/{1}] {2}", box.type, box.index, box.message));
+            }
+        }
+        shownBoxes.RemoveWhere(b => b == null);
+    }
+
+    /// <summary>Runs frames (about 30 a second) for the given time.</summary>
+    public void Run(double seconds)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        do
+        {
+            Frame();
+            Thread.Sleep(33);
+        }
+        while (DateTime.UtcNow < end);
+    }
+
+    /// <summary>Runs frames until the condition holds or the time is up; says whether it held.</summary>
+    public bool RunUntil(Func<bool> condition, double seconds)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!condition())
+        {
+            if (DateTime.UtcNow > end)
+            {
+                return false;
+            }
+            Frame();
+            Thread.Sleep(33);
+        }
+        return true;
+    }
+
+    /// <summary>Finds a live object by a path: its name, then children names ("TitleVC/inputNickname").</summary>
+    public static GameObject FindObject(string path)
+    {
+        string[] parts = path.Split('/');
+        GameObject root = EngineHost.AllObjects.LastOrDefault(o => o.name == parts[0] && o.activeInHierarchy)
+            ?? EngineHost.AllObjects.LastOrDefault(o => o.name == parts[0]);
+        if (root == null || parts.Length == 1)
+        {
+            return root;
+        }
+        Transform child = root.transform.Find(string.Join("/", parts.Skip(1)));
+        return child == null ? null : child.gameObject;
+    }
+
+    /// <summary>Carries out one typed command; returns false for quit.</summary>
+    public bool Execute(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return true;
+        }
+        string command = words[0];
+        if (command == "quit")
+        {
+            return false;
+        }
+        if (command == "wait")
+        {
+            Run(words.Length > 1 ? double.Parse(words[1], CultureInfo.InvariantCulture) : 1);
+            return true;
+        }
+        if (command == "open" && words.Length > 1)
+        {
+            Type type = typeof(Global).Assembly.GetType(words[1]);
+            if (type == null)
+            {
+                output.WriteLine("no component " + words[1]);
+                return true;
+            }
+            new GameObject(words[1]).AddComponent(type);
+            return true;
+        }
+        if (command == "show")
+        {
+            Show(words.Length > 1 ? FindObject(words[1]) : null);
+            return true;
+        }
+        GameObject target = words.Length > 1 ? FindObject(words[1]) : null;
+        if (target == null)
+        {
+            output.WriteLine(words.Length > 1 ? "no object " + words[1] : "usage: " + command + " OBJECT ...");
+            return true;
+        }
+        switch (command)
+        {
+            case "send":
+                string[] rest = words.Length > 2 ? words[2].Split(new[] { ' ' }, 2) : new string[0];
+                if (rest.Length == 0)
+                {
+                    output.WriteLine("usage: send OBJECT METHOD [ARG]");
+                }
+                else if (rest.Length == 1)
+                {
+                    target.SendMessage(rest[0], SendMessageOptions.DontRequireReceiver);
+                }
+                else
+                {
+                    target.SendMessage(rest[0], ParseArgument(rest[1]), SendMessageOptions.DontRequireReceiver);
+                }
+                break;
+            case "click":
+                Button button = target.GetComponents<Button>().FirstOrDefault();
+                if (button == null || !button.interactable)
+                {
+                    output.WriteLine("no button to click at " + words[1]);
+                }
+                else
+                {
+                    button.onClick.Invoke();
+                }
+                break;
+            case "type":
+                InputField input = target.GetComponents<InputField>().FirstOrDefault();
+                if (input == null)
+                {
+                    output.WriteLine("no input field at " + words[1]);
+                }
+                else
+                {
+                    input.text = words.Length > 2 ? words[2] : string.Empty;
+                }
+                break;
+            default:
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
+                break;
+        }
+        return true;
+    }
+
+    static object ParseArgument(string text)
+    {
+        int i;
+        float f;
+        if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
+        {
+            return i;
+        }
+        if (text == "true" || text == "false")
+        {
+            return text == "true";
+        }
+        if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
+        {
+            return f;
+        }
+        return text;
+    }
+
+    /// <summary>Prints the texts under an object (or the active scene's) and any open message box.</summary>
+    void Show(GameObject target)
+    {
+        IEnumerable<GameObject> roots = target != null ? new[] { target } : EngineHost.AllObjects.Where(o => o.transform.parent == null && o.activeInHierarchy);
+        foreach (GameObject root in roots)
+        {
+            foreach (Text text in root.GetComponentsInChildren<Text>())
+            {
+                if (!string.IsNullOrEmpty(text.text))
+                {
+                    output.WriteLine(string.Format("{0}: {1}", PathOf(text.transform), text.text));
+                }
+            }
+        }
+        foreach (MessageBox box in EngineHost.AllObjects.SelectMany(o => o.GetComponents<MessageBox>()))
+        {
+            output.WriteLine(string.Format("[message {0}/{1}] {2}", box.type, box.index, box.message));
+        }
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    public static void Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--data")
+            {
+                EngineHost.DataFolder = args[i + 1];
+            }
+            else if (args[i] == "--server")
+            {
+                Global.IP = args[i + 1];
+            }
+        }
+        if (args.Contains("--log"))
+        {
+            EngineHost.Log = Console.Out;
+        }
+
+        BlockingCollection<string> lines = new BlockingCollection<string>();
+        Thread reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                lines.Add(line);
+            }
+            lines.CompleteAdding();
+        });
+        reader.IsBackground = true;
+        reader.Start();
+
+        Player player = new Player(Console.Out);
+        player.Start();
+        while (true)
+        {
+            player.Frame();
+            string command;
+            if (lines.TryTake(out command, 33))
+            {
+                if (!player.Execute(command))
+                {
+                    break;
+                }
+            }
+            else if (lines.IsCompleted)
+            {
+                break;
+            }
+        }
+    }
+}

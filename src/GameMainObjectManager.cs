@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// The objects of the main (map) view, hidden while the airport view is open.
+/// </summary>
+public class GameMainObjectManager : MonoBehaviour
+{
+	public GameObject ui_canvas;
+
+	// Set when the routes changed while the view was hidden.
+	public bool RedrawRouteHolder;
+
+	void Awake()
+	{
+		SceneLoader.GameMainScene = this;
+	}
+
+	void OnDestroy()
+	{
+		if (SceneLoader.GameMainScene == this)
+		{
+			SceneLoader.GameMainScene = null;
+		}
+	}
+
+	/// <summary>
+	/// Shows or hides the map view and its interface.
+	/// </summary>
+	public void SetGameMainObject(bool active, bool ui_active)
+	{
+		gameObject.SetActive(active);
+		ui_canvas.SetActive(ui_active);
+
+		if (active && RedrawRouteHolder)
+		{
+			RedrawRouteHolder = false;
+			if (SceneLoader.Pmgr != null)
+			{
+				SceneLoader.Pmgr.ReDrawCurve();
+			}
+		}
+	}
+}

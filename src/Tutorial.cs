@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/// <summary>
+/// The tutorial: one panel per step, the current step is ij.TutorialIdx.
+/// </summary>
+public class Tutorial : BaseObject
+{
+	public GameObject[] step;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		SceneLoader.tutorialMgr = this;
+	}
+
+	void OnDestroy()
+	{
+		if (SceneLoader.tutorialMgr == this)
+		{
+			SceneLoader.tutorialMgr = null;
+		}
+	}
+
+	void Start()
+	{
+		updateStep();
+	}
+
+	public void Next()
+	{
+		ij.TutorialIdx++;
+		updateStep();
+	}
+
+	void updateStep()
+	{
+		for (int i = 0; i < step.Length; i++)
+		{
+			step[i].SetActive(ij.TutorialOn && i == ij.TutorialIdx);
+		}
+	}
+}

@@ -1,0 +1,68 @@
+// Stand-in for the game server and the house-ad server: the command line.
+//   dotnet run --project stubs/GameServer -- [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--busy]
+// Runs until killed or Ctrl-C.
+using System;
+using System.Globalization;
+using System.Threading;
+
+namespace GameServerStandIn
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int port = 8284;
+            string version = "1.7.2";
+            long maintenance = 0;
+            bool busy = false;
+            try
+            {
+                for (int i = 0; i < args.Length; i++)
+                {
+                    switch (args[i])
+                    {
+                        case "--port":
+                            port = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                            break;
+                        case "--version":
+                            version = args[++i];
+                            break;
+                        case "--maintenance":
+                            maintenance = long.Parse(args[++i], CultureInfo.InvariantCulture);
+                            break;
+                        case "--busy":
+                            busy = true;
+                            break;
+                        default:
+                            throw new ArgumentException("unknown option " + args[i]);
+                    }
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            {
+                Console.Error.WriteLine(e.Message);
+                Console.Error.WriteLine("usage: GameServer [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--busy]");
+                return 2;
+            }
+
+            GameServer server = new GameServer(port);
+            server.Version = version;
+            server.MaintenanceTime = maintenance;
+            server.Busy = busy;
+            server.Start();
+            Console.WriteLine("Game server stand-in listening on " + server.Url);
+            Console.WriteLine("Seeded player: nickname " + World.SeedNickname + ", id " + World.SeedId
+                + ", password " + World.SeedPassword + "; version " + version + ", maintenance " + maintenance);
+
+            ManualResetEvent stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                stop.Set();
+            };
+            stop.WaitOne();
+            server.Stop();
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,124 @@
+extern alias server;
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the game as the player starts it, against the server stand-in on a free port, with PlayerPrefs in a
+/// folder of its own.
+/// </summary>
+sealed class Session : IDisposable
+{
+    public readonly server::GameServerStandIn.GameServer Server;
+    public readonly StringWriter Screen = new StringWriter();
+    readonly StringWriter serverText = new StringWriter();
+    readonly TextWriter serverWriter;
+    public readonly Player Player;
+    readonly string dataFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    public Session()
+    {
+        EngineHost.Reset();
+        EngineHost.DataFolder = dataFolder;
+        // A fresh process: the first GameManager is the one that stays.
+        typeof(GameManager).GetField("count", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Server = new server::GameServerStandIn.GameServer(port);
+        serverWriter = TextWriter.Synchronized(serverText);
+        Server.Log = serverWriter;
+        Server.Start();
+        Global.IP = Server.GameUrl;
+
+        EngineHost.Log = Screen;
+        Player = new Player(Screen);
+    }
+
+    /// <summary>PlayerPrefs as an earlier install of the seeded player left them.</summary>
+    public Session SavedPlayer(string password = "abcdefgh12")
+    {
+        PlayerPrefs.SetString("CHECK_USER_ID", "1000000001");
+        PlayerPrefs.SetString("CHECK_USER_PW", password);
+        PlayerPrefs.SetInt("SAVE_CH", 1);
+        PlayerPrefs.Save();
+        return this;
+    }
+
+    /// <summary>Starts the player and waits for the title's server check.</summary>
+    public Session ToTitle()
+    {
+        Player.Start();
+        Until(() => Player.FindObject("TitleVC") != null && ServerLog.Contains("check_version"));
+        Player.Run(0.3);
+        return this;
+    }
+
+    /// <summary>What the server stand-in printed: a line a request, with its fields and reply.</summary>
+    public string ServerLog
+    {
+        get
+        {
+            lock (serverWriter)
+            {
+                return serverText.ToString();
+            }
+        }
+    }
+
+    public Global Gl
+    {
+        get { return SceneLoader.gl; }
+    }
+
+    public string Scene
+    {
+        get { return SceneManager.GetActiveScene().name; }
+    }
+
+    public MessageBox Box
+    {
+        get { return EngineHost.AllObjects.SelectMany(o => o.GetComponents<MessageBox>()).LastOrDefault(); }
+    }
+
+    public void Do(string command)
+    {
+        Player.Execute(command);
+    }
+
+    public void Until(Func<bool> condition, double seconds = 20)
+    {
+        Assert.True(Player.RunUntil(condition, seconds), "timed out; the screen:\n" + Screen);
+    }
+
+    public void UntilBox(int type, int index)
+    {
+        Until(() => Box != null);
+        Assert.Equal(type, Box.type);
+        Assert.Equal(index, Box.index);
+    }
+
+    public void Dispose()
+    {
+        Server.Stop();
+        EngineHost.Reset();
+        Global.SocialID = string.Empty;
+        try
+        {
+            Directory.Delete(dataFolder, true);
+        }
+        catch (IOException)
+        {
+        }
+    }
+}
