@@ -57,8 +57,7 @@ public class CompanyLogoView : MonoBehaviour
 
     IEnumerator LoadTitleCoroutine()
     {
-        // This local hides the sync field, so Update never sees the operation and logs nothing.
-        AsyncOperation sync = SceneManager.LoadSceneAsync("Title", LoadSceneMode.Additive);
+        sync = SceneManager.LoadSceneAsync("Title", LoadSceneMode.Additive);
         while (!sync.isDone)
         {
             yield return new WaitForSeconds(0.01f);

@@ -1474,9 +1474,6 @@ public class GameManager : BaseObject
 		}
 		else 
 		{	
-			ij.MessageAdd = string.Format("[{0}]", content);
-			showMessageBox(2, 15);
-			
 			closeLoadingVC ();
 			
 			return false;
@@ -2088,7 +2085,7 @@ public class GameManager : BaseObject
 				ij.IsNewQuestComplete = false;
 				
 				int company_route_num = 0;
-				for(int j=0; j<ij.RouteNum[ij.CompanyIndex]; j++)
+				for(int j=0; j<ij.RouteNum[0]; j++)
 				{
 					if(ij.Route[0,j].cs == 0 || ij.Route[0,j].cs == 3 || ij.Route[0,j].cs == 4)
 					{

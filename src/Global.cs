@@ -474,7 +474,7 @@ public class Global : MonoBehaviour
 	public int[] RankUserNum;
 	public user_rank[,] UserRank;
 
-	// Fixed tables (gamedata), kept across DataReInit
+	// Fixed tables (gamedata), read again by DataReInit
 	public string[] CountryName;
 	public int[] QuestRouteNum;
 	public int[] QuestPassengerNum;

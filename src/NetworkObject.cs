@@ -129,7 +129,7 @@ public class NetworkObject : BaseObject
 
         if (www == null)
         {
-            ResponseErrorFromServer("[The request timed out]");
+            ResponseErrorFromServer("The request timed out");
         }
         else if (!string.IsNullOrEmpty(www.error))
         {

@@ -99,27 +99,6 @@ public class PlanetManager : BaseObject
 	}
 
 	/// <summary>
-	/// Selects a city on the map and opens its info panel.
-	/// </summary>
-	public void OnTouchCity(int city)
-	{
-		if (ij.SelectedCity >= 0)
-		{
-			RestoreColor(ij.SelectedCity);
-		}
-
-		ij.SelectedCity = city;
-		ij.CityInfoOn = true;
-
-		if (city < city_symbol.Length)
-		{
-			city_symbol[city].color = color_selected;
-		}
-
-		UpdateCityInfo(city);
-	}
-
-	/// <summary>
 	/// Closes the city info panel; mode 0 also drops the selection.
 	/// </summary>
 	public void OnTouchRouteInfoClear(int mode)

@@ -16,6 +16,7 @@ public class Player
 {
     readonly TextWriter output;
     readonly HashSet<MessageBox> shownBoxes = new HashSet<MessageBox>();
+    readonly HashSet<GameObject> shownViews = new HashSet<GameObject>();
 
     public Player(TextWriter output)
     {
@@ -34,12 +35,16 @@ public class Player
         switch (scene)
         {
             case "CompanyLogo":
-                return new[] { Root<Global>("Global", "Global"), Root<GameManager>("GameManager", "GameManager"), Root<CompanyLogoView>("CompanyLogoView", null) };
+                GameObject global = Root<Global>("Global", "Global");
+                global.AddComponent<GameCenterMgr>();
+                return new[] { global, Root<GameManager>("GameManager", "GameManager"), Root<CompanyLogoView>("CompanyLogoView", null) };
             case "Title":
                 return new[] { Root<TitleManager>("TitleVC", null) };
             case "GameMain":
-                return new[] { Root<MainButtonManager>("UICanvas", "GameMainCanvas"), Root<MoneyVC>("MoneyVC", null), Root<PlanetManager>("PlanetManager", null),
-                    Root<CameraManager>("CameraManager", null), Root<GameMainObjectManager>("GameMainObjectManager", null), Root<ReportVC>("ReportVC", null) };
+                GameObject canvas = Root<MainButtonManager>("UICanvas", "GameMainCanvas");
+                canvas.AddComponent<SideStatusManager>();
+                return new[] { canvas, Root<MoneyVC>("MoneyVC", null), Root<PlanetManager>("PlanetManager", null), Root<CameraManager>("CameraManager", null),
+                    Root<GameMainObjectManager>("GameMainObjectManager", null), Root<ReportVC>("ReportVC", null), Root<Tutorial>("Tutorial", null) };
             case "Airport":
                 return new[] { Root<AirportObjectManager>("AirportObjectManager", null) };
             default:
@@ -75,6 +80,14 @@ public class Player
             }
         }
         shownBoxes.RemoveWhere(b => b == null);
+        foreach (GameObject view in EngineHost.AllObjects.Where(o => o.transform.parent == null && o.name.EndsWith("(Clone)")).ToList())
+        {
+            if (shownViews.Add(view))
+            {
+                output.WriteLine("[view] " + view.name);
+            }
+        }
+        shownViews.RemoveWhere(v => v == null);
     }
 
     /// <summary>Runs frames (about 30 a second) for the given time.</summary>

@@ -64,6 +64,7 @@ public class RulesTests
             s.UntilBox(2, 15);
             Assert.Contains("[3` 1` 12` broken]", s.Box.message);
             s.Player.Run(0.5);
+            Assert.Single(EngineHost.AllObjects, o => o.GetComponents<MessageBox>().Length > 0);
             Assert.Equal("CompanyLogo", s.Scene);
             Assert.DoesNotContain("load_user_data4_1", s.ServerLog);
             Assert.Null(Player.FindObject("prefabLoadingVC(Clone)"));
