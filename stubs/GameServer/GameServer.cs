@@ -1,4 +1,4 @@
-// Stand-in for the game server and the house-ad server: a plain HTTP server on 127.0.0.1.
+// Stand-in for the game server: a plain HTTP server on 127.0.0.1.
 // Each request's body is "ato=" + the game's ElneZa encoding of the fields joined by "` " (the Base64
 // is not URL-escaped, so a '+' stays a '+'). The server decodes it, splits the fields, finds the
 // handler by the last two parts of the path ("login/check_version.php", whatever the prefix), and
@@ -20,8 +20,6 @@ namespace GameServerStandIn
         // Settings (command line --version, --maintenance).
         public string Version = "1.7.2";
         public long MaintenanceTime;
-        // When set, check_login answers "server_busy".
-        public bool Busy;
 
         public World World = new World();
 
@@ -61,11 +59,6 @@ namespace GameServerStandIn
         public void Map(string path, Func<string[], string> handler)
         {
             handlers[Key(path)] = handler;
-        }
-
-        public bool Handles(string path)
-        {
-            return handlers.ContainsKey(Key(path));
         }
 
         // The reply to a decoded request body, or null for an unknown path. Runs under World.Sync.
@@ -150,11 +143,6 @@ namespace GameServerStandIn
                 }
             }
             return raw;
-        }
-
-        public static string EncodeBody(string fields)
-        {
-            return "ato=" + ElneZa.Encode(fields);
         }
 
         // ---- HTTP -------------------------------------------------------------------------

@@ -78,10 +78,6 @@ namespace GameServerStandIn
         // unknown id → -1` no_userid; wrong password → userinfo_mismatch (the client shows box 15).
         public static string CheckLogin(GameServer s, string[] f)
         {
-            if (s.Busy)
-            {
-                return "server_busy";
-            }
             Player p = s.World.FindById(Field(f, 2));
             if (p == null)
             {

@@ -1,5 +1,5 @@
-// Stand-in for the game server and the house-ad server: the command line.
-//   dotnet run --project stubs/GameServer -- [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--busy]
+// Stand-in for the game server: the command line.
+//   dotnet run --project stubs/GameServer -- [--port N] [--version V] [--maintenance YYYYMMDDhhmmss]
 // Runs until killed or Ctrl-C.
 using System;
 using System.Globalization;
@@ -14,7 +14,6 @@ namespace GameServerStandIn
             int port = 8284;
             string version = "1.7.2";
             long maintenance = 0;
-            bool busy = false;
             try
             {
                 for (int i = 0; i < args.Length; i++)
@@ -30,9 +29,6 @@ namespace GameServerStandIn
                         case "--maintenance":
                             maintenance = long.Parse(args[++i], CultureInfo.InvariantCulture);
                             break;
-                        case "--busy":
-                            busy = true;
-                            break;
                         default:
                             throw new ArgumentException("unknown option " + args[i]);
                     }
@@ -41,14 +37,13 @@ namespace GameServerStandIn
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
             {
                 Console.Error.WriteLine(e.Message);
-                Console.Error.WriteLine("usage: GameServer [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--busy]");
+                Console.Error.WriteLine("usage: GameServer [--port N] [--version V] [--maintenance YYYYMMDDhhmmss]");
                 return 2;
             }
 
             GameServer server = new GameServer(port);
             server.Version = version;
             server.MaintenanceTime = maintenance;
-            server.Busy = busy;
             server.Start();
             Console.WriteLine("Game server stand-in listening on " + server.Url);
             Console.WriteLine("Seeded player: nickname " + World.SeedNickname + ", id " + World.SeedId

@@ -76,7 +76,7 @@ public class RulesTests
     {
         using (Session s = new Session().SavedPlayer().ToTitle())
         {
-            s.Server.Busy = true;
+            s.Server.Map("login/check_login_1.php", fields => "server_busy");
             s.Do("send TitleVC OnTouchLogin 0");
             s.UntilBox(2, 215);
         }

@@ -108,6 +108,23 @@ sealed class Session : IDisposable
         Assert.Equal(index, Box.index);
     }
 
+    /// <summary>What the action printed to the console (the addresses the game opens).</summary>
+    public static string Printed(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return printed.ToString();
+    }
+
     public void Dispose()
     {
         Server.Stop();

@@ -134,26 +134,19 @@ public class StartJobsTests
     [Fact]
     public void ANewerServerVersionAsksForTheUpdateAndMaintenanceStopsTheLogin()
     {
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try
+        using (Session s = new Session().SavedPlayer().ToTitle())
         {
-            using (Session s = new Session().SavedPlayer().ToTitle())
+            s.Server.Version = "1.7.3";
+            s.Do("send TitleVC OnTouchLogin 0");
+            s.UntilBox(3, 14);
+            Assert.EndsWith("1.7.3", s.Box.message);
+            string printed = Session.Printed(() =>
             {
-                s.Server.Version = "1.7.3";
-                s.Do("send TitleVC OnTouchLogin 0");
-                s.UntilBox(3, 14);
-                Assert.EndsWith("1.7.3", s.Box.message);
                 s.Do("send MessageBox OnYes");
                 s.Player.Run(0.2);
-                Assert.Contains("Open URL: market://details?id=", printed.ToString());
-                Assert.DoesNotContain("check_login", s.ServerLog);
-            }
-        }
-        finally
-        {
-            Console.SetOut(console);
+            });
+            Assert.Contains("Open URL: market://details?id=", printed);
+            Assert.DoesNotContain("check_login", s.ServerLog);
         }
         using (Session s = new Session().SavedPlayer().ToTitle())
         {
@@ -166,43 +159,36 @@ public class StartJobsTests
     [Fact]
     public void TheTitlesOtherButtonsOpenTheirViewsAndAddresses()
     {
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try
+        using (Session s = new Session().SavedPlayer().ToTitle())
         {
-            using (Session s = new Session().SavedPlayer().ToTitle())
+            foreach (string view in new[] { "OnCredit CreditVC", "OnGraphicSetting GraphicSettingVC", "OnTips WebViewVC",
+                "OnCodeDownload CodeDownloadVC", "OnCopyAccount CopyAccountCodeVC", "OnMail MessageVC" })
             {
-                foreach (string view in new[] { "OnCredit CreditVC", "OnGraphicSetting GraphicSettingVC", "OnTips WebViewVC",
-                    "OnCodeDownload CodeDownloadVC", "OnCopyAccount CopyAccountCodeVC", "OnMail MessageVC" })
-                {
-                    string[] parts = view.Split(' ');
-                    s.Do("send TitleVC " + parts[0]);
-                    Assert.NotNull(Player.FindObject(parts[1] + "(Clone)"));
-                }
+                string[] parts = view.Split(' ');
+                s.Do("send TitleVC " + parts[0]);
+                Assert.NotNull(Player.FindObject(parts[1] + "(Clone)"));
+            }
 
+            string printed = Session.Printed(() =>
+            {
                 s.Do("send TitleVC OnTwitter");
                 s.Do("send TitleVC OnFaceBook");
-                Assert.Contains("Open URL: http://www.twitter.com/", printed.ToString());
-                Assert.Contains("Open URL: fb://profile/", printed.ToString());
+            });
+            Assert.Contains("Open URL: http://www.twitter.com/", printed);
+            Assert.Contains("Open URL: fb://profile/", printed);
 
-                s.Do("send TitleVC testInitUserInfo");
-                Assert.Equal(string.Empty, PlayerPrefs.GetString("CHECK_USER_ID"));
-                Assert.Equal(string.Empty, s.Gl.UserID);
-                PlayerPrefs.SetString("CHECK_USER_ID", "1000000001");
-                s.Do("send TitleVC testInitUserInfo");
-                Assert.Equal("1000000001", PlayerPrefs.GetString("CHECK_USER_ID"));
+            s.Do("send TitleVC testInitUserInfo");
+            Assert.Equal(string.Empty, PlayerPrefs.GetString("CHECK_USER_ID"));
+            Assert.Equal(string.Empty, s.Gl.UserID);
+            PlayerPrefs.SetString("CHECK_USER_ID", "1000000001");
+            s.Do("send TitleVC testInitUserInfo");
+            Assert.Equal("1000000001", PlayerPrefs.GetString("CHECK_USER_ID"));
 
-                s.Gl.CompanyLogoIndex[0] = 5;
-                s.Do("send TitleVC OnTouchLandingSimulation");
-                s.Until(() => s.Scene == "LandingSimulator");
-                Assert.Equal(0, s.Gl.CompanyLogoIndex[0]);
-                Assert.Equal(255, s.Gl.CompanyPlaneColor[0, 7, 2]);
-            }
-        }
-        finally
-        {
-            Console.SetOut(console);
+            s.Gl.CompanyLogoIndex[0] = 5;
+            s.Do("send TitleVC OnTouchLandingSimulation");
+            s.Until(() => s.Scene == "LandingSimulator");
+            Assert.Equal(0, s.Gl.CompanyLogoIndex[0]);
+            Assert.Equal(255, s.Gl.CompanyPlaneColor[0, 7, 2]);
         }
     }
 }
