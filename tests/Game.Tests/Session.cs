@@ -22,6 +22,7 @@ sealed class Session : IDisposable
     readonly StringWriter serverText = new StringWriter();
     readonly TextWriter serverWriter;
     public readonly Player Player;
+    readonly System.Collections.Generic.List<Exception> scriptErrors = new System.Collections.Generic.List<Exception>();
     readonly string dataFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
     public Session()
@@ -42,6 +43,7 @@ sealed class Session : IDisposable
         Global.IP = Server.GameUrl;
 
         EngineHost.Log = Screen;
+        EngineHost.ScriptException = scriptErrors.Add;
         Player = new Player(Screen);
     }
 
@@ -137,5 +139,7 @@ sealed class Session : IDisposable
         catch (IOException)
         {
         }
+        // A script that threw went on as Unity would, but the run is broken.
+        Assert.Empty(scriptErrors);
     }
 }
