@@ -18,7 +18,6 @@ namespace DG.Tweening
         internal Action<float> apply;
         internal bool active = true;
 
-        public void Kill() => active = false;
     }
 
     public abstract class Tweener : Tween { }

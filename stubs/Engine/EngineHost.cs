@@ -576,9 +576,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string name, float delay)
             => invokes.Add(new InvokeEntry { owner = owner, name = name, time = Time.realtimeSinceStartup + delay });
 
-        internal static void CancelInvokes(MonoBehaviour owner, string name)
-            => invokes.ForEach(i => i.dead |= ReferenceEquals(i.owner, owner) && (name is null || i.name == name));
-
         static void RunInvokes()
         {
             foreach (InvokeEntry i in invokes.ToArray())

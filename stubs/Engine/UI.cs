@@ -16,8 +16,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() => calls.ToList().ForEach(call => call());
     }
 
@@ -25,8 +23,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0) => calls.ToList().ForEach(call => call(arg0));
     }
 }
@@ -183,14 +179,12 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         RectTransform m_Content;
-        public Vector2 velocity { get; set; }
         public Vector2 normalizedPosition { get; set; }
         public float verticalNormalizedPosition
         {
             get => normalizedPosition.y;
             set => normalizedPosition = new Vector2(normalizedPosition.x, value);
         }
-        public void StopMovement() => velocity = Vector2.zero;
 
         // The scrolled "Content" child, made when the object has none.
         public RectTransform content

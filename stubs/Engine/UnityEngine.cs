@@ -15,7 +15,6 @@ namespace UnityEngine
         string m_name = "";
 
         public virtual string name { get => m_name; set => m_name = value ?? ""; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? this == o : other is null && destroyed;
         public override int GetHashCode() => id;
@@ -39,13 +38,6 @@ namespace UnityEngine
             if (Alive(obj))
             {
                 EngineHost.QueueDestroy(obj, t);
-            }
-        }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (Alive(obj))
-            {
-                EngineHost.DestroyNow(obj);
             }
         }
         public static void DontDestroyOnLoad(Object target)
@@ -105,7 +97,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => m_active;
         public bool activeInHierarchy => m_active && (m_transform.m_parent is null || m_transform.m_parent.go.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -218,7 +209,6 @@ namespace UnityEngine
             }
         }
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
 
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
@@ -275,11 +265,8 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, c => ReferenceEquals(c.routine, routine));
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, c => ReferenceEquals(c, routine));
         public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, c => c.method == methodName);
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(this, c => true);
 
         public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time);
-        public void CancelInvoke() => EngineHost.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => EngineHost.CancelInvokes(this, methodName);
     }
 
     public class Transform : Component, IEnumerable
@@ -325,7 +312,6 @@ namespace UnityEngine
         }
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
-        public int GetSiblingIndex() => m_parent is null ? 0 : m_parent.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (m_parent is not null)

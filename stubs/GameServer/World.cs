@@ -13,7 +13,6 @@ namespace GameServerStandIn
     {
         public const int CityCount = 487;
         public const int AirportsPerCity = 3;
-        public const int PlaneModelCount = 155;
         public const string DevLoginKey = "DEV_LOGIN_KEY_PLACEHOLDER";
 
         public readonly object Sync = new object();
@@ -64,13 +63,6 @@ namespace GameServerStandIn
         public long Now()
         {
             return ToLong(Clock());
-        }
-
-        // Moves to the next turn: the turn number and the next turn-over time.
-        public void AdvanceTurn()
-        {
-            TurnNum++;
-            NextTurnOverTime = ToLong(Clock().AddMinutes(TurnMinutes));
         }
 
         // ---- players ----------------------------------------------------------------------
