@@ -7,7 +7,7 @@ using Etc.Classes.Lang;
 /// Game data singleton. Lives on the object tagged "Global" in the CompanyLogo scene, survives
 /// scene loads and is reached as SceneLoader.gl (ij in BaseObject).
 /// </summary>
-public class Global : MonoBehaviour
+public partial class Global : MonoBehaviour
 {
 	//==========================================================================================
 	// Settings and statics

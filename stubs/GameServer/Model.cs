@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace GameServerStandIn
 {
     // One registered player and, once a company exists, everything the company owns.
-    public class Player
+    public partial class Player
     {
         public string Id;                 // 10 digits, e.g. "1000000001"
         public string Password;           // 10 characters
