@@ -1,7 +1,6 @@
 using UnityEngine;
 using Vectrosity;
 using System.Collections;
-using Etc.Classes.Graph;
 using Etc.Classes.Lang;
 using UnityEngine.UI;
 
@@ -157,7 +156,7 @@ public class FuelTradeVC : NetworkObject
     {
         for (int i = 0; i < GraphDataNum; i++)
         {
-            ij.GraphData[0, GraphDataNum - 1 - i] = (long)ij.FuelPriceHistory[i];
+            ij.GraphData[0, GraphDataNum - 1 - i] = (long)(ij.FuelPriceHistory[i] * 1000);
         }
 
         int index = GraphDataNum;
@@ -173,7 +172,7 @@ public class FuelTradeVC : NetworkObject
         {
             for (int j = 0; j < 4; j++)
             {
-                ij.GraphData[j, i] = ij.GraphData[j, i + GraphDataNum - index] * 1000;
+                ij.GraphData[j, i] = ij.GraphData[j, i + GraphDataNum - index];
             }
         }
 

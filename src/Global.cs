@@ -314,6 +314,7 @@ public partial class Global : MonoBehaviour
 	public AudioClip soundClickButton;
 	public AudioClip soundOpeningPage;
 	public AudioClip soundClosingPage;
+	public AudioClip soundBackButton;
 	public AudioClip soundPlusMinus;
 	public AudioClip soundTurnover;
 	public AudioClip soundLevelUp;
@@ -856,6 +857,11 @@ public partial class Global : MonoBehaviour
 	public void PlaySound_ClosingPage()
 	{
 		playSound(soundClosingPage);
+	}
+
+	public void PlaySound_BackButton()
+	{
+		playSound(soundBackButton);
 	}
 
 	public void PlaySound_PlusMinus()

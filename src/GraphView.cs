@@ -1,6 +1,5 @@
 using DG.Tweening;
 using System.Collections.Generic;
-using WELTAREL.Localize;
 using UnityEngine;
 using UnityEngine.UI;
 using Vectrosity;

@@ -152,13 +152,24 @@ public class Player
         }
         if (command == "open" && words.Length > 1)
         {
-            Type type = typeof(Global).Assembly.GetType(words[1]);
-            if (type == null)
+            // A prefab may hold several components on its root: "open FuelTradeVC FuelTradeLongClick".
+            string[] names = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+            Type[] types = names.Select(n => typeof(Global).Assembly.GetType(n)).ToArray();
+            if (types.Contains(null))
             {
-                output.WriteLine("no component " + words[1]);
+                output.WriteLine("no component " + names[Array.IndexOf(types, null)]);
                 return true;
             }
-            new GameObject(words[1]).AddComponent(type);
+            GameObject opened = new GameObject(names[0]);
+            foreach (Type type in types)
+            {
+                opened.AddComponent(type);
+            }
+            return true;
+        }
+        if (command == "release")
+        {
+            EngineHost.Release();
             return true;
         }
         if (command == "show")
@@ -200,6 +211,24 @@ public class Player
                     button.onClick.Invoke();
                 }
                 break;
+            case "press":
+                EngineHost.Press(target);
+                break;
+            case "set":
+                // A public field of one of the object's components, as the screen that opens the next one sets it.
+                string[] assignment = words.Length > 2 ? words[2].Split(new[] { ' ' }, 2) : new string[0];
+                Component holder = assignment.Length < 2 ? null
+                    : target.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetField(assignment[0]) != null);
+                if (holder == null)
+                {
+                    output.WriteLine("usage: set OBJECT FIELD VALUE");
+                }
+                else
+                {
+                    System.Reflection.FieldInfo field = holder.GetType().GetField(assignment[0]);
+                    field.SetValue(holder, Convert.ChangeType(ParseArgument(assignment[1]), field.FieldType, CultureInfo.InvariantCulture));
+                }
+                break;
             case "type":
                 InputField input = target.GetComponents<InputField>().FirstOrDefault();
                 if (input == null)
@@ -212,7 +241,8 @@ public class Player
                 }
                 break;
             default:
-                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | press OBJECT/PATH | release"
+                    + " | set OBJECT FIELD VALUE | open COMPONENT... | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }
         return true;

@@ -98,6 +98,21 @@ namespace UnityEngine
             }
             FlushDestroys();
             RunLoads();
+            Input.mouseReleased = false;
+        }
+
+        // A press on an object, as a pointer down on it selects it; it stays held until Release, which is seen for
+        // one frame.
+        public static void Press(GameObject selected)
+        {
+            EventSystems.EventSystem.current.SetSelectedGameObject(selected);
+            Input.mouseHeld = true;
+        }
+
+        public static void Release()
+        {
+            Input.mouseHeld = false;
+            Input.mouseReleased = true;
         }
 
         public static void Pause(bool paused)
@@ -131,6 +146,7 @@ namespace UnityEngine
             Resources.Clear();
             PlayerPrefs.Unload();
             EventSystems.EventSystem.current = null;
+            Input.mouseHeld = Input.mouseReleased = false;
         }
 
         // ---- objects and their lifecycle ----

@@ -229,15 +229,16 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // No pointer or keyboard here: nothing is ever pressed.
+    // No keyboard or touch here; the host may hold and release the left mouse button (EngineHost.Press, Release).
     public static class Input
     {
+        internal static bool mouseHeld, mouseReleased;
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool GetButtonDown(string buttonName) => false;
         public static bool GetButtonUp(string buttonName) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
+        public static bool GetMouseButtonUp(int button) => button == 0 && mouseReleased;
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -23,6 +23,7 @@ namespace GameServerStandIn
             SeedRivals();
             SeedPlayer();
             SeedShared();
+            SeedFuel();
         }
 
         private void SeedCities()
@@ -175,13 +176,13 @@ namespace GameServerStandIn
                     ValueAverage = 600000000 - 4000000 * j,
                     PassengerAverage = 25000 - 400 * j,
                     CargoAverage = 700 - 15 * j,
-                    Traveler = 1.5f - 0.05f * j,
+                    Traveler = 1500000f - 50000f * j,
                     FuelPrice = 620f - 7.5f * j + (j % 3) * 12.25f,
                 });
             }
             for (int j = 0; j <= TurnNum && j < 60; j++)
             {
-                p.ValueHistory[j] = 650000000 - 5000000 * j;
+                p.ValueHistory[j] = 650 - 5 * j;         // millions
                 p.PassengerHistory[j] = 30000 - 500 * j;
                 p.CargoHistory[j] = 800 - 20 * j;
             }

@@ -1,0 +1,65 @@
+// Stand-in for the Vectrosity plug-in (lines drawn on a canvas of their own): each line keeps its name, points,
+// width, type and colour, and Draw places it on the shared canvas, which is made on first use (and again after it
+// is destroyed). Nothing is drawn.
+using UnityEngine;
+
+namespace Vectrosity
+{
+    public enum LineType { Continuous, Discrete, Points, Simple }
+
+    public class VectorLine
+    {
+        static Canvas s_canvas;
+
+        public static Canvas canvas
+        {
+            get
+            {
+                if (s_canvas == null)
+                {
+                    GameObject go = new GameObject("VectorCanvas");
+                    s_canvas = go.AddComponent<Canvas>();
+                }
+                return s_canvas;
+            }
+        }
+
+        public readonly string name;
+        public readonly Vector2[] points;
+        public readonly float width;
+        public readonly LineType lineType;
+        public Color color = Color.white;
+        GameObject lineObject;
+
+        // The points are copied, as the caller goes on changing its array.
+        public VectorLine(string name, Vector2[] points, Texture texture, float width, LineType lineType)
+        {
+            this.name = name;
+            this.points = (Vector2[])points.Clone();
+            this.width = width;
+            this.lineType = lineType;
+        }
+
+        public void SetColor(Color color)
+        {
+            this.color = color;
+        }
+
+        // Places the line on the canvas: an object named after it, whose component holds the line.
+        public void Draw()
+        {
+            if (lineObject == null)
+            {
+                lineObject = new GameObject(name);
+                lineObject.transform.SetParent(canvas.transform);
+                lineObject.AddComponent<VectorLineObject>().line = this;
+            }
+        }
+    }
+
+    // Not Vectrosity API: what a drawn line's object holds, so a reader of the canvas finds the lines.
+    public class VectorLineObject : MonoBehaviour
+    {
+        [System.NonSerialized] public VectorLine line;
+    }
+}
