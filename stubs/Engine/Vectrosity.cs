@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Vectrosity
 {
-    public enum LineType { Continuous, Discrete, Points, Simple }
+    public enum LineType { Simple }
 
     public class VectorLine
     {
