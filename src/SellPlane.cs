@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 /// <summary>
 /// Sell dialog for the selected plane: instant sale at 60% of value, alone or with matching idle
@@ -149,7 +147,7 @@ public class SellPlane : NetworkObject {
 
 	protected override void ChangeViewByMessageClose()
 	{
-		GameObject obj_plane_detail_vc = GameObject.Find ("PlaneDetail").gameObject;
+		GameObject obj_plane_detail_vc = GameObject.Find ("PlaneDetail");
 		// Messages 45 and 46 are the sale and listing successes; both return PlaneDetail and close
 		// this dialog.
 		if (ij.MessageIndex == 45) {

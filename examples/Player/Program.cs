@@ -158,7 +158,10 @@ public class Player
                 output.WriteLine("no component " + words[1]);
                 return true;
             }
-            new GameObject(words[1]).AddComponent(type);
+            // The prefab's root, with the script on a child of the same name (screens close by destroying the root).
+            GameObject script = new GameObject(words[1]);
+            script.transform.SetParent(new GameObject(words[1] + "(Clone)").transform);
+            script.AddComponent(type);
             return true;
         }
         if (command == "show")
@@ -234,7 +237,7 @@ public class Player
         {
             return f;
         }
-        return text;
+        return (object)FindObject(text) ?? text;
     }
 
     /// <summary>Prints the texts under an object (or the active scene's) and any open message box.</summary>

@@ -136,6 +136,16 @@ namespace UnityEngine
             return concrete is null ? null : EngineHost.AddComponent(go, concrete, 0);
         }
 
+        // A prefab's child named after one of the game's scripts holds that script.
+        internal static void AddScriptNamed(GameObject go)
+        {
+            Type type = TypeByName(go.name);
+            if (type is not null && type.Assembly != engine && !type.IsAbstract)
+            {
+                EngineHost.AddComponent(go, type, 0);
+            }
+        }
+
         internal static Type TypeByName(string name)
         {
             if (typesByName.TryGetValue(name, out Type found))

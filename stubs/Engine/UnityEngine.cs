@@ -334,6 +334,7 @@ namespace UnityEngine
                 if (next is null && create && t.go.blank)
                 {
                     next = new GameObject(part, t, true).m_transform;
+                    Blanks.AddScriptNamed(next.go);
                     EngineHost.Refresh(next.go);
                 }
                 if (next is null)

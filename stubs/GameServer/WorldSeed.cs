@@ -191,9 +191,9 @@ namespace GameServerStandIn
             p.Airports.Add(NewUserAirport(300, 0, 8, 1, 0, 0, 0));
             p.Airports.Add(NewUserAirport(SeedHub, 1, 10, 1, 1, 0, 1));
 
-            p.Planes.Add(NewPlane(1, 12, 40000000, 200, 850f, 5000, 3.0f, new[] { 132, 12, 0 }, new[] { 31, 38, 0 }, 1));
+            p.Planes.Add(NewPlane(1, 12, 40000000, 150, 850f, 5000, 3.0f, new[] { 132, 12, 0 }, new[] { 31, 38, 0 }, 1));
             p.Planes.Add(NewPlane(2, 20, 55000000, 220, 860f, 6500, 2.9f, new[] { 150, 20, 8 }, new[] { 32, 40, 60 }, 2));
-            p.Planes.Add(NewPlane(3, 15, 78000000, 300, 880f, 9000, 2.8f, new[] { 220, 24, 0 }, new[] { 31, 39, 0 }, -1));
+            p.Planes.Add(NewPlane(3, 15, 78000000, 120, 880f, 9000, 2.8f, new[] { 220, 24, 0 }, new[] { 31, 39, 0 }, -1));
 
             p.Routes.Add(NewRoute(1, SeedHub, 0, 45, 0, 1, new[] { 180, 450, 0 }, 7, 10));
             p.Routes.Add(NewRoute(2, SeedHub, 0, 300, 0, 2, new[] { 220, 520, 1100 }, 5, 15));

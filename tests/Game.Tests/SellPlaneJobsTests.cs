@@ -1,0 +1,186 @@
+extern alias server;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The plane sale jobs run from the player: selling now, listing on the used-plane market, and the
+/// renovation threshold.</summary>
+public class SellPlaneJobsTests
+{
+    static Session LoggedIn()
+    {
+        Session s = new Session().ToTitle();
+        s.Do("type TitleVC/inputNickname Tester");
+        s.Do("send TitleVC OnInputNickname");
+        s.Do("send TitleVC OnLoginDev");
+        s.Until(() => s.Scene == "GameMain" && s.Gl.PlaneNum[0] == 3 && Player.FindObject("AirportObjectManager") != null);
+        return s;
+    }
+
+    static server::GameServerStandIn.Player Tester(Session s)
+    {
+        return s.Server.World.FindById("1000000001");
+    }
+
+    static string Text(string path)
+    {
+        return Player.FindObject(path).GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void SellingNowWithTheOptionSweepsTheIdlePlanesAndTheScreenClosesWithoutAPlaneDetail()
+    {
+        using (Session s = LoggedIn())
+        {
+            s.Do("open SellPlane");
+            s.Player.Run(0.1);
+            Assert.Equal("24,000,000K", Text("SellPlane/textSellNowCost"));
+            s.Do("send SellPlane SellNow");
+            s.Do("send SellPlane SellNowOptionSelect");
+            s.Do("send SellPlane SellNowOptionOK");
+            s.UntilBox(1, 45);
+
+            // Plane 1 flies a route; the idle plane 3 (78,000,000, less life left) goes.
+            Assert.Equal(500000000L + 46800000, s.Gl.CompanyCash);
+            Assert.Equal(650000000L - 31200000, s.Gl.CompanyValue[0]);
+            Assert.Equal(2, s.Gl.PlaneNum[0]);
+            Assert.Equal(new[] { 1, 2 }, new[] { s.Gl.Plane[0, 0].idx, s.Gl.Plane[0, 1].idx });
+            Assert.Equal(s.Gl.CompanyCash, Tester(s).Cash);
+            Assert.Equal(new[] { 1, 2 }, Tester(s).Planes.Select(p => p.Idx));
+
+            s.Do("send MessageBox OnOk");
+            s.Player.Run(0.1);
+            Assert.Null(Player.FindObject("SellPlane(Clone)"));
+        }
+    }
+
+    [Fact]
+    public void SellingOnePlaneShiftsTheFleetAndTheListOrderDown()
+    {
+        using (Session s = LoggedIn())
+        {
+            s.Gl.ItemOrder[0] = 2;
+            s.Gl.ItemOrder[1] = 0;
+            s.Gl.ItemOrder[2] = 1;
+            s.Gl.OrderMaxNum = 3;
+            s.Gl.ItemOrderIndex = 2;
+            s.Gl.SelectedPlaneIndex = 1;
+            s.Do("open SellPlane");
+            s.Player.Run(0.1);
+            s.Do("send SellPlane SellNowOptionOK");
+            s.UntilBox(1, 45);
+
+            // 60% and 40% of 55,000,000 as the client counts them (in float: 33,000,002 and 22,000,000).
+            int value = 55000000;
+            Assert.Equal(500000000L + (int)(value * 0.6f), s.Gl.CompanyCash);
+            Assert.Equal(650000000L - (int)(value * 0.4f), s.Gl.CompanyValue[0]);
+            Assert.Equal(s.Gl.CompanyCash, Tester(s).Cash);
+            Assert.Equal(2, s.Gl.PlaneNum[0]);
+            Assert.Equal(new[] { 1, 3 }, new[] { s.Gl.Plane[0, 0].idx, s.Gl.Plane[0, 1].idx });
+            Assert.Equal(new[] { 1, 0 }, s.Gl.ItemOrder.Take(2));
+            Assert.Equal(2, s.Gl.OrderMaxNum);
+            Assert.Equal(0, s.Gl.ItemOrderIndex);
+            // The copied slot keeps its own seats.
+            Assert.NotSame(s.Gl.Plane[0, 1].seat_num, s.Gl.Plane[0, 2].seat_num);
+            // The server takes the plane off its route.
+            Assert.Equal(-1, Tester(s).Routes[1].PlaneIdx[0]);
+        }
+    }
+
+    [Fact]
+    public void APlaneGoesOnTheUsedMarketAtAPriceChosenUnderEightyPercent()
+    {
+        using (Session s = LoggedIn())
+        {
+            s.Do("open SellPlane");
+            s.Player.Run(0.1);
+            s.Do("send SellPlane RegisterOnMarket");
+            s.Player.Run(0.1);
+            Assert.Equal("32,000,000K", Text("SetSellPrice/textCose"));
+            Assert.False(Player.FindObject("SetSellPrice/buttonPlus").GetComponent<Button>().interactable);
+            s.Do("send SetSellPrice Plus");
+            s.Do("send SetSellPrice Minus");
+            Assert.Equal("31,999,900K", Text("SetSellPrice/textCose"));
+            s.Do("send SetSellPrice OK");
+            s.UntilBox(1, 46);
+
+            Assert.Null(Player.FindObject("SetSellPriceVC(Clone)"));
+            Assert.Equal(-12, s.Gl.Plane[0, 0].order_status);
+            Assert.Equal(-12, Tester(s).Planes[0].OrderStatus);
+            Assert.Equal(31999900, Tester(s).Planes[0].SellPrice);
+        }
+    }
+
+    [Fact]
+    public void TheUsedMarketRefusesLongLivedPlanesAndPricesUnderSixtyPercent()
+    {
+        using (Session s = LoggedIn())
+        {
+            s.Gl.SelectedPlaneIndex = 1;
+            s.Do("open SellPlane");
+            s.Player.Run(0.1);
+            s.Do("send SellPlane RegisterOnMarket");
+            s.UntilBox(2, 79);
+            Assert.Null(Player.FindObject("SetSellPriceVC(Clone)"));
+            s.Do("send MessageBox OnOk");
+
+            // A value the server does not hold: the floor is 60% of 1,000 here, and the server refuses it.
+            s.Gl.SelectedPlaneIndex = 0;
+            s.Gl.Plane[0, 0].value = 1000;
+            s.Do("send SellPlane RegisterOnMarket");
+            s.Player.Run(0.1);
+            for (int i = 0; i < 3; i++)
+            {
+                s.Do("send SetSellPrice Minus");
+            }
+            Assert.Equal("600K", Text("SetSellPrice/textCose"));
+            Assert.False(Player.FindObject("SetSellPrice/buttonMinus").GetComponent<Button>().interactable);
+            s.Do("send SetSellPrice OK");
+            s.UntilBox(2, 15);
+            Assert.EndsWith("[wrong_request]", s.Box.message);
+            Assert.Equal(0, Tester(s).Planes[0].OrderStatus);
+        }
+    }
+
+    /// <summary>Stands in for the plane detail screen that opens SetRenovation.</summary>
+    public class RenovationCaller : MonoBehaviour
+    {
+        public int percent;
+
+        void OKFromSetRenovation()
+        {
+            percent = SceneLoader.gl.SetRenovationPercent;
+        }
+    }
+
+    [Fact]
+    public void TheRenovationThresholdStepsByFiveBetweenFiveAndSixtyAndGoesBackToTheCaller()
+    {
+        using (Session s = new Session().ToTitle())
+        {
+            RenovationCaller caller = new GameObject("PlaneDetail").AddComponent<RenovationCaller>();
+            s.Do("open SetRenovation");
+            s.Do("send SetRenovation SetView PlaneDetail");
+            s.Player.Run(0.1);
+            Button minus = Player.FindObject("SetRenovation/buttonPlusMinus_0").GetComponent<Button>();
+            Button plus = Player.FindObject("SetRenovation/buttonPlusMinus_1").GetComponent<Button>();
+            Assert.Equal("60%", Text("SetRenovation/textRenovation"));
+            Assert.False(plus.enabled);
+            s.Do("send SetRenovation Plus");
+            for (int i = 0; i < 12; i++)
+            {
+                s.Do("send SetRenovation Minus");
+            }
+            Assert.Equal("5%", Text("SetRenovation/textRenovation"));
+            Assert.False(minus.enabled);
+            Assert.True(plus.enabled);
+            s.Do("send SetRenovation Plus");
+            s.Do("send SetRenovation OK");
+            s.Player.Run(0.1);
+
+            Assert.Equal(10, caller.percent);
+            Assert.Null(Player.FindObject("SetRenovation(Clone)"));
+        }
+    }
+}
