@@ -37,6 +37,7 @@ namespace GameServerStandIn
             LoginPaths.Register(this);
             LoadPaths.Register(this);
             SellPaths.Register(this);
+            HistoryPaths.Register(this);
         }
 
         public GameServer() : this(8284)

@@ -23,6 +23,7 @@ namespace GameServerStandIn
             SeedRivals();
             SeedPlayer();
             SeedShared();
+            SeedHistory();
         }
 
         private void SeedCities()

@@ -1,0 +1,66 @@
+extern alias server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The finish history screen run from the player: the list of finished games and the server's failure.</summary>
+public class FinishHistoryJobsTests
+{
+    static Session SignedIn()
+    {
+        Session s = new Session().ToTitle();
+        s.Gl.UserID = "1000000001";
+        s.Gl.Passwd = "abcdefgh12";
+        return s;
+    }
+
+    static string Text(string path)
+    {
+        return Player.FindObject("FinishHistoryVC/scrolling_layer/" + path).GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void TheFinishedGamesAreListedWithSpareRowsHiddenRecycledOnScrollAndBackCloses()
+    {
+        using (Session s = SignedIn())
+        {
+            s.Do("open FinishHistoryVC");
+            s.Until(() => Player.FindObject("FinishHistoryVC/scrolling_layer/scroll_content_0/textCompany") != null);
+            Assert.Equal("Tester Express", Text("scroll_content_1/textCompany"));
+            Assert.Equal("4,800,000,000", Text("scroll_content_1/textValue"));
+            Assert.Equal("20251215093000", Text("scroll_content_1/textDate"));
+            Assert.False(Player.FindObject("FinishHistoryVC/scrolling_layer/scroll_content_3").activeSelf);
+            s.Do("send FinishHistoryVC Back");
+            s.Player.Run(0.1);
+            Assert.Null(Player.FindObject("FinishHistoryVC(Clone)"));
+
+            for (int i = 3; i < 20; i++)
+            {
+                s.Server.World.FindById("1000000001").FinishHistory.Add(new server::GameServerStandIn.FinishedGame
+                    { Channel = i, CompanyName = "Game " + i, Rank = i, Date = 20260101000000L + i });
+            }
+            s.Do("open FinishHistoryVC");
+            s.Until(() => Player.FindObject("FinishHistoryVC/scrolling_layer/scroll_content_15/textCompany") != null);
+            GameObject layer = Player.FindObject("FinishHistoryVC/scrolling_layer");
+            float distance = (int)Player.FindObject("FinishHistoryVC/prefab_scroll_list").GetComponent<RectTransform>().rect.height + 6;
+            layer.GetComponent<RectTransform>().localPosition = new Vector3(0, 3 * distance + 1, 0);
+            s.Do("send FinishHistoryVC scrollViewDidScroll");
+
+            Assert.Null(Player.FindObject("FinishHistoryVC/scrolling_layer/scroll_content_0"));
+            Assert.Equal("Game 18", Text("scroll_content_18/textCompany"));
+            Assert.Equal(16, layer.transform.childCount);
+        }
+    }
+
+    [Fact]
+    public void AReplyTheScreenDoesNotExpectShowsTheServerErrorBox()
+    {
+        using (Session s = SignedIn())
+        {
+            s.Server.Map("info/get_finish_history.php", f => "db_busy");
+            s.Do("open FinishHistoryVC");
+            s.UntilBox(2, 15);
+            Assert.EndsWith("[db_busy]", s.Box.message);
+        }
+    }
+}
