@@ -160,7 +160,9 @@ public class Player
                 output.WriteLine("no component " + names[Array.IndexOf(types, null)]);
                 return true;
             }
+            // The prefab's root, with the scripts on a child named after the first (screens close by destroying the root).
             GameObject opened = new GameObject(names[0]);
+            opened.transform.SetParent(new GameObject(names[0] + "(Clone)").transform);
             foreach (Type type in types)
             {
                 opened.AddComponent(type);
@@ -264,7 +266,7 @@ public class Player
         {
             return f;
         }
-        return text;
+        return (object)FindObject(text) ?? text;
     }
 
     /// <summary>Prints the texts under an object (or the active scene's) and any open message box.</summary>

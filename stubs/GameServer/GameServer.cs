@@ -37,6 +37,8 @@ namespace GameServerStandIn
             LoginPaths.Register(this);
             LoadPaths.Register(this);
             FuelPaths.Register(this);
+            SellPaths.Register(this);
+            HistoryPaths.Register(this);
         }
 
         public GameServer() : this(8284)
