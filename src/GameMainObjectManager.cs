@@ -40,4 +40,13 @@ public class GameMainObjectManager : MonoBehaviour
 			}
 		}
 	}
+
+	/// <summary>
+	/// Leaves the map view for the airport view from a sub-view: the map and the sub-view are hidden.
+	/// </summary>
+	public void SetGameMainObject(GameObject sub_view)
+	{
+		SetGameMainObject(false, false);
+		sub_view.SetActive(false);
+	}
 }

@@ -500,6 +500,7 @@ public partial class Global : MonoBehaviour
 
 		LoadSettings();
 		LoadMessageContent();
+		LoadAlarmContent();
 
 		InitGameData();
 	}

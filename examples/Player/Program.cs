@@ -158,7 +158,10 @@ public class Player
                 output.WriteLine("no component " + words[1]);
                 return true;
             }
-            new GameObject(words[1]).AddComponent(type);
+            // The prefab is not here: a blank copy stands in for it, with the component added.
+            GameObject view = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(words[1]));
+            view.name = words[1];
+            view.AddComponent(type);
             return true;
         }
         if (command == "show")
@@ -191,12 +194,14 @@ public class Player
                 break;
             case "click":
                 Button button = target.GetComponents<Button>().FirstOrDefault();
-                if (button == null || !button.interactable)
+                if (button == null || !button.interactable || !target.activeInHierarchy)
                 {
                     output.WriteLine("no button to click at " + words[1]);
                 }
                 else
                 {
+                    // A touch selects the button before its onClick runs.
+                    UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(target);
                     button.onClick.Invoke();
                 }
                 break;
@@ -211,8 +216,22 @@ public class Player
                     input.text = words.Length > 2 ? words[2] : string.Empty;
                 }
                 break;
+            case "drag":
+                // A finger moving a scroll view's content; the view's scroll and end-drag messages are sent after it.
+                string[] delta = words.Length > 2 ? words[2].Split(' ') : new string[0];
+                float dx, dy;
+                if (delta.Length < 2 || !float.TryParse(delta[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+                    || !float.TryParse(delta[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                {
+                    output.WriteLine("usage: drag OBJECT/PATH DX DY");
+                }
+                else
+                {
+                    target.transform.localPosition += new Vector3(dx, dy, 0f);
+                }
+                break;
             default:
-                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | drag OBJECT/PATH DX DY | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }
         return true;

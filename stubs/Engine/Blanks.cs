@@ -14,7 +14,7 @@ namespace UnityEngine
     internal static class Blanks
     {
         const int MaxDepth = 3;
-        const int ArraySize = 8;
+        const int ArraySize = 10;
         const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         static readonly Assembly engine = typeof(Object).Assembly;
         static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
@@ -63,7 +63,7 @@ namespace UnityEngine
                     {
                         if (array.GetValue(i) is null)
                         {
-                            array.SetValue(Make(c.go, ft.GetElementType(), f.Name + "_" + i, depth), i);
+                            array.SetValue(Make(Slot(c.go, ft.GetElementType(), f.Name + "_" + i), ft.GetElementType(), f.Name + "_" + i, depth), i);
                         }
                     }
                 }
@@ -73,6 +73,10 @@ namespace UnityEngine
                 }
             }
         }
+
+        // An image of a list sits on an object of its own (the list's button or cell), as in a prefab.
+        static GameObject Slot(GameObject owner, Type type, string name)
+            => type == typeof(Image) ? new GameObject(name, owner.m_transform, true) : owner;
 
         static Object Make(GameObject owner, Type type, string name, int depth)
         {
