@@ -501,6 +501,7 @@ public partial class Global : MonoBehaviour
 
 		LoadSettings();
 		LoadMessageContent();
+		LoadAlarmContent();
 
 		InitGameData();
 	}

@@ -128,7 +128,7 @@ public class Player
         {
             return root;
         }
-        Transform child = root.transform.Find(string.Join("/", parts.Skip(1)));
+        Transform child = EngineHost.FindChild(root.transform, string.Join("/", parts.Skip(1)));
         return child == null ? null : child.gameObject;
     }
 
@@ -160,8 +160,10 @@ public class Player
                 output.WriteLine("no component " + names[Array.IndexOf(types, null)]);
                 return true;
             }
-            // The prefab's root, with the scripts on a child named after the first (screens close by destroying the root).
-            GameObject opened = new GameObject(names[0]);
+            // The prefab is not here: a blank copy stands in for it, with the scripts, on a child of a root
+            // "COMPONENT(Clone)" (screens close by destroying their parent).
+            GameObject opened = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(names[0]));
+            opened.name = names[0];
             opened.transform.SetParent(new GameObject(names[0] + "(Clone)").transform);
             foreach (Type type in types)
             {
@@ -204,12 +206,14 @@ public class Player
                 break;
             case "click":
                 Button button = target.GetComponents<Button>().FirstOrDefault();
-                if (button == null || !button.interactable)
+                if (button == null || !button.interactable || !target.activeInHierarchy)
                 {
                     output.WriteLine("no button to click at " + words[1]);
                 }
                 else
                 {
+                    // A touch selects the button before its onClick runs.
+                    UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(target);
                     button.onClick.Invoke();
                 }
                 break;
@@ -242,8 +246,22 @@ public class Player
                     input.text = words.Length > 2 ? words[2] : string.Empty;
                 }
                 break;
+            case "drag":
+                // A finger moving a scroll view's content; the view's scroll and end-drag messages are sent after it.
+                string[] delta = words.Length > 2 ? words[2].Split(' ') : new string[0];
+                float dx, dy;
+                if (delta.Length < 2 || !float.TryParse(delta[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+                    || !float.TryParse(delta[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                {
+                    output.WriteLine("usage: drag OBJECT/PATH DX DY");
+                }
+                else
+                {
+                    target.transform.localPosition += new Vector3(dx, dy, 0f);
+                }
+                break;
             default:
-                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | press OBJECT/PATH | release"
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | press OBJECT/PATH | release | drag OBJECT/PATH DX DY"
                     + " | set OBJECT FIELD VALUE | open COMPONENT... | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }

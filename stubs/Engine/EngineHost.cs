@@ -115,6 +115,12 @@ namespace UnityEngine
             Input.mouseReleased = true;
         }
 
+        // A child by its path, as the host looks it up: unlike Transform.Find, never adds a blank one.
+        public static Transform FindChild(Transform parent, string path)
+        {
+            return parent.Lookup(path, false);
+        }
+
         public static void Pause(bool paused)
         {
             foreach (Component c in LiveComponents())

@@ -39,6 +39,7 @@ namespace GameServerStandIn
             FuelPaths.Register(this);
             SellPaths.Register(this);
             HistoryPaths.Register(this);
+            AlarmPaths.Register(this);
         }
 
         public GameServer() : this(8284)

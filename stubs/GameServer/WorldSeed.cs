@@ -25,6 +25,7 @@ namespace GameServerStandIn
             SeedShared();
             SeedFuel();
             SeedHistory();
+            SeedAlarm();
         }
 
         private void SeedCities()
