@@ -37,7 +37,8 @@ public class Player
             case "CompanyLogo":
                 GameObject global = Root<Global>("Global", "Global");
                 global.AddComponent<GameCenterMgr>();
-                return new[] { global, Root<GameManager>("GameManager", "GameManager"), Root<CompanyLogoView>("CompanyLogoView", null) };
+                return new[] { global, Root<GameManager>("GameManager", "GameManager"), Root<CompanyLogoView>("CompanyLogoView", null),
+                    Root<WELTAREL.Advertisement.ADmanager>("ADmanager", null) };
             case "Title":
                 return new[] { Root<TitleManager>("TitleVC", null) };
             case "GameMain":
@@ -65,6 +66,8 @@ public class Player
 
     public void Start()
     {
+        // The prefabs whose root holds a component that nothing asks for by name.
+        Resources.Load<GameObject>("MoreGames/MoreGamesVC").AddComponent<MoreGames>();
         EngineHost.LoadFirstScene("CompanyLogo");
     }
 
@@ -158,7 +161,9 @@ public class Player
                 output.WriteLine("no component " + words[1]);
                 return true;
             }
-            new GameObject(words[1]).AddComponent(type);
+            GameObject opened = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(words[1]));
+            opened.name = words[1];
+            opened.AddComponent(type);
             return true;
         }
         if (command == "show")
@@ -211,11 +216,37 @@ public class Player
                     input.text = words.Length > 2 ? words[2] : string.Empty;
                 }
                 break;
+            case "drag":
+                string[] by = words.Length > 2 ? words[2].Split(' ') : new string[0];
+                Drag(target, new Vector2(by.Length > 0 ? float.Parse(by[0], CultureInfo.InvariantCulture) : 0f,
+                    by.Length > 1 ? float.Parse(by[1], CultureInfo.InvariantCulture) : 0f));
+                break;
             default:
-                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | drag OBJECT/PATH DX [DY] | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }
         return true;
+    }
+
+    /// <summary>
+    /// A finger put down, moved by the given distance over a few frames and lifted; the dragged object moves with it,
+    /// as a ScrollRect moves its content.
+    /// </summary>
+    void Drag(GameObject target, Vector2 distance)
+    {
+        const int steps = 10;
+        Vector2 at = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+        Frame();
+        for (int i = 1; i <= steps; i++)
+        {
+            target.transform.localPosition += (Vector3)(distance / steps);
+            Input.SetTouches(new Touch { position = at + distance * i / steps, deltaPosition = distance / steps, phase = TouchPhase.Moved });
+            Frame();
+        }
+        Input.SetTouches(new Touch { position = at + distance, phase = TouchPhase.Ended });
+        Frame();
+        Input.SetTouches();
     }
 
     static object ParseArgument(string text)
@@ -273,6 +304,10 @@ public class Player
             else if (args[i] == "--server")
             {
                 Global.IP = args[i + 1];
+            }
+            else if (args[i] == "--ad-server")
+            {
+                WELTAREL.Advertisement.ADmanager.ServerIP = args[i + 1];
             }
         }
         if (args.Contains("--log"))

@@ -93,6 +93,11 @@ namespace UnityEngine
                 bool sprite = path.StartsWith("Sprite", StringComparison.OrdinalIgnoreCase) || path.StartsWith("Moregames/", StringComparison.OrdinalIgnoreCase);
                 type = file is not null ? typeof(TextAsset) : sprite ? typeof(Sprite) : typeof(GameObject);
             }
+            if (file is null && (type == typeof(Sprite) || type == typeof(Texture2D)) && path.StartsWith("Moregames/", StringComparison.OrdinalIgnoreCase))
+            {
+                // The house-ad images are optional bundles (ADmanager downloads the others); the game ships none.
+                return null;
+            }
             if (type == typeof(TextAsset))
             {
                 return file is null ? null : new TextAsset { name = last, m_bytes = File.ReadAllBytes(file) };

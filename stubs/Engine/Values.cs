@@ -154,7 +154,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+        public static void InitState(int seed) => rng = new System.Random(seed);
         public static int Range(int minInclusive, int maxExclusive) => minInclusive >= maxExclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)rng.NextDouble() * (maxInclusive - minInclusive);
         public static float value => (float)rng.NextDouble();
@@ -229,11 +230,14 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // No pointer or keyboard here: nothing is ever pressed.
+    // No pointer or keyboard here: the only touches are those the host feeds in; no button is ever pressed.
     public static class Input
     {
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
+        static Touch[] touches = new Touch[0];
+        // Not Unity API: the host sets the touches of the frames to come (none: the finger is lifted).
+        public static void SetTouches(params Touch[] current) => touches = current;
+        public static int touchCount => touches.Length;
+        public static Touch GetTouch(int index) => index >= 0 && index < touches.Length ? touches[index] : throw new ArgumentException("Index out of bounds.");
         public static bool GetButtonDown(string buttonName) => false;
         public static bool GetButtonUp(string buttonName) => false;
         public static bool GetMouseButton(int button) => false;

@@ -28,6 +28,8 @@ namespace GameServerStandIn
 
         private readonly Dictionary<string, Func<string[], string>> handlers =
             new Dictionary<string, Func<string[], string>>(StringComparer.Ordinal);
+        private readonly Dictionary<string, Func<byte[]>> files =
+            new Dictionary<string, Func<byte[]>>(StringComparer.Ordinal);
         private HttpListener listener;
         private Thread loop;
 
@@ -36,6 +38,7 @@ namespace GameServerStandIn
             Port = port;
             LoginPaths.Register(this);
             LoadPaths.Register(this);
+            AdPaths.Register(this);
         }
 
         public GameServer() : this(8284)
@@ -59,6 +62,12 @@ namespace GameServerStandIn
         public void Map(string path, Func<string[], string> handler)
         {
             handlers[Key(path)] = handler;
+        }
+
+        // Adds a binary file served at one path, e.g. "Moregames/game1.png".
+        public void MapFile(string path, Func<byte[]> file)
+        {
+            files[Key(path)] = file;
         }
 
         // The reply to a decoded request body, or null for an unknown path. Runs under World.Sync.
@@ -179,6 +188,13 @@ namespace GameServerStandIn
                     raw = reader.ReadToEnd();
                 }
                 decoded = DecodeBody(raw);
+                Func<byte[]> file;
+                if (files.TryGetValue(path, out file))
+                {
+                    Write(ctx.Request.HttpMethod + " " + path + " => file");
+                    Send(ctx, 200, "image/png", file());
+                    return;
+                }
                 reply = Answer(path, decoded);
                 if (reply == null)
                 {
@@ -201,11 +217,15 @@ namespace GameServerStandIn
             Write(ctx.Request.HttpMethod + " " + path + ": " + string.Join(" | ", Split(decoded)) + " => " + Shorten(reply)
                 + (status != 200 ? " (" + status + ")" : ""));
 
+            Send(ctx, status, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes(reply));
+        }
+
+        private static void Send(HttpListenerContext ctx, int status, string type, byte[] bytes)
+        {
             try
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(reply);
                 ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = "text/plain; charset=utf-8";
+                ctx.Response.ContentType = type;
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.OutputStream.Close();

@@ -31,6 +31,7 @@ sealed class Session : IDisposable
         EngineHost.DataFolder = dataFolder;
         // A fresh process: the first GameManager is the one that stays.
         typeof(GameManager).GetField("count", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        typeof(WELTAREL.Advertisement.ADmanager).GetField("count", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -41,6 +42,7 @@ sealed class Session : IDisposable
         Server.Log = serverWriter;
         Server.Start();
         Global.IP = Server.GameUrl;
+        WELTAREL.Advertisement.ADmanager.ServerIP = Server.Url + "Moregames/";
 
         EngineHost.Log = Screen;
         EngineHost.ScriptException = scriptErrors.Add;

@@ -36,6 +36,8 @@ namespace WELTAREL.Advertisement
         const int GameID = 0; // 游戏编号 (1 ~ )
         const int MaxGameNum = 100; // 最大广告数量
         const bool IsDebug = false;
+        // The ad server's address: the "settings" resource (section "server", "ad_ip").
+        public static string ServerIP = new Etc.Classes.Lang.Lang("settings", "server").getString("ad_ip");
 
         int download_trial;
         string[] version_file_path;
@@ -453,7 +455,7 @@ namespace WELTAREL.Advertisement
         /// </summary>
         IEnumerator Request(string php_file, string body, REQUEST request_idx, int tag)
         {
-            string url = "http://ads.example:8184/Moregames/" + php_file;
+            string url = ServerIP + php_file;
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/x-www-form-urlencoded; charset=utf-8");
