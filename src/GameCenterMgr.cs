@@ -1,14 +1,25 @@
 using UnityEngine;
+using GooglePlayGames;
 
 /// <summary>
-/// Leaderboard of the sign-in service. The service is not part of this build, so the request is
-/// only logged.
+/// Game centre on the Global object: signs in through Google Play Games when it starts, which sets
+/// Global.SocialID (empty when the sign-in is refused), and shows the leaderboard.
 /// </summary>
 public class GameCenterMgr : MonoBehaviour
 {
 	void Awake()
 	{
 		SceneLoader.gameCenterMgr = this;
+	}
+
+	void Start()
+	{
+		PlayGamesPlatform.Activate().Authenticate(OnAuthenticate);
+	}
+
+	void OnAuthenticate(bool success)
+	{
+		Global.SocialID = success ? PlayGamesPlatform.Instance.GetUserId() : string.Empty;
 	}
 
 	void OnDestroy()
@@ -21,6 +32,6 @@ public class GameCenterMgr : MonoBehaviour
 
 	void ShowLeaderboard()
 	{
-		Debug.Log("Leaderboard: the sign-in service is not available.");
+		PlayGamesPlatform.Instance.ShowLeaderboardUI();
 	}
 }

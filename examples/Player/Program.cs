@@ -309,7 +309,12 @@ public class Player
             {
                 WELTAREL.Advertisement.ADmanager.ServerIP = args[i + 1];
             }
+            else if (args[i] == "--play-games-player")
+            {
+                GooglePlayGames.Android.AndroidClient.PlayerId = args[i + 1];
+            }
         }
+        EngineHost.Editor = args.Contains("--editor");
         if (args.Contains("--log"))
         {
             EngineHost.Log = Console.Out;

@@ -29,6 +29,8 @@ namespace UnityEngine
         public static string ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-data");
         public static TextWriter Log;
+        // Whether the game runs in the editor (Application.isEditor) rather than as a built player.
+        public static bool Editor;
         // Not in Unity: called with every exception a script throws inside a message, coroutine, Invoke or tween
         // callback (Unity logs those and goes on; so does this, through Debug.LogException).
         public static Action<Exception> ScriptException;

@@ -195,7 +195,7 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isEditor => false;
+        public static bool isEditor => EngineHost.Editor;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string version => "1.0.0";
         public static string persistentDataPath

@@ -39,6 +39,7 @@ namespace GameServerStandIn
             LoginPaths.Register(this);
             LoadPaths.Register(this);
             AdPaths.Register(this);
+            SocialPaths.Register(this);
         }
 
         public GameServer() : this(8284)

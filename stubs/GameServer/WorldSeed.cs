@@ -23,6 +23,7 @@ namespace GameServerStandIn
             SeedRivals();
             SeedPlayer();
             SeedShared();
+            SeedSocial();
         }
 
         private void SeedCities()
