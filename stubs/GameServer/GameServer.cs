@@ -2,7 +2,8 @@
 // Each request's body is "ato=" + the game's ElneZa encoding of the fields joined by "` " (the Base64
 // is not URL-escaped, so a '+' stays a '+'). The server decodes it, splits the fields, finds the
 // handler by the last two parts of the path ("login/check_version.php", whatever the prefix), and
-// answers plain UTF-8 text in the format the client parses. Unknown paths get 404 "unknown_request".
+// answers plain UTF-8 text in the format the client parses (the house-ad images are served as files).
+// Unknown paths get 404 "unknown_request".
 using System;
 using System.Collections.Generic;
 using System.IO;
