@@ -37,7 +37,8 @@ public class Player
             case "CompanyLogo":
                 GameObject global = Root<Global>("Global", "Global");
                 global.AddComponent<GameCenterMgr>();
-                return new[] { global, Root<GameManager>("GameManager", "GameManager"), Root<CompanyLogoView>("CompanyLogoView", null) };
+                return new[] { global, Root<GameManager>("GameManager", "GameManager"), Root<CompanyLogoView>("CompanyLogoView", null),
+                    Root<WELTAREL.Advertisement.ADmanager>("ADmanager", null) };
             case "Title":
                 return new[] { Root<TitleManager>("TitleVC", null) };
             case "GameMain":
@@ -65,6 +66,8 @@ public class Player
 
     public void Start()
     {
+        // The prefabs whose root holds a component that nothing asks for by name.
+        Resources.Load<GameObject>("MoreGames/MoreGamesVC").AddComponent<MoreGames>();
         EngineHost.LoadFirstScene("CompanyLogo");
     }
 
@@ -247,25 +250,37 @@ public class Player
                 }
                 break;
             case "drag":
-                // A finger moving a scroll view's content; the view's scroll and end-drag messages are sent after it.
-                string[] delta = words.Length > 2 ? words[2].Split(' ') : new string[0];
-                float dx, dy;
-                if (delta.Length < 2 || !float.TryParse(delta[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
-                    || !float.TryParse(delta[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
-                {
-                    output.WriteLine("usage: drag OBJECT/PATH DX DY");
-                }
-                else
-                {
-                    target.transform.localPosition += new Vector3(dx, dy, 0f);
-                }
+                string[] by = words.Length > 2 ? words[2].Split(' ') : new string[0];
+                Drag(target, new Vector2(by.Length > 0 ? float.Parse(by[0], CultureInfo.InvariantCulture) : 0f,
+                    by.Length > 1 ? float.Parse(by[1], CultureInfo.InvariantCulture) : 0f));
                 break;
             default:
-                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | press OBJECT/PATH | release | drag OBJECT/PATH DX DY"
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | press OBJECT/PATH | release | drag OBJECT/PATH DX [DY]"
                     + " | set OBJECT FIELD VALUE | open COMPONENT... | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }
         return true;
+    }
+
+    /// <summary>
+    /// A finger put down, moved by the given distance over a few frames and lifted; the dragged object moves with it,
+    /// as a ScrollRect moves its content.
+    /// </summary>
+    void Drag(GameObject target, Vector2 distance)
+    {
+        const int steps = 10;
+        Vector2 at = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+        Frame();
+        for (int i = 1; i <= steps; i++)
+        {
+            target.transform.localPosition += (Vector3)(distance / steps);
+            Input.SetTouches(new Touch { position = at + distance * i / steps, deltaPosition = distance / steps, phase = TouchPhase.Moved });
+            Frame();
+        }
+        Input.SetTouches(new Touch { position = at + distance, phase = TouchPhase.Ended });
+        Frame();
+        Input.SetTouches();
     }
 
     static object ParseArgument(string text)
@@ -324,7 +339,16 @@ public class Player
             {
                 Global.IP = args[i + 1];
             }
+            else if (args[i] == "--ad-server")
+            {
+                WELTAREL.Advertisement.ADmanager.ServerIP = args[i + 1];
+            }
+            else if (args[i] == "--play-games-player")
+            {
+                GooglePlayGames.Android.AndroidClient.PlayerId = args[i + 1];
+            }
         }
+        EngineHost.Editor = args.Contains("--editor");
         if (args.Contains("--log"))
         {
             EngineHost.Log = Console.Out;

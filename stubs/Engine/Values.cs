@@ -154,7 +154,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+        public static void InitState(int seed) => rng = new System.Random(seed);
         public static int Range(int minInclusive, int maxExclusive) => minInclusive >= maxExclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)rng.NextDouble() * (maxInclusive - minInclusive);
         public static float value => (float)rng.NextDouble();
@@ -194,7 +195,7 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isEditor => false;
+        public static bool isEditor => EngineHost.Editor;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string version => "1.0.0";
         public static string persistentDataPath
@@ -229,12 +230,16 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // No keyboard or touch here; the host may hold and release the left mouse button (EngineHost.Press, Release).
+    // No keyboard here: the only touches are those the host feeds in; the host may hold and release the left mouse
+    // button (EngineHost.Press, Release).
     public static class Input
     {
         internal static bool mouseHeld, mouseReleased;
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
+        static Touch[] touches = new Touch[0];
+        // Not Unity API: the host sets the touches of the frames to come (none: the finger is lifted).
+        public static void SetTouches(params Touch[] current) => touches = current;
+        public static int touchCount => touches.Length;
+        public static Touch GetTouch(int index) => index >= 0 && index < touches.Length ? touches[index] : throw new ArgumentException("Index out of bounds.");
         public static bool GetButtonDown(string buttonName) => false;
         public static bool GetButtonUp(string buttonName) => false;
         public static bool GetMouseButton(int button) => button == 0 && mouseHeld;

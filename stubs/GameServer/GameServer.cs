@@ -2,7 +2,8 @@
 // Each request's body is "ato=" + the game's ElneZa encoding of the fields joined by "` " (the Base64
 // is not URL-escaped, so a '+' stays a '+'). The server decodes it, splits the fields, finds the
 // handler by the last two parts of the path ("login/check_version.php", whatever the prefix), and
-// answers plain UTF-8 text in the format the client parses. Unknown paths get 404 "unknown_request".
+// answers plain UTF-8 text in the format the client parses (the house-ad images are served as files).
+// Unknown paths get 404 "unknown_request".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +29,8 @@ namespace GameServerStandIn
 
         private readonly Dictionary<string, Func<string[], string>> handlers =
             new Dictionary<string, Func<string[], string>>(StringComparer.Ordinal);
+        private readonly Dictionary<string, Func<byte[]>> files =
+            new Dictionary<string, Func<byte[]>>(StringComparer.Ordinal);
         private HttpListener listener;
         private Thread loop;
 
@@ -40,6 +43,8 @@ namespace GameServerStandIn
             SellPaths.Register(this);
             HistoryPaths.Register(this);
             AlarmPaths.Register(this);
+            AdPaths.Register(this);
+            SocialPaths.Register(this);
         }
 
         public GameServer() : this(8284)
@@ -63,6 +68,12 @@ namespace GameServerStandIn
         public void Map(string path, Func<string[], string> handler)
         {
             handlers[Key(path)] = handler;
+        }
+
+        // Adds a binary file served at one path, e.g. "Moregames/game1.png".
+        public void MapFile(string path, Func<byte[]> file)
+        {
+            files[Key(path)] = file;
         }
 
         // The reply to a decoded request body, or null for an unknown path. Runs under World.Sync.
@@ -183,6 +194,13 @@ namespace GameServerStandIn
                     raw = reader.ReadToEnd();
                 }
                 decoded = DecodeBody(raw);
+                Func<byte[]> file;
+                if (files.TryGetValue(path, out file))
+                {
+                    Write(ctx.Request.HttpMethod + " " + path + " => file");
+                    Send(ctx, 200, "image/png", file());
+                    return;
+                }
                 reply = Answer(path, decoded);
                 if (reply == null)
                 {
@@ -205,11 +223,15 @@ namespace GameServerStandIn
             Write(ctx.Request.HttpMethod + " " + path + ": " + string.Join(" | ", Split(decoded)) + " => " + Shorten(reply)
                 + (status != 200 ? " (" + status + ")" : ""));
 
+            Send(ctx, status, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes(reply));
+        }
+
+        private static void Send(HttpListenerContext ctx, int status, string type, byte[] bytes)
+        {
             try
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(reply);
                 ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = "text/plain; charset=utf-8";
+                ctx.Response.ContentType = type;
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.OutputStream.Close();

@@ -26,6 +26,7 @@ namespace GameServerStandIn
             SeedFuel();
             SeedHistory();
             SeedAlarm();
+            SeedSocial();
         }
 
         private void SeedCities()
