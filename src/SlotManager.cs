@@ -37,6 +37,7 @@ public class SlotManager : NetworkObject {
 
     private bool[] checkRequestSub = new bool[3];
     private bool _isButtonTouchState;
+    private Coroutine _changeValueRoutine;
 
     int ownedSlot;
     int setNum;
@@ -111,7 +112,7 @@ public class SlotManager : NetworkObject {
                     setNum--;
                     updateView();
                     _isButtonTouchState = true;
-                    StartCoroutine(OnMinus());
+                    _changeValueRoutine = StartCoroutine(OnMinus());
                 }
 
             }
@@ -125,7 +126,7 @@ public class SlotManager : NetworkObject {
                         setNum++;
                         updateView();
                         _isButtonTouchState = true;
-                        StartCoroutine(OnPlus());
+                        _changeValueRoutine = StartCoroutine(OnPlus());
                     }
                     else {
                         // 컨트롤 에러 처리 추가.
@@ -143,13 +144,14 @@ public class SlotManager : NetworkObject {
     }
 
     /// <summary>
-    /// This ends the hold state, which stops the repeat loops on their next tick, and clears the
+    /// This ends the hold state and stops the repeat loop that the press started, and clears the
     /// selection so the next Fire1 press is not matched to a stale button.
     /// </summary>
     void stopChangeValue() {
         _isButtonTouchState = false;
-        StopCoroutine(OnMinus());
-        StopCoroutine(OnPlus());
+        if (_changeValueRoutine != null) {
+            StopCoroutine(_changeValueRoutine);
+        }
         EventSystem.current.SetSelectedGameObject(null);
     }
 

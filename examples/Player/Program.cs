@@ -46,7 +46,7 @@ public class Player
                 return new[] { canvas, Root<MoneyVC>("MoneyVC", null), Root<PlanetManager>("PlanetManager", null), Root<CameraManager>("CameraManager", null),
                     Root<GameMainObjectManager>("GameMainObjectManager", null), Root<ReportVC>("ReportVC", null), Root<Tutorial>("Tutorial", null) };
             case "Airport":
-                return new[] { Root<AirportObjectManager>("AirportObjectManager", null) };
+                return new[] { Root<AirportObjectManager>("AirportObjectManager", null), Root<AirportUIManager>("AirportCanvas", "UICanvas") };
             default:
                 return new GameObject[0];
         }
@@ -158,7 +158,30 @@ public class Player
                 output.WriteLine("no component " + words[1]);
                 return true;
             }
-            new GameObject(words[1]).AddComponent(type);
+            GameObject opened = new GameObject(words[1]);
+            if (type == typeof(SlotManager))
+            {
+                // Its prefab RequestSlotsVC holds it on the child RequestSlots; the airport view opens it under itself.
+                GameObject vc = new GameObject("RequestSlotsVC(Clone)");
+                vc.transform.SetParent(SceneLoader.AirportScene.transform);
+                opened.name = "RequestSlots";
+                opened.transform.SetParent(vc.transform);
+            }
+            opened.AddComponent(type);
+            return true;
+        }
+        if (command == "airport" && words.Length > 2)
+        {
+            // A touch on an airport of the map's city panel: the airport view of that airport.
+            SceneLoader.gl.SelectedCityforAirport = int.Parse(words[1], CultureInfo.InvariantCulture);
+            SceneLoader.gl.SelectedAirportforAirport = int.Parse(words[2], CultureInfo.InvariantCulture);
+            SceneLoader.gl.IsAirportView = true;
+            SceneLoader.AirportScene.SetAirportObject(true);
+            return true;
+        }
+        if (command == "release")
+        {
+            Input.Release();
             return true;
         }
         if (command == "show")
@@ -200,6 +223,11 @@ public class Player
                     button.onClick.Invoke();
                 }
                 break;
+            case "press":
+                // The pointer goes down; only a button that takes touches becomes the selected object.
+                Button pressed = target.GetComponents<Button>().FirstOrDefault();
+                Input.Press(pressed != null && pressed.enabled && pressed.interactable ? target : null);
+                break;
             case "type":
                 InputField input = target.GetComponents<InputField>().FirstOrDefault();
                 if (input == null)
@@ -212,7 +240,7 @@ public class Player
                 }
                 break;
             default:
-                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | press OBJECT/PATH | release | type OBJECT/PATH TEXT | open COMPONENT | airport CITY INDEX | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }
         return true;

@@ -229,13 +229,21 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // No pointer or keyboard here: nothing is ever pressed.
+    // No touch or keyboard here. The host may press and release the pointer button "Fire1" (Press selects the
+    // object pressed, as the event system would); each edge is seen during the next frame.
     public static class Input
     {
+        static int downFrame = -1, upFrame = -1;
+        public static void Press(GameObject target)
+        {
+            EventSystems.EventSystem.current.SetSelectedGameObject(target);
+            downFrame = Time.frameCount + 1;
+        }
+        public static void Release() => upFrame = Time.frameCount + 1;
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
+        public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" && Time.frameCount == downFrame;
+        public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && Time.frameCount == upFrame;
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
     }
