@@ -159,7 +159,7 @@ public class Player
                 return true;
             }
             GameObject opened = new GameObject(words[1]);
-            if (type == typeof(SlotManager))
+            if (type == typeof(SlotManager) && SceneLoader.AirportScene != null)
             {
                 // Its prefab RequestSlotsVC holds it on the child RequestSlots; the airport view opens it under itself.
                 GameObject vc = new GameObject("RequestSlotsVC(Clone)");
@@ -170,7 +170,7 @@ public class Player
             opened.AddComponent(type);
             return true;
         }
-        if (command == "airport" && words.Length > 2)
+        if (command == "airport" && words.Length > 2 && SceneLoader.AirportScene != null)
         {
             // A touch on an airport of the map's city panel: the airport view of that airport.
             SceneLoader.gl.SelectedCityforAirport = int.Parse(words[1], CultureInfo.InvariantCulture);

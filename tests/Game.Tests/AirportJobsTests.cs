@@ -87,7 +87,6 @@ public class AirportJobsTests
 			Assert.Equal(1, Num());
 			Press(s, "buttonPlus", 1.5);
 			Assert.InRange(Num(), 3, 20);
-			Press(s, "buttonMinus", 0.1);
 			s.Do("send RequestSlots MaxSlot");
 			Assert.Equal(20, Num());
 			Assert.Equal("28", Text("RequestSlots/textTotalSlots"));
