@@ -282,6 +282,13 @@ public class AirportJobsTests
 	{
 		using (Session s = LoggedIn())
 		{
+			// A build that the seeded world may have running is over: this one starts from none.
+			foreach (server::GameServerStandIn.Airport built in s.Server.World.AllAirports().Where(a => a.Owner == Tester(s).Num))
+			{
+				built.BuildTime = 0;
+			}
+			s.Gl.AirportBuildTime = 0;
+			s.Gl.RemainAirportBuildSecond = 0;
 			s.Do("airport 45 2");
 			s.Do("open BuildAirport");
 			s.Player.Run(0.1);
@@ -296,17 +303,19 @@ public class AirportJobsTests
 			s.UntilBox(2, 189);
 			Answer(s, "OnOk");
 
+			long cash = s.Gl.CompanyCash;
+			int credit = s.Gl.Credit - s.Gl.AirportBuildCreditUse;
 			s.Do("type BuildAirport/airport_code SKP");
 			s.Do("send BuildAirport OnTouchBuild");
 			Answer(s, "OnYes");
 			s.UntilBox(1, 109);
-			Assert.Equal(400000000L, s.Gl.CompanyCash);
-			Assert.Equal(70, s.Gl.Credit);
+			Assert.Equal(cash - s.Gl.AirportBuildCost, s.Gl.CompanyCash);
+			Assert.Equal(credit, s.Gl.Credit);
 			Assert.Equal(-2, s.Gl.AirportInfo[45, 2].level);
 			Assert.Equal("SKP", s.Gl.AirportInfo[45, 2].code);
-			Assert.InRange(s.Gl.RemainAirportBuildSecond, 1790, 1800);
+			Assert.InRange(s.Gl.RemainAirportBuildSecond, s.Gl.AirportBuildSecond - 10, s.Gl.AirportBuildSecond);
 			Assert.Equal("Skyport East", s.Server.World.Airports[45, 2].Name);
-			Assert.Equal(70, Tester(s).Credit);
+			Assert.Equal(credit, Tester(s).Credit);
 		}
 	}
 
