@@ -47,7 +47,7 @@ public class Player
                 return new[] { canvas, Root<MoneyVC>("MoneyVC", null), Root<PlanetManager>("PlanetManager", null), Root<CameraManager>("CameraManager", null),
                     Root<GameMainObjectManager>("GameMainObjectManager", null), Root<ReportVC>("ReportVC", null), Root<Tutorial>("Tutorial", null) };
             case "Airport":
-                return new[] { Root<AirportObjectManager>("AirportObjectManager", null) };
+                return new[] { Root<AirportObjectManager>("AirportObjectManager", null), Root<AirportUIManager>("AirportCanvas", "UICanvas") };
             default:
                 return new GameObject[0];
         }
@@ -168,10 +168,26 @@ public class Player
             GameObject opened = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(names[0]));
             opened.name = names[0];
             opened.transform.SetParent(new GameObject(names[0] + "(Clone)").transform);
+            if (types[0] == typeof(SlotManager) && SceneLoader.AirportScene != null)
+            {
+                // Its prefab RequestSlotsVC holds it on the child RequestSlots; the airport view opens it under itself.
+                opened.name = "RequestSlots";
+                opened.transform.parent.name = "RequestSlotsVC(Clone)";
+                opened.transform.parent.SetParent(SceneLoader.AirportScene.transform);
+            }
             foreach (Type type in types)
             {
                 opened.AddComponent(type);
             }
+            return true;
+        }
+        if (command == "airport" && words.Length > 2 && SceneLoader.AirportScene != null)
+        {
+            // A touch on an airport of the map's city panel: the airport view of that airport.
+            SceneLoader.gl.SelectedCityforAirport = int.Parse(words[1], CultureInfo.InvariantCulture);
+            SceneLoader.gl.SelectedAirportforAirport = int.Parse(words[2], CultureInfo.InvariantCulture);
+            SceneLoader.gl.IsAirportView = true;
+            SceneLoader.AirportScene.SetAirportObject(true);
             return true;
         }
         if (command == "release")
@@ -221,7 +237,9 @@ public class Player
                 }
                 break;
             case "press":
-                EngineHost.Press(target);
+                // The pointer goes down; only a button that takes touches becomes the selected object.
+                Button pressed = target.GetComponents<Button>().FirstOrDefault();
+                EngineHost.Press(pressed != null && pressed.enabled && pressed.interactable ? target : null);
                 break;
             case "set":
                 // A public field of one of the object's components, as the screen that opens the next one sets it.
@@ -256,7 +274,7 @@ public class Player
                 break;
             default:
                 output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | press OBJECT/PATH | release | drag OBJECT/PATH DX [DY]"
-                    + " | set OBJECT FIELD VALUE | open COMPONENT... | show [OBJECT] | wait [SECONDS] | quit");
+                    + " | set OBJECT FIELD VALUE | open COMPONENT... | airport CITY INDEX | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }
         return true;

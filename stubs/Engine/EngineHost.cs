@@ -100,6 +100,7 @@ namespace UnityEngine
             }
             FlushDestroys();
             RunLoads();
+            Input.mouseDown = false;
             Input.mouseReleased = false;
         }
 
@@ -109,6 +110,7 @@ namespace UnityEngine
         {
             EventSystems.EventSystem.current.SetSelectedGameObject(selected);
             Input.mouseHeld = true;
+            Input.mouseDown = true;
         }
 
         public static void Release()

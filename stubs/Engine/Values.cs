@@ -230,18 +230,18 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // No keyboard here: the only touches are those the host feeds in; the host may hold and release the left mouse
-    // button (EngineHost.Press, Release).
+    // No keyboard here: the only touches are those the host feeds in; the host may press and release the pointer
+    // (the left mouse button, "Fire1": EngineHost.Press, Release), each edge seen during the next frame.
     public static class Input
     {
-        internal static bool mouseHeld, mouseReleased;
+        internal static bool mouseHeld, mouseDown, mouseReleased;
         static Touch[] touches = new Touch[0];
         // Not Unity API: the host sets the touches of the frames to come (none: the finger is lifted).
         public static void SetTouches(params Touch[] current) => touches = current;
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => index >= 0 && index < touches.Length ? touches[index] : throw new ArgumentException("Index out of bounds.");
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
+        public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" && mouseDown;
+        public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && mouseReleased;
         public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
         public static bool GetMouseButtonUp(int button) => button == 0 && mouseReleased;
     }

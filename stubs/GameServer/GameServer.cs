@@ -45,6 +45,7 @@ namespace GameServerStandIn
             AlarmPaths.Register(this);
             AdPaths.Register(this);
             SocialPaths.Register(this);
+            AirportPaths.Register(this);
         }
 
         public GameServer() : this(8284)

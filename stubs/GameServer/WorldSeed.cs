@@ -27,6 +27,7 @@ namespace GameServerStandIn
             SeedHistory();
             SeedAlarm();
             SeedSocial();
+            SeedAirport();
         }
 
         private void SeedCities()
