@@ -96,6 +96,7 @@ public partial class Global : MonoBehaviour
 
 		public int[] my_rank = new int[3];
 		public int[] my_rank_change = new int[3];
+		public bool is_mna_user;
 	}
 
 	public class user_airport
@@ -173,6 +174,8 @@ public partial class Global : MonoBehaviour
 		public int hotel_price;
 		public int travel_agency_price;
 		public int limousine_price;
+		public float latitude;					// fixed table (gamedata), degrees
+		public float longitude;
 	}
 
 	public class plane_info
@@ -743,7 +746,7 @@ public partial class Global : MonoBehaviour
 
 	/// <summary>
 	/// Reads the fixed tables from the "gamedata" resource: tab-separated lines
-	/// "country IDX NAME", "city IDX COUNTRY NAME", "plane IDX CLASSNUM NAME" and
+	/// "country IDX NAME", "city IDX COUNTRY NAME LATITUDE LONGITUDE", "plane IDX CLASSNUM NAME" and
 	/// "quest_route|quest_passenger|quest_cargo N0 N1 N2 N3 N4"; '#' starts a comment line.
 	/// </summary>
 	void LoadGameTables()
@@ -780,6 +783,8 @@ public partial class Global : MonoBehaviour
 				int city_idx = int.Parse(f[1]);
 				City[city_idx].country = int.Parse(f[2]);
 				City[city_idx].name = f[3];
+				City[city_idx].latitude = float.Parse(f[4], System.Globalization.CultureInfo.InvariantCulture);
+				City[city_idx].longitude = float.Parse(f[5], System.Globalization.CultureInfo.InvariantCulture);
 				break;
 
 			case "plane":

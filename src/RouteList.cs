@@ -1256,9 +1256,9 @@ public class RouteList : NetworkObject {
         // holds at least one route that is not a cs 2 codeshare route. codeshare_slave_num is only
         // counted for type 3.
         if (codeshare_slave_num < total_item_num && ij.CompanyIndex == 0 && ij.IsEndTurn == false) {
-            buttonAllRouteSet.SetButtonEnable();
+            SetGui.SetButtonEnable(buttonAllRouteSet);
         } else {
-            buttonAllRouteSet.SetButtonDisable();
+            SetGui.SetButtonDisable(buttonAllRouteSet);
         }
 
         for (int i = 0; i < 7; i++) {

@@ -22,6 +22,25 @@ public class Player
     {
         this.output = output;
         EngineHost.SceneRoots = SceneRoots;
+        EngineHost.PrefabContent = PrefabContent;
+    }
+
+    /// <summary>
+    /// The prefabs whose script the code's own lines look for: the prefab's path for each such component, which sits
+    /// on a child named after it. Other prefabs stay blank.
+    /// </summary>
+    static readonly Dictionary<string, string> prefabOf = new Dictionary<string, string>
+    {
+        { "RouteList", "SubView/RouteListVC" },
+        { "RouteManagement", "SubView/MakeRoute/RouteManagementVC" },
+    };
+
+    static void PrefabContent(string path, GameObject prefab)
+    {
+        foreach (KeyValuePair<string, string> held in prefabOf.Where(p => p.Value == path))
+        {
+            prefab.transform.Find(held.Key).gameObject.AddComponent(typeof(Global).Assembly.GetType(held.Key));
+        }
     }
 
     /// <summary>
@@ -158,7 +177,15 @@ public class Player
                 output.WriteLine("no component " + words[1]);
                 return true;
             }
-            new GameObject(words[1]).AddComponent(type);
+            string prefab;
+            if (prefabOf.TryGetValue(words[1], out prefab))
+            {
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab));
+            }
+            else
+            {
+                new GameObject(words[1]).AddComponent(type);
+            }
             return true;
         }
         if (command == "show")
@@ -200,6 +227,10 @@ public class Player
                     button.onClick.Invoke();
                 }
                 break;
+            case "tap":
+                UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(target);
+                Input.Tap();
+                break;
             case "type":
                 InputField input = target.GetComponents<InputField>().FirstOrDefault();
                 if (input == null)
@@ -212,7 +243,7 @@ public class Player
                 }
                 break;
             default:
-                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | tap OBJECT/PATH | type OBJECT/PATH TEXT | open COMPONENT | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }
         return true;

@@ -102,6 +102,10 @@ namespace UnityEngine
             {
                 asset = prefab ? new GameObject(last, null, true, true) : Blanks.NewAsset(type, last);
                 assets[(path, prefab ? typeof(GameObject) : type)] = asset;
+                if (prefab)
+                {
+                    EngineHost.PrefabContent?.Invoke(path, (GameObject)asset);
+                }
             }
             return prefab && type != typeof(GameObject) ? ((GameObject)asset).GetComponent(type) : asset;
         }

@@ -26,6 +26,8 @@ namespace UnityEngine
     public static class EngineHost
     {
         public static Func<string, GameObject[]> SceneRoots;
+        // The host's prefab table: adds the game's own components to a blank prefab as it is first loaded.
+        public static Action<string, GameObject> PrefabContent;
         public static string ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-data");
         public static TextWriter Log;

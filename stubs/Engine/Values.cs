@@ -229,13 +229,16 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // No pointer or keyboard here: nothing is ever pressed.
+    // No pointer or keyboard here: nothing is pressed but the host's taps, a "Fire1" release in the next frame.
     public static class Input
     {
+        static int fire1UpFrame = -1;
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
+        public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && fire1UpFrame == Time.frameCount;
+        // Not Unity API: a tap, released in the next frame.
+        public static void Tap() => fire1UpFrame = Time.frameCount + 1;
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
     }

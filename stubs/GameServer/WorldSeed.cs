@@ -23,6 +23,7 @@ namespace GameServerStandIn
             SeedRivals();
             SeedPlayer();
             SeedShared();
+            SeedRoute();
         }
 
         private void SeedCities()
