@@ -499,7 +499,7 @@ public class RouteManagement : NetworkObject
 		// meal is six base-50 digits, with the most significant digit in slot 0. Pairs (0,1),
 		// (2,3) and (4,5) are the two choices for each of three meals. Digits can reach 49, but
 		// cost_food has only 47 entries.
-		long idx = ij.Route[0, ij.SelectedRoute].meal;
+		long idx = ij.Route[ij.CompanyIndex, ij.SelectedRoute].meal;
 		for ( int i=5; i>=0; i-- )
 		{
 			selected_meal[i] = (int)(idx % MAX_MEAL_COST);
@@ -1082,7 +1082,7 @@ public class RouteManagement : NetworkObject
 			imagePromo1.gameObject.SetActive(false);
 		}
 		
-		if( ij.Route[0, ij.SelectedRoute].stop_over > 0 )
+		if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].stop_over > 0 )
 		{
 			imageStopOver.gameObject.SetActive(true);
 
@@ -1090,7 +1090,7 @@ public class RouteManagement : NetworkObject
 			SetGui.SetButtonDisable(buttonSwap);
 
 			// Stop Over Image
-			if( ij.Route[0, ij.SelectedRoute].stop_over == 1 ) 
+			if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].stop_over == 1 ) 
 			{
 				imageStopOver.sprite = spriteStopOver1;
 			}
@@ -1243,7 +1243,7 @@ public class RouteManagement : NetworkObject
 
 		if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[0] > 0 )
 		{
-			if( ij.Plane[0, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[0])].model == 94 )
+			if( ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[0])].model == 94 )
 			{
 				basic_fare *= 3;
 			}
@@ -2231,6 +2231,7 @@ public class RouteManagement : NetworkObject
 				// Removing the route shifts later routes down by num (1, or 2 for a stop-over
 				// pair) to keep the array packed. This must run after the slot and count updates
 				// above, which read the routes before they are overwritten.
+				int closed_classify = ij.Route[0, targetIndex[0]].classify;
 				for( int i=targetIndex[0]; i < ij.RouteNum[0]-num; i++ )
 				{
 					ij.CopyRouteData(i, i+num);
@@ -2239,9 +2240,8 @@ public class RouteManagement : NetworkObject
 				
 				ij.RouteNum[0] -= ( num );
 				
-				// The route at targetIndex[0] is read after the shift, so at this point it is
-				// already the next route, not the closed one.
-				if( ij.ShowCargoRoute == ij.Route[0, targetIndex[0]].classify )
+				// The closed route's class, read before the shift, decides whether the curves are redrawn.
+				if( ij.ShowCargoRoute == closed_classify )
 				{
 					SceneLoader.Pmgr.ReDrawCurve();
 				}
