@@ -224,6 +224,7 @@ public class Player
                 }
                 else
                 {
+                    UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(target);
                     button.onClick.Invoke();
                 }
                 break;
