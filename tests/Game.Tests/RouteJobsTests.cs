@@ -250,6 +250,32 @@ public class RouteJobsTests
     }
 
     [Fact]
+    public void AnotherCompanysRouteShowsItsOwnStopOverMealAndConcordeFare()
+    {
+        using (Session s = ListOpen())
+        {
+            Global gl = s.Gl;
+            gl.RouteNum[1] = 2;
+            gl.Route[1, 0] = gl.Route[0, 4];
+            gl.Route[1, 1] = gl.Route[0, 5];
+            gl.Route[1, 0].meal = 5L * 312500000L;
+            gl.PlaneNum[1] = 1;
+            gl.Plane[1, 0].idx = 5;
+            gl.Plane[1, 0].model = 94;
+            gl.Plane[1, 0].seat_num = new[] { 200, 30, 10 };
+            gl.CompanyIndex = 1;
+            gl.SelectedRoute = 0;
+            gl.IsRouteDetailFromGameMain = true;
+            s.Do("open RouteManagement");
+            s.Until(() => Player.FindObject("RouteManagement/textEndCity") != null && Text("RouteManagement/textEndCity") == "City 150¹");
+
+            Assert.True(Player.FindObject("RouteManagement/imageStopOver").activeSelf);
+            Assert.Equal("(0.40)", Text("RouteManagement/textEcoRate"));
+            Assert.Equal("69.0%", Text("RouteManagement/textServiceSatisfaction"));
+        }
+    }
+
+    [Fact]
     public void TheRouteRulesMeasureDistanceFareFlightTimeAndSchedule()
     {
         using (Session s = new Session().ToTitle())
