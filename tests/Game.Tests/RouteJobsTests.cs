@@ -246,6 +246,12 @@ public class RouteJobsTests
             s.Player.Run(0.1);
             Assert.NotNull(Player.FindObject("SelectPlanesVC(Clone)"));
             Assert.Null(Player.FindObject("RouteManagement"));
+
+            s.Gl.IsRouteDetailFromAllianceMail = true;
+            s.Do("open RouteManagement");
+            s.Player.Run(0.1);
+            s.Do("send RouteManagement Back");
+            Assert.NotNull(Player.FindObject("AllianceManageVC(Clone)"));
         }
     }
 
