@@ -67,7 +67,7 @@ namespace GameServerStandIn
         }
 
         // REQUEST_ID` ROUTE_IDX` ID` PW → close_route_ok. A code-share route (cs 4) loses its code-share;
-        // any other route is closed, both legs of a stop-over, and its planes go idle.
+        // any other route is closed, both legs of a stop-over, its planes go idle and its cancelled-flight alarms go.
         public static string CloseRoute(World w, string[] f)
         {
             Player p = LoginPaths.Auth(w, f, 2);
@@ -88,6 +88,7 @@ namespace GameServerStandIn
                 r.CsCompanyName = "";
                 return "close_route_ok";
             }
+            p.Alarms.RemoveAll(a => a.MsgIndex == 17 && a.Arg[0] == r.Idx);
             foreach (Route leg in new[] { r, Partner(p, r) }.Where(leg => leg != null))
             {
                 foreach (Plane a in p.Planes.Where(a => a.RouteIdx == leg.Idx))
