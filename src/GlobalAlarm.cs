@@ -16,10 +16,7 @@ public partial class Global
 	public int SavePlaneListSortBy;
 	public bool SavePlaneListSortUp;
 	public bool IsPlaneListDetailFromAlarm;
-	public bool IsPlaneDetailFromSelectPlanes;
 	public bool IsAllPlaneDetail;
-
-	public AudioClip soundNextButton;
 
 	void LoadAlarmContent()
 	{
@@ -30,10 +27,5 @@ public partial class Global
 		{
 			AlarmContent[i] = lang.getString("a" + i.ToString());
 		}
-	}
-
-	public void PlaySound_NextButton()
-	{
-		playSound(soundNextButton);
 	}
 }

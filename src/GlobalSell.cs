@@ -8,12 +8,6 @@ public partial class Global
 	// The player's plane the plane screens work on (index into Plane[0, *]).
 	public int SelectedPlaneIndex;
 
-	// List order: ItemOrder[i] is the display position of item i, ItemOrderIndex the shown one,
-	// OrderMaxNum the number of items in the order.
-	public int[] ItemOrder = new int[PLANE_MAX];
-	public int ItemOrderIndex;
-	public int OrderMaxNum;
-
 	// Price asked on the used-plane market and the satisfaction (%) under which renovation starts.
 	public int SellPriceOnUsedMarket;
 	public int SetRenovationPercent;

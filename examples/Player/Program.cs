@@ -22,6 +22,39 @@ public class Player
     {
         this.output = output;
         EngineHost.SceneRoots = SceneRoots;
+        EngineHost.PrefabContent = PrefabContent;
+    }
+
+    /// <summary>
+    /// The prefab table: the prefabs whose scripts the code's own lines look for or talk to, with where each script
+    /// sits ("CHILD/COMPONENT" on a child, "COMPONENT" on the root). Other prefabs stay blank.
+    /// </summary>
+    static readonly Dictionary<string, string[]> prefabContent = new Dictionary<string, string[]>
+    {
+        { "SubView/RouteListVC", new[] { "RouteList/RouteList" } },
+        { "SubView/MakeRoute/RouteManagementVC", new[] { "RouteManagement/RouteManagement" } },
+        { "MoreGames/MoreGamesVC", new[] { "MoreGames" } },
+        { "SubView/Investment/FuelTradeVC", new[] { "FuelTradeVC", "FuelTradeLongClick" } },
+    };
+
+    static void PrefabContent(string path, GameObject prefab)
+    {
+        string[] scripts;
+        if (prefabContent.TryGetValue(path, out scripts))
+        {
+            foreach (string script in scripts)
+            {
+                int slash = script.LastIndexOf('/');
+                GameObject holder = slash < 0 ? prefab : prefab.transform.Find(script.Substring(0, slash)).gameObject;
+                holder.AddComponent(typeof(Global).Assembly.GetType(script.Substring(slash + 1)));
+            }
+        }
+    }
+
+    /// <summary>The prefab of the table that holds a component on a child of its own name, or null.</summary>
+    static string PrefabHolding(string component)
+    {
+        return prefabContent.Where(p => p.Value.Contains(component + "/" + component)).Select(p => p.Key).FirstOrDefault();
     }
 
     /// <summary>
@@ -66,8 +99,6 @@ public class Player
 
     public void Start()
     {
-        // The prefabs whose root holds a component that nothing asks for by name.
-        Resources.Load<GameObject>("MoreGames/MoreGamesVC").AddComponent<MoreGames>();
         EngineHost.LoadFirstScene("CompanyLogo");
     }
 
@@ -163,6 +194,12 @@ public class Player
                 output.WriteLine("no component " + names[Array.IndexOf(types, null)]);
                 return true;
             }
+            string prefab = PrefabHolding(names[0]);
+            if (prefab != null)
+            {
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab));
+                return true;
+            }
             // The prefab is not here: a blank copy stands in for it, with the scripts, on a child of a root
             // "COMPONENT(Clone)" (screens close by destroying their parent).
             GameObject opened = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(names[0]));
@@ -256,6 +293,11 @@ public class Player
                     field.SetValue(holder, Convert.ChangeType(ParseArgument(assignment[1]), field.FieldType, CultureInfo.InvariantCulture));
                 }
                 break;
+            case "tap":
+                // A tap on a list row: it is selected and the pointer is released in the next frame.
+                UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(target);
+                EngineHost.Release();
+                break;
             case "type":
                 InputField input = target.GetComponents<InputField>().FirstOrDefault();
                 if (input == null)
@@ -273,7 +315,7 @@ public class Player
                     by.Length > 1 ? float.Parse(by[1], CultureInfo.InvariantCulture) : 0f));
                 break;
             default:
-                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | type OBJECT/PATH TEXT | press OBJECT/PATH | release | drag OBJECT/PATH DX [DY]"
+                output.WriteLine("commands: send OBJECT METHOD [ARG] | click OBJECT/PATH | tap OBJECT/PATH | type OBJECT/PATH TEXT | press OBJECT/PATH | release | drag OBJECT/PATH DX [DY]"
                     + " | set OBJECT FIELD VALUE | open COMPONENT... | airport CITY INDEX | show [OBJECT] | wait [SECONDS] | quit");
                 break;
         }

@@ -46,6 +46,7 @@ namespace GameServerStandIn
             AdPaths.Register(this);
             SocialPaths.Register(this);
             AirportPaths.Register(this);
+            RoutePaths.Register(this);
         }
 
         public GameServer() : this(8284)

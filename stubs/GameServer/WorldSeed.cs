@@ -28,6 +28,7 @@ namespace GameServerStandIn
             SeedAlarm();
             SeedSocial();
             SeedAirport();
+            SeedRoute();
         }
 
         private void SeedCities()
