@@ -1,5 +1,6 @@
 // Stand-in for Unity's data services: PlayerPrefs (a text file in EngineHost.DataFolder), Resources (files under
-// EngineHost.ResourcesFolder, blank prefabs and sprites) and WWW (a real HTTP request with HttpClient).
+// EngineHost.ResourcesFolder, blank prefabs holding the game's script of their name, and sprites) and WWW (a real
+// HTTP request with HttpClient).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -102,6 +103,12 @@ namespace UnityEngine
             {
                 asset = prefab ? new GameObject(last, null, true, true) : Blanks.NewAsset(type, last);
                 assets[(path, prefab ? typeof(GameObject) : type)] = asset;
+                // A view's prefab holds the game's script of the same name (SubView/Misc/TurnOverVC).
+                Type script = prefab ? Blanks.TypeByName(last) : null;
+                if (script is not null && typeof(MonoBehaviour).IsAssignableFrom(script) && script.Assembly != typeof(Object).Assembly)
+                {
+                    ((GameObject)asset).AddComponent(script);
+                }
             }
             return prefab && type != typeof(GameObject) ? ((GameObject)asset).GetComponent(type) : asset;
         }

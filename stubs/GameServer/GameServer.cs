@@ -36,6 +36,7 @@ namespace GameServerStandIn
             Port = port;
             LoginPaths.Register(this);
             LoadPaths.Register(this);
+            TurnPaths.Register(this);
         }
 
         public GameServer() : this(8284)
@@ -71,6 +72,7 @@ namespace GameServerStandIn
             }
             lock (World.Sync)
             {
+                World.TurnOverIfDue();
                 return handler(Split(decoded));
             }
         }

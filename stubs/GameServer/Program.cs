@@ -1,5 +1,5 @@
 // Stand-in for the game server: the command line.
-//   dotnet run --project stubs/GameServer -- [--port N] [--version V] [--maintenance YYYYMMDDhhmmss]
+//   dotnet run --project stubs/GameServer -- [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--turn-over SECONDS]
 // Runs until killed or Ctrl-C.
 using System;
 using System.Globalization;
@@ -14,6 +14,7 @@ namespace GameServerStandIn
             int port = 8284;
             string version = "1.7.2";
             long maintenance = 0;
+            int turnOver = World.FirstTurnOverSeconds;
             try
             {
                 for (int i = 0; i < args.Length; i++)
@@ -29,6 +30,9 @@ namespace GameServerStandIn
                         case "--maintenance":
                             maintenance = long.Parse(args[++i], CultureInfo.InvariantCulture);
                             break;
+                        case "--turn-over":
+                            turnOver = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                            break;
                         default:
                             throw new ArgumentException("unknown option " + args[i]);
                     }
@@ -37,13 +41,14 @@ namespace GameServerStandIn
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
             {
                 Console.Error.WriteLine(e.Message);
-                Console.Error.WriteLine("usage: GameServer [--port N] [--version V] [--maintenance YYYYMMDDhhmmss]");
+                Console.Error.WriteLine("usage: GameServer [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--turn-over SECONDS]");
                 return 2;
             }
 
             GameServer server = new GameServer(port);
             server.Version = version;
             server.MaintenanceTime = maintenance;
+            server.World.NextTurnOverTime = World.ToLong(server.World.Clock().AddSeconds(turnOver));
             server.Start();
             Console.WriteLine("Game server stand-in listening on " + server.Url);
             Console.WriteLine("Seeded player: nickname " + World.SeedNickname + ", id " + World.SeedId

@@ -23,6 +23,7 @@ namespace GameServerStandIn
             SeedRivals();
             SeedPlayer();
             SeedShared();
+            SeedTurn();
         }
 
         private void SeedCities()
