@@ -72,7 +72,7 @@ namespace GameServerStandIn
             }
             lock (World.Sync)
             {
-                World.TurnOverIfDue();
+                World.CatchUp();
                 return handler(Split(decoded));
             }
         }

@@ -9,72 +9,17 @@ namespace GameServerStandIn
     {
         public static void Register(GameServer s)
         {
-            s.Map("plane/order_done.php", f => OrderDone(s.World, f));
-            s.Map("airport/request_slot_done.php", f => RequestSlotDone(s.World, f));
-            s.Map("airport/build_airport_done.php", f => BuildAirportDone(s.World, f));
+            s.Map("plane/order_done.php", f => Done(s.World, f, "order_done_ok"));
+            s.Map("airport/request_slot_done.php", f => Done(s.World, f, "request_done_ok"));
+            s.Map("airport/build_airport_done.php", f => Done(s.World, f, "build_airport_done_ok"));
             s.Map("airport/get_airport_info.php", f => GetAirportInfo(s.World, f));
             s.Map("company/company_level_up_1.php", f => CompanyLevelUp(s.World, f));
         }
 
-        // ID` PW → order_done_ok once every plane whose delivery time has come is in service; not_done when none was due.
-        public static string OrderDone(World w, string[] f)
+        // ID` PW → order_done_ok, request_done_ok, build_airport_done_ok: what was due is done by then (World.CatchUp).
+        public static string Done(World w, string[] f, string ok)
         {
-            Player p = LoginPaths.Auth(w, f, 0);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
-            long now = w.Now();
-            Plane[] due = p.Planes.FindAll(a => a.DeliveryTime != 0 && a.DeliveryTime <= now).ToArray();
-            foreach (Plane a in due)
-            {
-                a.OrderStatus = 0;
-                a.DeliveryTime = 0;
-            }
-            return due.Length > 0 ? "order_done_ok" : "not_done";
-        }
-
-        // ID` PW → request_done_ok once the requested slots whose time has come are owned; not_done when none was due.
-        public static string RequestSlotDone(World w, string[] f)
-        {
-            Player p = LoginPaths.Auth(w, f, 0);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
-            long now = w.Now();
-            UserAirport[] due = p.Airports.FindAll(a => a.RequestTime != 0 && a.RequestTime <= now).ToArray();
-            foreach (UserAirport a in due)
-            {
-                a.OwnedSlot += a.RequestSlot;
-                a.RequestSlot = 0;
-                a.RequestTime = 0;
-            }
-            return due.Length > 0 ? "request_done_ok" : "not_done";
-        }
-
-        // ID` PW → build_airport_done_ok once the player's airport whose build time has come is open; not_done else.
-        public static string BuildAirportDone(World w, string[] f)
-        {
-            Player p = LoginPaths.Auth(w, f, 0);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
-            long now = w.Now();
-            bool done = false;
-            foreach (Airport a in w.AllAirports())
-            {
-                if (a.Owner == p.Num && a.BuildTime != 0 && a.BuildTime <= now)
-                {
-                    a.BuildTime = 0;
-                    a.Level = 1;
-                    a.RunwayNum = World.RunwaysForLevel(a.Level);
-                    a.TotalSlot = 60 * a.Level;
-                    done = true;
-                }
-            }
-            return done ? "build_airport_done_ok" : "not_done";
+            return LoginPaths.Auth(w, f, 0) == null ? LoginPaths.Mismatch : ok;
         }
 
         // CITY` AIRPORT` 0` ID` PW → OWNER` TOTAL_SLOT` LEVEL` RUNWAY_NUM` get_airport_info_ok; no_airport when none stands there.
@@ -131,13 +76,39 @@ namespace GameServerStandIn
             return level < 5 && value >= LevelValue[level + 1] ? level + 1 : level;
         }
 
-        // Moves the world's month on once its turn-over time has passed; every request asks first.
-        public void TurnOverIfDue()
+        // Brings the world up to its clock; every request asks first. The month moves on once its turn-over time has
+        // passed, and each plane delivery, slot request and airport build whose time has come is done.
+        public void CatchUp()
         {
-            if (Now() >= NextTurnOverTime && TurnNum < EndTurnNum)
+            long now = Now();
+            if (now >= NextTurnOverTime && TurnNum < EndTurnNum)
             {
                 TurnNum++;
                 NextTurnOverTime = ToLong(Clock().AddMinutes(TurnMinutes));
+            }
+            foreach (Player p in Players)
+            {
+                foreach (Plane a in p.Planes.FindAll(a => a.DeliveryTime != 0 && a.DeliveryTime <= now))
+                {
+                    a.OrderStatus = 0;
+                    a.DeliveryTime = 0;
+                }
+                foreach (UserAirport a in p.Airports.FindAll(a => a.RequestTime != 0 && a.RequestTime <= now))
+                {
+                    a.OwnedSlot += a.RequestSlot;
+                    a.RequestSlot = 0;
+                    a.RequestTime = 0;
+                }
+            }
+            foreach (Airport a in AllAirports())
+            {
+                if (a.BuildTime != 0 && a.BuildTime <= now)
+                {
+                    a.BuildTime = 0;
+                    a.Level = 1;
+                    a.RunwayNum = RunwaysForLevel(a.Level);
+                    a.TotalSlot = 60 * a.Level;
+                }
             }
         }
 
