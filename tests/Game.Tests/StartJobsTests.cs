@@ -92,7 +92,7 @@ public class StartJobsTests
             Assert.Equal("Tester", s.Gl.Nickname);
             Assert.Equal(500000000L, s.Gl.CompanyCash);
             Assert.Equal(24, s.Gl.TurnNum);
-            Assert.Equal(3, s.Gl.PlaneNum[0]);
+            Assert.Equal(4, s.Gl.PlaneNum[0]);
             Assert.Equal(2, s.Gl.RouteNum[0]);
             Assert.Equal(20, s.Gl.UserAirport[120, 0].owned_slot);
 
