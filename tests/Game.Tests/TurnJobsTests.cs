@@ -227,11 +227,11 @@ public class TurnJobsTests
     [Fact]
     public void ADeliveryASlotRequestAndAnAirportBuildFinishWhenTheirSecondsRunOut()
     {
-        using (Session s = InGame(DueIn(10)))
+        using (Session s = InGame(DueIn(12)))
         {
             Assert.Equal(1, s.Gl.Plane[0, 3].order_status);
             Assert.Equal(6, s.Gl.UserAirport[120, 1].request_slot);
-            s.Until(() => s.ServerLog.Contains("get_airport_info.php: 300 | 1 | 0"), 15);
+            s.Until(() => s.ServerLog.Contains("get_airport_info.php: 300 | 1 | 0"));
             s.Player.Run(0.5);
 
             string screen = s.Screen.ToString();
@@ -246,7 +246,7 @@ public class TurnJobsTests
     [Fact]
     public void WhatWasDueBeforeTheClockStartedIsDoneOnTheSpotAndAFailedCompletionLogsOut()
     {
-        using (Session s = InGame(DueIn(4)))
+        using (Session s = InGame(DueIn(8)))
         {
             // Back from the background, where the clock stood still.
             s.Gl.PlaneDeliverySecond[0] = 600;
@@ -259,7 +259,7 @@ public class TurnJobsTests
             Assert.DoesNotContain("_done.php", s.ServerLog);
             AssertDoneOnTheClient(s.Gl);
         }
-        using (Session s = InGame(DueIn(8)))
+        using (Session s = InGame(DueIn(12)))
         {
             s.Server.Map("plane/order_done.php", f => "order_failed");
             s.UntilBox(2, 15);
