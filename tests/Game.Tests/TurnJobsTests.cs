@@ -91,7 +91,8 @@ public class TurnJobsTests
             int offset = (int)Timer("turn_over_time_offset").GetValue(Manager);
             s.Gl.NextTurnOverTime = Add(s.Gl.CurrentTime, -offset - 58);
             s.Until(() => s.ServerLog.Contains("get_turn.php"), 5);
-            s.Player.Run(0.5);
+            s.Player.Run(1.5);
+            Assert.Equal(1, Count(s.ServerLog, "get_turn.php"));
             Assert.Equal(24, s.Gl.TurnNum);
             Assert.Equal(1, Count(s.ServerLog, "load_user_data1_7.php"));
             Assert.Null(Player.FindObject("TurnOverVC(Clone)"));
