@@ -34,6 +34,7 @@ public class Player
         { "SubView/RouteListVC", new[] { "RouteList/RouteList" } },
         { "SubView/MakeRoute/RouteManagementVC", new[] { "RouteManagement/RouteManagement" } },
         { "MoreGames/MoreGamesVC", new[] { "MoreGames" } },
+        { "SubView/Misc/TurnOverVC", new[] { "TurnOverVC" } },
         { "SubView/Investment/FuelTradeVC", new[] { "FuelTradeVC", "FuelTradeLongClick" } },
     };
 

@@ -47,6 +47,7 @@ namespace GameServerStandIn
             SocialPaths.Register(this);
             AirportPaths.Register(this);
             RoutePaths.Register(this);
+            TurnPaths.Register(this);
         }
 
         public GameServer() : this(8284)
@@ -88,6 +89,7 @@ namespace GameServerStandIn
             }
             lock (World.Sync)
             {
+                World.CatchUp();
                 return handler(Split(decoded));
             }
         }

@@ -29,6 +29,7 @@ namespace GameServerStandIn
             SeedSocial();
             SeedAirport();
             SeedRoute();
+            SeedTurn();
         }
 
         private void SeedCities()
