@@ -178,7 +178,7 @@ public partial class Global : MonoBehaviour
 	public class plane_info
 	{
 		public string name = string.Empty;		// fixed table (gamedata)
-		public int classnum;					// fixed table (gamedata): seat classes, 0 = no model
+		public int classnum;					// fixed table (gamedata): seat classes, 0 = cargo
 		public int time_test;
 		public int time_production;
 		public int time_prod_end;
@@ -189,6 +189,11 @@ public partial class Global : MonoBehaviour
 		public float speed;
 		public float fuel_efficiency;
 		public int preference;
+		public int company;						// fixed table (gamedata): maker 0..12
+		public int family;						// fixed table (gamedata): family 0..8 of the maker
+		public float length;					// fixed table (gamedata): metres
+		public float height;
+		public float wing_span;
 	}
 
 	public class plane
@@ -743,7 +748,9 @@ public partial class Global : MonoBehaviour
 
 	/// <summary>
 	/// Reads the fixed tables from the "gamedata" resource: tab-separated lines
-	/// "country IDX NAME", "city IDX COUNTRY NAME", "plane IDX CLASSNUM NAME" and
+	/// "country IDX NAME", "city IDX COUNTRY NAME",
+	/// "plane IDX CLASSNUM NAME COMPANY FAMILY LENGTH HEIGHT WING_SPAN", "family COMPANY FAMILY NAME",
+	/// "seat_ratio E B F", "min_seat_pitch E B F" and
 	/// "quest_route|quest_passenger|quest_cargo N0 N1 N2 N3 N4"; '#' starts a comment line.
 	/// </summary>
 	void LoadGameTables()
@@ -754,6 +761,9 @@ public partial class Global : MonoBehaviour
 		QuestRouteNum = new int[5];
 		QuestPassengerNum = new int[5];
 		QuestCargoNum = new int[5];
+		PlaneFamily = new string[PLANE_COMPANY_NUM, PLANE_FAMILY_NUM];
+		SeatRatio = new float[3];
+		MinSeatPitch = new int[3];
 
 		string[] lines = game_data.text.Split('\n');
 		foreach (string raw_line in lines)
@@ -786,6 +796,29 @@ public partial class Global : MonoBehaviour
 				int model = int.Parse(f[1]);
 				PlaneInfo[model].classnum = int.Parse(f[2]);
 				PlaneInfo[model].name = f[3];
+				PlaneInfo[model].company = int.Parse(f[4]);
+				PlaneInfo[model].family = int.Parse(f[5]);
+				PlaneInfo[model].length = float.Parse(f[6], System.Globalization.CultureInfo.InvariantCulture);
+				PlaneInfo[model].height = float.Parse(f[7], System.Globalization.CultureInfo.InvariantCulture);
+				PlaneInfo[model].wing_span = float.Parse(f[8], System.Globalization.CultureInfo.InvariantCulture);
+				break;
+
+			case "family":
+				PlaneFamily[int.Parse(f[1]), int.Parse(f[2])] = f[3];
+				break;
+
+			case "seat_ratio":
+				for (int k = 0; k < 3; k++)
+				{
+					SeatRatio[k] = float.Parse(f[k + 1], System.Globalization.CultureInfo.InvariantCulture);
+				}
+				break;
+
+			case "min_seat_pitch":
+				for (int k = 0; k < 3; k++)
+				{
+					MinSeatPitch[k] = int.Parse(f[k + 1]);
+				}
 				break;
 
 			case "quest_route":

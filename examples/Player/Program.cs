@@ -22,6 +22,41 @@ public class Player
     {
         this.output = output;
         EngineHost.SceneRoots = SceneRoots;
+        // A prefab saved inactive: its scripts wake when the code shows it.
+        Resources.Load<GameObject>("SubView/BuyPlane/BuyPlaneOverlayVC").SetActive(false);
+    }
+
+    /// <summary>
+    /// What the prefabs hold that blank placeholders don't: the plane shop's frame for its family buttons, and a plane
+    /// card's cost and lease buttons on the card's faces, two levels below the card.
+    /// </summary>
+    static void LayOutPrefabs()
+    {
+        foreach (BuyPlane screen in EngineHost.AllObjects.SelectMany(o => o.GetComponents<BuyPlane>()))
+        {
+            if (screen.transform.Find("PanelFrame") == null)
+            {
+                new GameObject("PanelFrame").transform.SetParent(screen.transform);
+            }
+        }
+        foreach (BuyPlaneModelUnit card in EngineHost.AllObjects.SelectMany(o => o.GetComponents<BuyPlaneModelUnit>()))
+        {
+            PutOn(card.buttonFrontCost, card.front_view);
+            PutOn(card.buttonBackCost, card.back_view);
+        }
+        foreach (LeaseModelUnit card in EngineHost.AllObjects.SelectMany(o => o.GetComponents<LeaseModelUnit>()))
+        {
+            PutOn(card.buttonFrontLease, card.front_view);
+            PutOn(card.buttonBackLease, card.back_view);
+        }
+    }
+
+    static void PutOn(Component button, GameObject face)
+    {
+        if (button.transform.parent != face.transform)
+        {
+            button.transform.SetParent(face.transform);
+        }
     }
 
     /// <summary>
@@ -72,6 +107,7 @@ public class Player
     public void Frame()
     {
         EngineHost.Frame();
+        LayOutPrefabs();
         foreach (MessageBox box in EngineHost.AllObjects.SelectMany(o => o.GetComponents<MessageBox>()).ToList())
         {
             if (shownBoxes.Add(box))
@@ -197,6 +233,7 @@ public class Player
                 }
                 else
                 {
+                    UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(target);
                     button.onClick.Invoke();
                 }
                 break;

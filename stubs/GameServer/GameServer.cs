@@ -36,6 +36,7 @@ namespace GameServerStandIn
             Port = port;
             LoginPaths.Register(this);
             LoadPaths.Register(this);
+            PlanePaths.Register(this);
         }
 
         public GameServer() : this(8284)

@@ -23,6 +23,7 @@ namespace GameServerStandIn
             SeedRivals();
             SeedPlayer();
             SeedShared();
+            SeedPlane();
         }
 
         private void SeedCities()
@@ -80,12 +81,12 @@ namespace GameServerStandIn
         private void SeedPlaneModels()
         {
             // idx, test, production, end, price, leasing, payload, range, speed, fuel, preference
-            AddModel(10, -20, 0, 20, 30000000, 1, 100, 2500, 800f, 3.2f, 60);   // out of production
-            AddModel(12, -10, 0, 120, 45000000, 1, 150, 5000, 850f, 3.0f, 70);
-            AddModel(15, 0, 12, 360, 80000000, 1, 250, 9000, 880f, 2.8f, 75);
-            AddModel(20, 6, 18, 240, 60000000, 0, 180, 6500, 860f, 2.9f, 72);
-            AddModel(25, 12, 30, 300, 120000000, 1, 350, 12000, 900f, 2.6f, 80); // not yet produced
-            AddModel(28, 10, 20, 400, 150000000, 1, 400, 14000, 910f, 2.5f, 85);
+            AddModel(10, -20, 0, 20, 30000000, 1, 100, 2500, 0.78f, 3.2f, 30);   // out of production
+            AddModel(12, -10, 0, 120, 45000000, 1, 150, 5000, 0.82f, 3.0f, 35);
+            AddModel(15, 0, 12, 360, 80000000, 1, 250, 9000, 0.84f, 2.8f, 37);
+            AddModel(20, 6, 18, 240, 60000000, 0, 180, 6500, 0.83f, 2.9f, 36);
+            AddModel(25, 12, 30, 300, 120000000, 1, 350, 12000, 0.85f, 2.6f, 40); // not yet produced
+            AddModel(28, 10, 20, 400, 150000000, 1, 400, 14000, 0.86f, 2.5f, 42);
         }
 
         private void AddModel(int idx, int test, int prod, int end, int price, int leasing, int payload,
