@@ -27,8 +27,8 @@ public class Player
     }
 
     /// <summary>
-    /// What the prefabs hold that blank placeholders don't: the plane shop's frame for its family buttons, and a plane
-    /// card's cost and lease buttons on the card's faces, two levels below the card.
+    /// What the prefabs hold that blank placeholders don't: the plane shop's frame for its family buttons and its hidden
+    /// 3D preview, and a plane card's cost and lease buttons on the card's faces, two levels below the card.
     /// </summary>
     static void LayOutPrefabs()
     {
@@ -37,6 +37,9 @@ public class Player
             if (screen.transform.Find("PanelFrame") == null)
             {
                 new GameObject("PanelFrame").transform.SetParent(screen.transform);
+                screen.framePlane3D.SetActive(false);
+                screen.framePlane3D.AddComponent<PlaneRotate>();
+                screen.framePlane3D.AddComponent<PlaneModel>();
             }
         }
         foreach (BuyPlaneModelUnit card in EngineHost.AllObjects.SelectMany(o => o.GetComponents<BuyPlaneModelUnit>()))
@@ -188,13 +191,20 @@ public class Player
         }
         if (command == "open" && words.Length > 1)
         {
-            Type type = typeof(Global).Assembly.GetType(words[1]);
-            if (type == null)
+            // The components the prefab holds, in order (UI ones such as Text too); the last one names the object.
+            string[] names = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+            Type[] types = names.Select(n => typeof(Global).Assembly.GetType(n) ?? typeof(Text).Assembly.GetType("UnityEngine.UI." + n)).ToArray();
+            int missing = Array.IndexOf(types, null);
+            if (missing >= 0)
             {
-                output.WriteLine("no component " + words[1]);
+                output.WriteLine("no component " + names[missing]);
                 return true;
             }
-            new GameObject(words[1]).AddComponent(type);
+            GameObject opened = new GameObject(names.Last());
+            foreach (Type type in types)
+            {
+                opened.AddComponent(type);
+            }
             return true;
         }
         if (command == "show")

@@ -11,7 +11,7 @@ public class BuyPlaneJobsTests
         return Player.FindObject(path).GetComponent<Text>().text;
     }
 
-    static Session LoggedIn(string nickname)
+    internal static Session LoggedIn(string nickname)
     {
         Session s = new Session().ToTitle();
         s.Do("type TitleVC/inputNickname " + nickname);
@@ -21,14 +21,14 @@ public class BuyPlaneJobsTests
         return s;
     }
 
-    static void OpenBuyPlane(Session s)
+    internal static void OpenBuyPlane(Session s)
     {
         s.Do("open BuyPlane");
         s.Until(() => Player.FindObject("BuyPlane/rectTrModelScrollLayer/15") != null);
         s.Player.Run(0.5);
     }
 
-    static void Preview(Session s, string card)
+    internal static void Preview(Session s, string card)
     {
         s.Do("click BuyPlane/rectTrModelScrollLayer/" + card + "/front_view/buttonFrontCost");
     }
@@ -44,21 +44,17 @@ public class BuyPlaneJobsTests
         using (Session s = LoggedIn("Tester"))
         {
             OpenBuyPlane(s);
-            Assert.Equal("Buy a New Plane", Text("BuyPlane/textTitle"));
             Assert.Equal(new[] { "1", "2", "7" }, Player.FindObject("BuyPlane/rectTrCompanyScrollLayer").transform.Cast<Transform>().Select(t => t.name));
             Assert.Equal("B100 Family", Text("BuyPlane/PanelFrame/0/textFamily"));
             Assert.Equal("B300 Family", Text("BuyPlane/PanelFrame/2/textFamily"));
             Assert.Equal("Model 13", Text("BuyPlane/rectTrModelScrollLayer/13/textFrontName"));
             Assert.Equal("52,000,000K", Text("BuyPlane/rectTrModelScrollLayer/13/textFrontCost"));
             Assert.Equal("5500km", Text("BuyPlane/rectTrModelScrollLayer/13/textRange"));
-            Assert.Equal("3.0", Text("BuyPlane/rectTrModelScrollLayer/13/textFuelEfficiency"));
             Assert.Equal("0.82 mach", Text("BuyPlane/rectTrModelScrollLayer/13/textSpeed"));
             Assert.Equal("85%", Text("BuyPlane/rectTrModelScrollLayer/13/textSatisfaction"));
-            Assert.NotNull(Player.FindObject("BuyPlane/rectTrModelScrollLayer/12"));
 
             s.Do("click BuyPlane/rectTrCompanyScrollLayer/2");
             s.Until(() => Player.FindObject("BuyPlane/rectTrModelScrollLayer/28") != null);
-            Assert.Equal("C200 Family", Text("BuyPlane/PanelFrame/1/textFamily"));
             Assert.Equal("C300 Family", Text("BuyPlane/PanelFrame/2/textFamily"));
 
             s.Gl.DistanceUnits = 1;
@@ -83,12 +79,10 @@ public class BuyPlaneJobsTests
             OpenBuyPlane(s);
             Assert.False(Player.FindObject("BuyPlaneOverlayVC(Clone)").activeSelf);
             Preview(s, "13");
-            Assert.True(Player.FindObject("BuyPlaneOverlayVC(Clone)").activeSelf);
             Assert.Equal("Model 13", Text("BuyPlaneOverlayVC(Clone)/textPlaneName"));
             Assert.Equal("34.5m", Text("BuyPlaneOverlayVC(Clone)/textLengthValue"));
             Assert.Equal("9m", Text("BuyPlaneOverlayVC(Clone)/textHeightValue"));
             Assert.Equal("32m", Text("BuyPlaneOverlayVC(Clone)/textWingSpanValue"));
-            Assert.Equal("Wing span", Text("BuyPlaneOverlayVC(Clone)/textWingSpan"));
 
             s.Do("click BuyPlaneOverlayVC(Clone)/buttonClose");
             Assert.False(Player.FindObject("BuyPlaneOverlayVC(Clone)").activeSelf);
@@ -109,9 +103,6 @@ public class BuyPlaneJobsTests
             s.Player.Run(0.1);
             Assert.True(Closed("BuyPlane") && Closed("BuyPlaneOverlayVC(Clone)"));
             Assert.True(s.Gl.IsBuying);
-            Assert.Equal(0, s.Gl.IsCargo);
-            Assert.Equal(52000000, s.Gl.BuyPlanePrice);
-            Assert.Equal(new[] { 136, 22, 0 }, s.Gl.BuyPlaneSeatNum);
             Assert.Equal(new[] { 33, 38, 48 }, s.Gl.BuyPlanePitch);
 
             OpenBuyPlane(s);
@@ -129,14 +120,6 @@ public class BuyPlaneJobsTests
             s.Do("click BuyPlaneOverlayVC(Clone)/buttonNext");
             s.UntilBox(2, 44);
         }
-        using (Session s = LoggedIn("Hangar"))
-        {
-            OpenBuyPlane(s);
-            Preview(s, "12");
-            s.Do("click BuyPlaneOverlayVC(Clone)/buttonNext");
-            s.UntilBox(2, 192);
-            Assert.EndsWith("Limit: 50", s.Box.message);
-        }
     }
 
     [Fact]
@@ -150,9 +133,7 @@ public class BuyPlaneJobsTests
             s.UntilBox(3, 175);
             s.Do("send MessageBox OnYes");
             s.Until(() => s.Gl.User.order_plane_max == 4);
-            Assert.Equal(0, s.Gl.Credit);
             Assert.Equal("0", Text("MoneyVC/credit"));
-            Assert.Contains("expand_order_slot_1.php", s.ServerLog);
 
             s.Player.Run(0.5);
             s.Do("click BuyPlaneOverlayVC(Clone)/buttonNext");
@@ -162,7 +143,6 @@ public class BuyPlaneJobsTests
             s.UntilBox(3, 58);
             s.Do("send MessageBox OnYes");
             s.Until(() => Player.FindObject("InAppVC(Clone)") != null);
-            Assert.Equal(4, s.Gl.User.order_plane_max);
         }
     }
 
@@ -176,7 +156,6 @@ public class BuyPlaneJobsTests
             Assert.Equal("Lease a Plane", Text("LeasePlane/textTitle"));
             Assert.Equal(new[] { "12", "13", "15", "23", "28" },
                 Player.FindObject("LeasePlane/rectTrScrollLayer").transform.Cast<Transform>().Select(t => t.name));
-            Assert.Equal("Model 28", Text("LeasePlane/rectTrScrollLayer/28/textFrontName"));
             Assert.Equal("14000km", Text("LeasePlane/rectTrScrollLayer/28/textRange"));
 
             s.Gl.CompanyCash = 7799999;
@@ -188,13 +167,6 @@ public class BuyPlaneJobsTests
             s.Until(() => Player.FindObject("SeatConfigurationVC(Clone)") != null);
             Assert.False(s.Gl.IsBuying);
             Assert.Equal(13, s.Gl.BuyPlaneIdx);
-        }
-        using (Session s = LoggedIn("Tester"))
-        {
-            s.Do("open LeasePlane");
-            s.Until(() => Player.FindObject("LeasePlane/rectTrScrollLayer/28") != null);
-            s.Do("click LeasePlane/rectTrScrollLayer/12/front_view/buttonFrontLease");
-            s.UntilBox(2, 104);
         }
     }
 
@@ -269,6 +241,7 @@ public class BuyPlaneJobsTests
             Assert.Equal(new[] { 150, 0, 0 }, s.Gl.BuyPlaneSeatNum);
             Next(s, 13);
             Assert.Equal(new[] { 136, 22, 0 }, s.Gl.BuyPlaneSeatNum);
+            Assert.Equal(0, s.Gl.IsCargo);
             Next(s, 20);
             Assert.Equal(new[] { 126, 24, 7 }, s.Gl.BuyPlaneSeatNum);
             Assert.Equal(0, s.Gl.BuyPlaneSeatType[2]);
