@@ -25,7 +25,7 @@ public partial class Global
 	public int SaveRouteListScrollStartIndex;
 	public bool IsRouteListFromAirport;
 
-	public int IsCargo;					// 0 passenger, 1 cargo routes
+	public int IsCargo;					// 0 passenger, 1 cargo (the routes listed, the plane being bought)
 	public int SelectedRoute;
 	public int[] SelectedPlanes = new int[5];
 	public int SelectedPlaneNum;

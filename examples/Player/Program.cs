@@ -23,6 +23,8 @@ public class Player
         this.output = output;
         EngineHost.SceneRoots = SceneRoots;
         EngineHost.PrefabContent = PrefabContent;
+        // A prefab saved inactive: its scripts wake when the code shows it.
+        Resources.Load<GameObject>("SubView/BuyPlane/BuyPlaneOverlayVC").SetActive(false);
     }
 
     /// <summary>
@@ -56,6 +58,42 @@ public class Player
     static string PrefabHolding(string component)
     {
         return prefabContent.Where(p => p.Value.Contains(component + "/" + component)).Select(p => p.Key).FirstOrDefault();
+    }
+
+    /// <summary>
+    /// What the prefabs hold that blank placeholders don't: the plane shop's frame for its family buttons and its hidden
+    /// 3D preview, and a plane card's cost and lease buttons on the card's faces, two levels below the card.
+    /// </summary>
+    static void LayOutPrefabs()
+    {
+        foreach (BuyPlane screen in EngineHost.AllObjects.SelectMany(o => o.GetComponents<BuyPlane>()))
+        {
+            if (screen.transform.Find("PanelFrame") == null)
+            {
+                new GameObject("PanelFrame").transform.SetParent(screen.transform);
+                screen.framePlane3D.SetActive(false);
+                screen.framePlane3D.AddComponent<PlaneRotate>();
+                screen.framePlane3D.AddComponent<PlaneModel>();
+            }
+        }
+        foreach (BuyPlaneModelUnit card in EngineHost.AllObjects.SelectMany(o => o.GetComponents<BuyPlaneModelUnit>()))
+        {
+            PutOn(card.buttonFrontCost, card.front_view);
+            PutOn(card.buttonBackCost, card.back_view);
+        }
+        foreach (LeaseModelUnit card in EngineHost.AllObjects.SelectMany(o => o.GetComponents<LeaseModelUnit>()))
+        {
+            PutOn(card.buttonFrontLease, card.front_view);
+            PutOn(card.buttonBackLease, card.back_view);
+        }
+    }
+
+    static void PutOn(Component button, GameObject face)
+    {
+        if (button.transform.parent != face.transform)
+        {
+            button.transform.SetParent(face.transform);
+        }
     }
 
     /// <summary>
@@ -107,6 +145,7 @@ public class Player
     public void Frame()
     {
         EngineHost.Frame();
+        LayOutPrefabs();
         foreach (MessageBox box in EngineHost.AllObjects.SelectMany(o => o.GetComponents<MessageBox>()).ToList())
         {
             if (shownBoxes.Add(box))
@@ -187,15 +226,17 @@ public class Player
         }
         if (command == "open" && words.Length > 1)
         {
-            // A prefab may hold several components on its root: "open FuelTradeVC FuelTradeLongClick".
+            // A prefab may hold several components: "open FuelTradeVC FuelTradeLongClick", "open Text ResiezeTextFrame".
             string[] names = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
-            Type[] types = names.Select(n => typeof(Global).Assembly.GetType(n)).ToArray();
+            Type[] types = names.Select(n => typeof(Global).Assembly.GetType(n) ?? typeof(Text).Assembly.GetType("UnityEngine.UI." + n)).ToArray();
             if (types.Contains(null))
             {
                 output.WriteLine("no component " + names[Array.IndexOf(types, null)]);
                 return true;
             }
-            string prefab = PrefabHolding(names[0]);
+            // The view is named after its first game script (UI components such as Text may stand before it).
+            string view = names.First(n => typeof(Global).Assembly.GetType(n) != null);
+            string prefab = PrefabHolding(view);
             if (prefab != null)
             {
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab));
@@ -203,10 +244,10 @@ public class Player
             }
             // The prefab is not here: a blank copy stands in for it, with the scripts, on a child of a root
             // "COMPONENT(Clone)" (screens close by destroying their parent).
-            GameObject opened = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(names[0]));
-            opened.name = names[0];
-            opened.transform.SetParent(new GameObject(names[0] + "(Clone)").transform);
-            if (types[0] == typeof(SlotManager) && SceneLoader.AirportScene != null)
+            GameObject opened = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(view));
+            opened.name = view;
+            opened.transform.SetParent(new GameObject(view + "(Clone)").transform);
+            if (view == "SlotManager" && SceneLoader.AirportScene != null)
             {
                 // Its prefab RequestSlotsVC holds it on the child RequestSlots; the airport view opens it under itself.
                 opened.name = "RequestSlots";

@@ -48,6 +48,7 @@ namespace GameServerStandIn
             AirportPaths.Register(this);
             RoutePaths.Register(this);
             TurnPaths.Register(this);
+            PlanePaths.Register(this);
         }
 
         public GameServer() : this(8284)
