@@ -14,8 +14,20 @@ public class SellPlaneJobsTests
         s.Do("type TitleVC/inputNickname Tester");
         s.Do("send TitleVC OnInputNickname");
         s.Do("send TitleVC OnLoginDev");
-        s.Until(() => s.Scene == "GameMain" && s.Gl.PlaneNum[0] == 3 && Player.FindObject("AirportObjectManager") != null);
+        s.Until(() => s.Scene == "GameMain" && s.Gl.PlaneNum[0] == Tester(s).Planes.Count
+            && Player.FindObject("AirportObjectManager") != null);
         return s;
+    }
+
+    /// <summary>The idx of the player's planes on the server, less the ones given, in the server's order.</summary>
+    static int[] PlanesLess(Session s, params int[] sold)
+    {
+        return Tester(s).Planes.Select(p => p.Idx).Where(i => !sold.Contains(i)).ToArray();
+    }
+
+    static int[] ClientPlanes(Session s)
+    {
+        return Enumerable.Range(0, s.Gl.PlaneNum[0]).Select(i => s.Gl.Plane[0, i].idx).ToArray();
     }
 
     static server::GameServerStandIn.Player Tester(Session s)
@@ -33,6 +45,7 @@ public class SellPlaneJobsTests
     {
         using (Session s = LoggedIn())
         {
+            int[] kept = PlanesLess(s, 3);
             s.Do("open SellPlane");
             s.Player.Run(0.1);
             Assert.Equal("24,000,000K", Text("SellPlane/textSellNowCost"));
@@ -41,13 +54,12 @@ public class SellPlaneJobsTests
             s.Do("send SellPlane SellNowOptionOK");
             s.UntilBox(1, 45);
 
-            // Plane 1 flies a route; the idle plane 3 (78,000,000, less life left) goes.
+            // Plane 1 flies a route; of the others only plane 3 (78,000,000, less life left) is idle in service.
             Assert.Equal(500000000L + 46800000, s.Gl.CompanyCash);
             Assert.Equal(650000000L - 31200000, s.Gl.CompanyValue[0]);
-            Assert.Equal(2, s.Gl.PlaneNum[0]);
-            Assert.Equal(new[] { 1, 2 }, new[] { s.Gl.Plane[0, 0].idx, s.Gl.Plane[0, 1].idx });
+            Assert.Equal(kept, ClientPlanes(s));
             Assert.Equal(s.Gl.CompanyCash, Tester(s).Cash);
-            Assert.Equal(new[] { 1, 2 }, Tester(s).Planes.Select(p => p.Idx));
+            Assert.Equal(kept, PlanesLess(s));
 
             s.Do("send MessageBox OnOk");
             s.Player.Run(0.1);
@@ -60,11 +72,15 @@ public class SellPlaneJobsTests
     {
         using (Session s = LoggedIn())
         {
-            s.Gl.ItemOrder[0] = 2;
-            s.Gl.ItemOrder[1] = 0;
-            s.Gl.ItemOrder[2] = 1;
-            s.Gl.OrderMaxNum = 3;
-            s.Gl.ItemOrderIndex = 2;
+            int n = s.Gl.PlaneNum[0];
+            int[] kept = PlanesLess(s, 2);
+            // The list shows the planes in order 2, 0, 1, 3, ...; the last row is chosen.
+            for (int i = 0; i < n; i++)
+            {
+                s.Gl.ItemOrder[i] = i < 3 ? (i + 2) % 3 : i;
+            }
+            s.Gl.OrderMaxNum = n;
+            s.Gl.ItemOrderIndex = n - 1;
             s.Gl.SelectedPlaneIndex = 1;
             s.Do("open SellPlane");
             s.Player.Run(0.1);
@@ -76,10 +92,9 @@ public class SellPlaneJobsTests
             Assert.Equal(500000000L + (int)(value * 0.6f), s.Gl.CompanyCash);
             Assert.Equal(650000000L - (int)(value * 0.4f), s.Gl.CompanyValue[0]);
             Assert.Equal(s.Gl.CompanyCash, Tester(s).Cash);
-            Assert.Equal(2, s.Gl.PlaneNum[0]);
-            Assert.Equal(new[] { 1, 3 }, new[] { s.Gl.Plane[0, 0].idx, s.Gl.Plane[0, 1].idx });
-            Assert.Equal(new[] { 1, 0 }, s.Gl.ItemOrder.Take(2));
-            Assert.Equal(2, s.Gl.OrderMaxNum);
+            Assert.Equal(kept, ClientPlanes(s));
+            Assert.Equal(new[] { 1, 0 }.Concat(Enumerable.Range(2, n - 3)), s.Gl.ItemOrder.Take(n - 1));
+            Assert.Equal(n - 1, s.Gl.OrderMaxNum);
             Assert.Equal(0, s.Gl.ItemOrderIndex);
             // The copied slot keeps its own seats.
             Assert.NotSame(s.Gl.Plane[0, 1].seat_num, s.Gl.Plane[0, 2].seat_num);
