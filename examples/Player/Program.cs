@@ -49,7 +49,12 @@ public class Player
             {
                 int slash = script.LastIndexOf('/');
                 GameObject holder = slash < 0 ? prefab : prefab.transform.Find(script.Substring(0, slash)).gameObject;
-                holder.AddComponent(typeof(Global).Assembly.GetType(script.Substring(slash + 1)));
+                Type type = typeof(Global).Assembly.GetType(script.Substring(slash + 1));
+                // A blank child named after a script already holds it.
+                if (!holder.GetComponents<Component>().Any(c => c.GetType() == type))
+                {
+                    holder.AddComponent(type);
+                }
             }
         }
     }

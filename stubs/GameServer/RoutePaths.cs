@@ -135,17 +135,17 @@ namespace GameServerStandIn
     {
         // More routes for the seeded player, so that every list type and sort has rows: a cargo route opened
         // this turn and a cargo route with no plane, a stop-over route in two legs, and a route code-shared with
-        // a rival that flies it too; the second route is a favourite.
+        // a rival that flies it too; the second route is a favourite. Plane 4 is the plane on order (SeedTurn).
         private void SeedRoute()
         {
             Player p = FindByNickname(SeedNickname);
-            p.Planes.Add(NewPlane(4, 20, 50000000, 240, 880f, 6500, 2.9f, new[] { 40, 0, 0 }, new[] { 0, 0, 0 }, 3));
+            p.Planes.Add(NewPlane(7, 20, 50000000, 240, 880f, 6500, 2.9f, new[] { 40, 0, 0 }, new[] { 0, 0, 0 }, 3));
             p.Planes.Add(NewPlane(5, 15, 76000000, 280, 880f, 9000, 2.8f, new[] { 200, 30, 10 }, new[] { 31, 40, 60 }, 5));
             p.Planes.Add(NewPlane(6, 12, 42000000, 220, 850f, 5000, 3.0f, new[] { 140, 10, 0 }, new[] { 31, 38, 0 }, 7));
 
             p.Routes[1].Favorite = 2;
 
-            Route cargo = NewRoute(3, SeedHub, 0, 200, 0, 4, new[] { 120, 0, 0 }, 6, TurnNum);
+            Route cargo = NewRoute(3, SeedHub, 0, 200, 0, 7, new[] { 120, 0, 0 }, 6, TurnNum);
             cargo.Classify = 1;
             Route cargoNoPlane = NewRoute(4, SeedHub, 0, 45, 0, -1, new[] { 190, 0, 0 }, 0, 12);
             cargoNoPlane.Classify = 1;
