@@ -161,10 +161,10 @@ namespace GameServerStandIn
         public long AirportBuildCost = 100000000;
         public int AirportBuildCredit = 30;
 
-        // One national airport nearly full: 4 free slots left at city 200.
+        // One national airport nearly full, where the seeded player has nothing: 4 free slots left at city 201.
         private void SeedAirport()
         {
-            Airports[200, 0].OtherUsedSlot = Airports[200, 0].TotalSlot - 4;
+            Airports[201, 0].OtherUsedSlot = Airports[201, 0].TotalSlot - 4;
         }
     }
 }

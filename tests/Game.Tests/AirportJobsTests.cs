@@ -134,19 +134,19 @@ public class AirportJobsTests
 	[Fact]
 	public void TheStepperAndMaxStopAtTheFirstCapAndGivingBackStopsAtTheSlotsInUse()
 	{
-		using (Session s = SlotScreen(120, 0))
+		using (Session s = SlotScreen(45, 0))
 		{
-			// owned 20, used 12 by the two routes: 8 may be given back
-			for (int i = 0; i < 9; i++)
+			// owned 10, used 7 by the routes: 3 may be given back
+			for (int i = 0; i < 4; i++)
 			{
 				Press(s, "buttonMinus", 0.05);
 			}
-			Assert.Equal(-8, Num());
+			Assert.Equal(-3, Num());
 			Assert.False(Player.FindObject("RequestSlots/buttonMinus").GetComponent<Button>().enabled);
 			Assert.False(Player.FindObject("RequestSlots/buttonUrgentRequest").GetComponent<Button>().enabled);
 
-			Global.airport_info ai = s.Gl.AirportInfo[120, 0];
-			Global.user_airport ua = s.Gl.UserAirport[120, 0];
+			Global.airport_info ai = s.Gl.AirportInfo[45, 0];
+			Global.user_airport ua = s.Gl.UserAirport[45, 0];
 			int[,] caps = { { 100, 0, 20, 12, 20 }, { 10, 5, 20, 12, 5 }, { 100, 0, 60, 12, 2 } };
 			for (int k = 0; k < caps.GetLength(0); k++)
 			{
@@ -158,13 +158,14 @@ public class AirportJobsTests
 				Assert.Equal(caps[k, 4], Num());
 			}
 
-			ua.owned_slot = 20;
+			ua.owned_slot = 10;
+			ua.used_slot = 7;
 			s.Do("send RequestSlots updateTotalView");
 			Press(s, "buttonMinus", 0.05);
 			s.Do("send RequestSlots RequestSlot");
 			s.Until(() => ua.request_slot == -1);
-			Assert.Contains("| 120 | 0 | -1 | 0 | 0 | 0 |", s.ServerLog);
-			Assert.Equal(-1, Tester(s).Airports.First(a => a.City == 120 && a.Airport == 0).RequestSlot);
+			Assert.Contains("| 45 | 0 | -1 | 0 | 0 | 0 |", s.ServerLog);
+			Assert.Equal(-1, Tester(s).Airports.First(a => a.City == 45 && a.Airport == 0).RequestSlot);
 		}
 	}
 
@@ -181,31 +182,31 @@ public class AirportJobsTests
 			s.UntilBox(1, 26);
 			Assert.Contains("| 300 | 0 | 1 | 0 | 0 | 0 |", s.ServerLog);
 
-			Reopen(s, 200, 0);
+			Reopen(s, 201, 0);
 			Assert.True(Player.FindObject("RequestSlots/imageRequestSubFrame").activeSelf);
 			s.Do("send RequestSlots updateSubRequest 2");
 			s.Do("send RequestSlots MaxSlot");
 			Assert.Equal(4, Num());
 			s.Do("send RequestSlots RequestSlot");
-			s.Until(() => s.Gl.UserAirport[200, 0].request_slot == 4);
-			Assert.Contains("| 200 | 0 | 4 | 1 | 0 | 1 |", s.ServerLog);
-			Assert.Equal(new[] { 1, 0, 1 }, new[] { s.Gl.UserAirport[200, 0].counter, s.Gl.UserAirport[200, 0].office, s.Gl.UserAirport[200, 0].warehouse });
-			Assert.Equal(1, Tester(s).Airports.Single(a => a.City == 200).Warehouse);
+			s.Until(() => s.Gl.UserAirport[201, 0].request_slot == 4);
+			Assert.Contains("| 201 | 0 | 4 | 1 | 0 | 1 |", s.ServerLog);
+			Assert.Equal(new[] { 1, 0, 1 }, new[] { s.Gl.UserAirport[201, 0].counter, s.Gl.UserAirport[201, 0].office, s.Gl.UserAirport[201, 0].warehouse });
+			Assert.Equal(1, Tester(s).Airports.Single(a => a.City == 201).Warehouse);
 		}
 	}
 
 	[Fact]
 	public void TooFewFreeSlotsAndBusyRequestLinesAreRefused()
 	{
-		using (Session s = SlotScreen(200, 0))
+		using (Session s = SlotScreen(201, 0))
 		{
 			s.Do("send RequestSlots MaxSlot");
 			Assert.Equal(4, Num());
-			s.Server.World.Airports[200, 0].OtherUsedSlot += 2;
+			s.Server.World.Airports[201, 0].OtherUsedSlot += 2;
 			s.Do("send RequestSlots RequestSlot");
 			s.UntilBox(2, 97);
-			Assert.Equal(s.Gl.AirportInfo[200, 0].total_slot - 2, s.Gl.AirportInfo[200, 0].used_slot);
-			Assert.Equal(0, s.Gl.UserAirport[200, 0].request_slot);
+			Assert.Equal(s.Gl.AirportInfo[201, 0].total_slot - 2, s.Gl.AirportInfo[201, 0].used_slot);
+			Assert.Equal(0, s.Gl.UserAirport[201, 0].request_slot);
 
 			for (int i = 0; i < 4; i++)
 			{
