@@ -68,7 +68,7 @@ public class Player
     {
         foreach (BuyPlane screen in EngineHost.AllObjects.SelectMany(o => o.GetComponents<BuyPlane>()))
         {
-            if (screen.transform.Find("PanelFrame") == null)
+            if (EngineHost.FindChild(screen.transform, "PanelFrame") == null)
             {
                 new GameObject("PanelFrame").transform.SetParent(screen.transform);
                 screen.framePlane3D.SetActive(false);

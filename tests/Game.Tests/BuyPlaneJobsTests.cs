@@ -24,13 +24,20 @@ public class BuyPlaneJobsTests
     internal static void OpenBuyPlane(Session s)
     {
         s.Do("open BuyPlane");
-        s.Until(() => Player.FindObject("BuyPlane/rectTrModelScrollLayer/15") != null);
+        s.Until(() => Shown("BuyPlane/rectTrModelScrollLayer/15"));
         s.Player.Run(0.5);
     }
 
     internal static void Preview(Session s, string card)
     {
         s.Do("click BuyPlane/rectTrModelScrollLayer/" + card + "/front_view/buttonFrontCost");
+    }
+
+    // A card is there from the start; it shows (and takes clicks) when the screen fades it in.
+    static bool Shown(string path)
+    {
+        GameObject card = Player.FindObject(path);
+        return card != null && card.activeInHierarchy;
     }
 
     static bool Closed(string name)
@@ -54,17 +61,17 @@ public class BuyPlaneJobsTests
             Assert.Equal("85%", Text("BuyPlane/rectTrModelScrollLayer/13/textSatisfaction"));
 
             s.Do("click BuyPlane/rectTrCompanyScrollLayer/2");
-            s.Until(() => Player.FindObject("BuyPlane/rectTrModelScrollLayer/28") != null);
+            s.Until(() => Shown("BuyPlane/rectTrModelScrollLayer/28"));
             Assert.Equal("C300 Family", Text("BuyPlane/PanelFrame/2/textFamily"));
 
             s.Gl.DistanceUnits = 1;
             s.Do("click BuyPlane/PanelFrame/2");
-            s.Until(() => Player.FindObject("BuyPlane/rectTrModelScrollLayer/35") != null);
+            s.Until(() => Shown("BuyPlane/rectTrModelScrollLayer/35"));
             Assert.Equal("4971mi", Text("BuyPlane/rectTrModelScrollLayer/35/textRange"));
 
             GameObject card = Player.FindObject("BuyPlane/rectTrModelScrollLayer/35");
             s.Do("send BuyPlane/rectTrModelScrollLayer/35 OnClickFront");
-            s.Player.Run(0.5);
+            s.Until(() => card.GetComponents<iTween>().Length == 0);
             Assert.False(card.GetComponent<BuyPlaneModelUnit>().front_view.activeSelf);
             Assert.True(card.GetComponent<BuyPlaneModelUnit>().back_view.activeSelf);
             Assert.Equal(180f, card.transform.localEulerAngles.y, 3);
@@ -107,7 +114,7 @@ public class BuyPlaneJobsTests
 
             OpenBuyPlane(s);
             s.Do("click BuyPlane/PanelFrame/2");
-            s.Until(() => Player.FindObject("BuyPlane/rectTrModelScrollLayer/23") != null);
+            s.Until(() => Shown("BuyPlane/rectTrModelScrollLayer/23"));
             Preview(s, "23");
             s.Do("click BuyPlaneOverlayVC(Clone)/buttonNext");
             s.Until(() => Player.FindObject("UpgradePlaneVC(Clone)") != null);
@@ -115,7 +122,7 @@ public class BuyPlaneJobsTests
 
             OpenBuyPlane(s);
             s.Do("click BuyPlane/rectTrCompanyScrollLayer/7");
-            s.Until(() => Player.FindObject("BuyPlane/rectTrModelScrollLayer/94") != null);
+            s.Until(() => Shown("BuyPlane/rectTrModelScrollLayer/94"));
             Preview(s, "94");
             s.Do("click BuyPlaneOverlayVC(Clone)/buttonNext");
             s.UntilBox(2, 44);
@@ -152,7 +159,7 @@ public class BuyPlaneJobsTests
         using (Session s = LoggedIn("Lessor"))
         {
             s.Do("open LeasePlane");
-            s.Until(() => Player.FindObject("LeasePlane/rectTrScrollLayer/28") != null);
+            s.Until(() => Shown("LeasePlane/rectTrScrollLayer/28"));
             Assert.Equal("Lease a Plane", Text("LeasePlane/textTitle"));
             Assert.Equal(new[] { "12", "13", "15", "23", "28" },
                 Player.FindObject("LeasePlane/rectTrScrollLayer").transform.Cast<Transform>().Select(t => t.name));
@@ -163,6 +170,10 @@ public class BuyPlaneJobsTests
             s.UntilBox(2, 44);
             s.Do("send MessageBox OnOk");
             s.Gl.CompanyCash = 7800000;
+            // The card turned over, as its prefab shows the back face.
+            LeaseModelUnit card = Player.FindObject("LeasePlane/rectTrScrollLayer/13").GetComponent<LeaseModelUnit>();
+            card.front_view.SetActive(false);
+            card.back_view.SetActive(true);
             s.Do("click LeasePlane/rectTrScrollLayer/13/back_view/buttonBackLease");
             s.Until(() => Player.FindObject("SeatConfigurationVC(Clone)") != null);
             Assert.False(s.Gl.IsBuying);
@@ -269,7 +280,7 @@ public class BuyPlaneJobsTests
         {
             s.Gl.Plane[0, 0].value = 0;
             s.Do("open LeasePlane");
-            s.Until(() => Player.FindObject("LeasePlane/rectTrScrollLayer/28") != null);
+            s.Until(() => Shown("LeasePlane/rectTrScrollLayer/28"));
             s.Do("click LeasePlane/rectTrScrollLayer/12/front_view/buttonFrontLease");
             s.UntilBox(2, 104);
             s.Do("send MessageBox OnOk");

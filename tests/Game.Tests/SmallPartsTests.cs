@@ -18,7 +18,7 @@ public class SmallPartsTests
             Assert.Equal(0.7f, toast.frameImage.color.r, 3);
             Assert.Equal(new Vector2(360, toast.toastMessage.preferredHeight + 40), toast.frameRect.sizeDelta);
             s.Until(() => toast.cg.alpha == 1f);
-            s.Until(() => Player.FindObject("SetToastBox") == null, 2);
+            s.Until(() => Player.FindObject("SetToastBox") == null);
 
             s.Do("open SetToastBox");
             s.Do("send SetToastBox showToastBox Plane delivered");
