@@ -118,7 +118,7 @@ namespace GameServerStandIn
             NextTurnOverTime = ToLong(start.AddSeconds(FirstTurnOverSeconds));
             Player p = FindById(SeedId);
 
-            Plane order = NewPlane(4, 28, 150000000, 300, 910f, 14000, 2.5f, new[] { 260, 30, 12 }, new[] { 31, 40, 62 }, -1);
+            Plane order = NewPlane(p.Planes.Count + 1, 28, 150000000, 300, 910f, 14000, 2.5f, new[] { 260, 30, 12 }, new[] { 31, 40, 62 }, -1);
             order.OrderStatus = 1;
             order.DeliveryTime = ToLong(start.AddSeconds(SeedDeliverySeconds));
             p.Planes.Add(order);

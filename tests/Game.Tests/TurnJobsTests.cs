@@ -214,10 +214,23 @@ public class TurnJobsTests
         };
     }
 
+    /// <summary>The seeded plane on order, a model 28, wherever the other seeded planes put it.</summary>
+    static Global.plane Ordered(Global gl)
+    {
+        for (int i = 0; i < gl.PlaneNum[0]; i++)
+        {
+            if (gl.Plane[0, i].model == 28)
+            {
+                return gl.Plane[0, i];
+            }
+        }
+        return null;
+    }
+
     static void AssertDoneOnTheClient(Global gl)
     {
-        Assert.Equal(0, gl.Plane[0, 3].order_status);
-        Assert.Equal(0L, gl.Plane[0, 3].delivery_time);
+        Assert.Equal(0, Ordered(gl).order_status);
+        Assert.Equal(0L, Ordered(gl).delivery_time);
         Assert.Equal(16, gl.UserAirport[120, 1].owned_slot);
         Assert.Equal(0, gl.UserAirport[120, 1].request_slot);
         Assert.Equal(1, gl.AirportInfo[300, 1].level);
@@ -230,7 +243,7 @@ public class TurnJobsTests
     {
         using (Session s = InGame(DueIn(12)))
         {
-            Assert.Equal(1, s.Gl.Plane[0, 3].order_status);
+            Assert.Equal(1, Ordered(s.Gl).order_status);
             Assert.Equal(6, s.Gl.UserAirport[120, 1].request_slot);
             s.Until(() => s.ServerLog.Contains("get_airport_info.php: 300 | 1 | 0"));
             s.Player.Run(0.5);
