@@ -63,7 +63,7 @@ public class TurnJobsTests
     [Fact]
     public void AtTheWorldsTurnOverTheClockAsksTheTurnDownloadsAgainAndShowsTheResult()
     {
-        using (Session s = InGame(s0 => s0.Server.World.NextTurnOverTime = InSeconds(s0.Server.World, 5)))
+        using (Session s = InGame(s0 => s0.Server.World.NextTurnOverTime = InSeconds(s0.Server.World, 10)))
         {
             Timer("turn_over_time_offset").SetValue(Manager, 2);
             Assert.Equal("1962.1", Text("MoneyVC/date"));
@@ -285,7 +285,7 @@ public class TurnJobsTests
     [Fact]
     public void MaintenanceTimeReachedInTheGameShowsTheNotice()
     {
-        using (Session s = InGame(s0 => s0.Server.MaintenanceTime = InSeconds(s0.Server.World, 5)))
+        using (Session s = InGame(s0 => s0.Server.MaintenanceTime = InSeconds(s0.Server.World, 10)))
         {
             Assert.Null(s.Box);
             s.UntilBox(2, 140);
