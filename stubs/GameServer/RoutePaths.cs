@@ -135,7 +135,7 @@ namespace GameServerStandIn
     {
         // More routes for the seeded player, so that every list type and sort has rows: a cargo route opened
         // this turn and a cargo route with no plane, a stop-over route in two legs, and a route code-shared with
-        // a rival that flies it too; the second route is a favourite. Plane 4 is the plane on order (SeedTurn).
+        // a rival that flies it too; the second route is a favourite.
         private void SeedRoute()
         {
             Player p = FindByNickname(SeedNickname);

@@ -2,6 +2,7 @@
 // finishes when its time comes (a plane delivery, a slot request, an airport build), with the built airport's
 // new state. The seeded player has one of each, due a little after the server starts.
 using System;
+using System.Linq;
 
 namespace GameServerStandIn
 {
@@ -118,7 +119,7 @@ namespace GameServerStandIn
             NextTurnOverTime = ToLong(start.AddSeconds(FirstTurnOverSeconds));
             Player p = FindById(SeedId);
 
-            Plane order = NewPlane(p.Planes.Count + 1, 28, 150000000, 300, 910f, 14000, 2.5f, new[] { 260, 30, 12 }, new[] { 31, 40, 62 }, -1);
+            Plane order = NewPlane(p.Planes.Max(q => q.Idx) + 1, 28, 150000000, 300, 910f, 14000, 2.5f, new[] { 260, 30, 12 }, new[] { 31, 40, 62 }, -1);
             order.OrderStatus = 1;
             order.DeliveryTime = ToLong(start.AddSeconds(SeedDeliverySeconds));
             p.Planes.Add(order);
