@@ -5,7 +5,6 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using ServerPlayer = server::GameServerStandIn.Player;
 
 /// <summary>The airport jobs run from the player: requesting slots (standard, express, cancel) and building an
 /// airport, with the rules they rest on.</summary>
@@ -16,25 +15,10 @@ public class AirportJobsTests
 		return Player.FindObject(path).GetComponent<Text>().text;
 	}
 
-	static ServerPlayer Tester(Session s)
-	{
-		return s.Server.World.FindById("1000000001");
-	}
-
-	static Session LoggedIn()
-	{
-		Session s = new Session().ToTitle();
-		s.Do("type TitleVC/inputNickname Tester");
-		s.Do("send TitleVC OnInputNickname");
-		s.Do("send TitleVC OnLoginDev");
-		s.Until(() => s.Scene == "GameMain" && s.Gl.CurrentTime != 0 && Player.FindObject("AirportObjectManager") != null);
-		return s;
-	}
-
 	/// <summary>Logs the seeded player in and opens the slot screen of an airport from its airport view.</summary>
 	static Session SlotScreen(int city, int airport)
 	{
-		return Reopen(LoggedIn(), city, airport);
+		return Reopen(new Session().ToTitle().LogInDev(), city, airport);
 	}
 
 	// The request timer held by an airport, or -1.
@@ -101,7 +85,7 @@ public class AirportJobsTests
 			Assert.Equal("5 / 8 (+20)", Text("AirportCanvas/textSlot"));
 			Assert.Null(Player.FindObject("RequestSlotsVC(Clone)"));
 			Assert.Contains("request_slot_3.php: ", s.ServerLog);
-			Assert.Equal(20, Tester(s).Airports.Single(a => a.City == 300 && a.Airport == 0).RequestSlot);
+			Assert.Equal(20, s.Tester.Airports.Single(a => a.City == 300 && a.Airport == 0).RequestSlot);
 		}
 	}
 
@@ -165,7 +149,7 @@ public class AirportJobsTests
 			s.Do("send RequestSlots RequestSlot");
 			s.Until(() => ua.request_slot == -1);
 			Assert.Contains("| 45 | 0 | -1 | 0 | 0 | 0 |", s.ServerLog);
-			Assert.Equal(-1, Tester(s).Airports.First(a => a.City == 45 && a.Airport == 0).RequestSlot);
+			Assert.Equal(-1, s.Tester.Airports.First(a => a.City == 45 && a.Airport == 0).RequestSlot);
 		}
 	}
 
@@ -191,7 +175,7 @@ public class AirportJobsTests
 			s.Until(() => s.Gl.UserAirport[201, 0].request_slot == 4);
 			Assert.Contains("| 201 | 0 | 4 | 1 | 0 | 1 |", s.ServerLog);
 			Assert.Equal(new[] { 1, 0, 1 }, new[] { s.Gl.UserAirport[201, 0].counter, s.Gl.UserAirport[201, 0].office, s.Gl.UserAirport[201, 0].warehouse });
-			Assert.Equal(1, Tester(s).Airports.Single(a => a.City == 201).Warehouse);
+			Assert.Equal(1, s.Tester.Airports.Single(a => a.City == 201).Warehouse);
 		}
 	}
 
@@ -234,7 +218,7 @@ public class AirportJobsTests
 			Assert.Equal(30, s.Gl.UserAirport[45, 0].owned_slot);
 			Assert.Equal(0, s.Gl.UserAirport[45, 0].request_slot);
 			Assert.Equal(90, s.Gl.Credit);
-			Assert.Equal(90, Tester(s).Credit);
+			Assert.Equal(90, s.Tester.Credit);
 			Answer(s, "OnOk");
 
 			Reopen(s, 300, 0);
@@ -246,7 +230,7 @@ public class AirportJobsTests
 
 			Answer(s, "OnNo");
 			s.Gl.UserVIP = Global.VIP.Platinum;
-			Tester(s).Vip = 2;
+			s.Tester.Vip = 2;
 			s.Do("send RequestSlots UrgentRequestSlot");
 			s.UntilBox(1, 56);
 			Assert.Equal(9, s.Gl.UserAirport[300, 0].owned_slot);
@@ -274,17 +258,17 @@ public class AirportJobsTests
 			Assert.Equal(0, s.Gl.RemainSlotRequestSecond[timer]);
 			Assert.False(s.Gl.CheckRequestSlot);
 			Assert.Contains("request_cancel_slot_1.php: ", s.ServerLog);
-			Assert.Equal(0, Tester(s).Airports.Single(a => a.City == 300).RequestTime);
+			Assert.Equal(0, s.Tester.Airports.Single(a => a.City == 300).RequestTime);
 		}
 	}
 
 	[Fact]
 	public void BuildingAnAirportChecksItsFieldsThenPaysAndStartsTheTimer()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			// A build that the seeded world may have running is over: this one starts from none.
-			foreach (server::GameServerStandIn.Airport built in s.Server.World.AllAirports().Where(a => a.Owner == Tester(s).Num))
+			foreach (server::GameServerStandIn.Airport built in s.Server.World.AllAirports().Where(a => a.Owner == s.Tester.Num))
 			{
 				built.BuildTime = 0;
 			}
@@ -316,7 +300,7 @@ public class AirportJobsTests
 			Assert.Equal("SKP", s.Gl.AirportInfo[45, 2].code);
 			Assert.InRange(s.Gl.RemainAirportBuildSecond, s.Gl.AirportBuildSecond - 10, s.Gl.AirportBuildSecond);
 			Assert.Equal("Skyport East", s.Server.World.Airports[45, 2].Name);
-			Assert.Equal(credit, Tester(s).Credit);
+			Assert.Equal(credit, s.Tester.Credit);
 		}
 	}
 

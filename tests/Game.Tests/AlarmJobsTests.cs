@@ -9,16 +9,6 @@ using Xunit;
 /// deleting alarms, the announcements and the tips.</summary>
 public class AlarmJobsTests
 {
-	static Session LoggedIn()
-	{
-		Session s = new Session().ToTitle();
-		s.Do("type TitleVC/inputNickname Tester");
-		s.Do("send TitleVC OnInputNickname");
-		s.Do("send TitleVC OnLoginDev");
-		s.Until(() => s.Scene == "GameMain" && s.Gl.CurrentTime != 0 && Player.FindObject("AirportObjectManager") != null);
-		return s;
-	}
-
 	static AlarmVC Open(Session s)
 	{
 		s.Do("open AlarmVC");
@@ -45,7 +35,7 @@ public class AlarmJobsTests
 	[Fact]
 	public void TheAlarmListShowsEachAlarmWithGoOnlyWhereItHasATargetAndRecyclesRowsOnScroll()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			AlarmVC vc = Open(s);
 
@@ -71,7 +61,7 @@ public class AlarmJobsTests
 	[Fact]
 	public void GoOpensThePlaneListTheStaffOrFuelScreenOrTheAirportView()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			AlarmVC vc = Open(s);
 
@@ -100,11 +90,11 @@ public class AlarmJobsTests
 	[Fact]
 	public void DeletingOneAlarmOrAllAsksTheServerAndUpdatesTheList()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			AlarmVC vc = Open(s);
 			vc.noMsg[0].gameObject.SetActive(false);
-			List<server::GameServerStandIn.Alarm> alarms = s.Server.World.FindById("1000000001").Alarms;
+			List<server::GameServerStandIn.Alarm> alarms = s.Tester.Alarms;
 
 			s.Do("click AlarmVC/alarmScrollLayer/alarm0/deleteBtn");
 			s.Until(() => s.Gl.AlarmNum == 11);
@@ -135,7 +125,7 @@ public class AlarmJobsTests
 	[Fact]
 	public void NewAnnouncementsOpenFirstAndThePagesWrapAroundAndClearTheMark()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			Assert.True(s.Gl.IsNewAnnounce && s.Gl.IsNewAlarm);
 			AlarmVC vc = Open(s);
@@ -179,7 +169,7 @@ public class AlarmJobsTests
 	[Fact]
 	public void TipsOpenTheManualInTheGamesLanguage()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			Open(s);
 			Assert.Contains("Open URL: http://manual.example:8081/Tips/ato_manual_en.html", Session.Printed(() => s.Do("send AlarmVC OnTips")));

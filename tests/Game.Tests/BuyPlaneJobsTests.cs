@@ -11,16 +11,6 @@ public class BuyPlaneJobsTests
         return Player.FindObject(path).GetComponent<Text>().text;
     }
 
-    internal static Session LoggedIn(string nickname)
-    {
-        Session s = new Session().ToTitle();
-        s.Do("type TitleVC/inputNickname " + nickname);
-        s.Do("send TitleVC OnInputNickname");
-        s.Do("send TitleVC OnLoginDev");
-        s.Until(() => s.Scene == "GameMain" && s.Gl.CurrentTime != 0 && Player.FindObject("AirportObjectManager") != null);
-        return s;
-    }
-
     internal static void OpenBuyPlane(Session s)
     {
         s.Do("open BuyPlane");
@@ -48,7 +38,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void BrowsingListsTheMakersFamiliesAndModelCardsOnSaleAndACardFlips()
     {
-        using (Session s = LoggedIn("Tester"))
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             OpenBuyPlane(s);
             Assert.Equal(new[] { "1", "2", "7" }, Player.FindObject("BuyPlane/rectTrCompanyScrollLayer").transform.Cast<Transform>().Select(t => t.name));
@@ -81,7 +71,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void TheCostButtonShowsTheModelsNameAndSizes()
     {
-        using (Session s = LoggedIn("Tester"))
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             OpenBuyPlane(s);
             Assert.False(Player.FindObject("BuyPlaneOverlayVC(Clone)").activeSelf);
@@ -101,7 +91,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void NextOpensTheSeatOrUpgradeScreenWhenCashAndSlotsAllowElseSaysWhy()
     {
-        using (Session s = LoggedIn("Tester"))
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             OpenBuyPlane(s);
             Preview(s, "13");
@@ -132,7 +122,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void ABusyOrderSlotIsBoughtFor100CreditsAndWithoutCreditTheShopIsOffered()
     {
-        using (Session s = LoggedIn("Fleet"))
+        using (Session s = new Session().ToTitle().LogInDev("Fleet"))
         {
             OpenBuyPlane(s);
             Preview(s, "12");
@@ -156,7 +146,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void LeasingListsTheLeasableModelsAndChecksCashTheLeasedShareAndSlots()
     {
-        using (Session s = LoggedIn("Lessor"))
+        using (Session s = new Session().ToTitle().LogInDev("Lessor"))
         {
             s.Do("open LeasePlane");
             s.Until(() => Shown("LeasePlane/rectTrScrollLayer/28"));
@@ -184,7 +174,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void CloseAndHelpOnBothScreens()
     {
-        using (Session s = LoggedIn("Tester"))
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             OpenBuyPlane(s);
             s.Do("send BuyPlane OnHelp");
@@ -220,7 +210,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void TheIdlePlaneLimitIs50Then75From500PlanesThen100From1000()
     {
-        using (Session s = LoggedIn("Tester"))
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             foreach (int[] c in new[] { new[] { 499, 51, 50 }, new[] { 500, 76, 75 }, new[] { 1000, 101, 100 } })
             {
@@ -246,7 +236,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void SeatsAreSplitByClassCountAndSavedSeatsAreCappedByTheYear()
     {
-        using (Session s = LoggedIn("Tester"))
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             Next(s, 12);
             Assert.Equal(new[] { 150, 0, 0 }, s.Gl.BuyPlaneSeatNum);
@@ -276,7 +266,7 @@ public class BuyPlaneJobsTests
     [Fact]
     public void LeasedPlanesMustStayUnderThirtyPercentOfTheFleet()
     {
-        using (Session s = LoggedIn("Lessor"))
+        using (Session s = new Session().ToTitle().LogInDev("Lessor"))
         {
             s.Gl.Plane[0, 0].value = 0;
             s.Do("open LeasePlane");

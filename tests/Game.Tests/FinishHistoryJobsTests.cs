@@ -36,7 +36,7 @@ public class FinishHistoryJobsTests
 
             for (int i = 3; i < 20; i++)
             {
-                s.Server.World.FindById("1000000001").FinishHistory.Add(new server::GameServerStandIn.FinishedGame
+                s.Tester.FinishHistory.Add(new server::GameServerStandIn.FinishedGame
                     { Channel = i, CompanyName = "Game " + i, Rank = i, Date = 20260101000000L + i });
             }
             s.Do("open FinishHistoryVC");

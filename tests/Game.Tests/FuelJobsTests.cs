@@ -13,16 +13,6 @@ public class FuelJobsTests
 		return Player.FindObject(path).GetComponent<Text>().text;
 	}
 
-	static Session LoggedIn()
-	{
-		Session s = new Session().ToTitle();
-		s.Do("type TitleVC/inputNickname Tester");
-		s.Do("send TitleVC OnInputNickname");
-		s.Do("send TitleVC OnLoginDev");
-		s.Until(() => s.Scene == "GameMain" && s.Gl.CurrentTime != 0);
-		return s;
-	}
-
 	static void OpenFuelTrade(Session s)
 	{
 		s.Do("open FuelTradeVC FuelTradeLongClick");
@@ -43,7 +33,7 @@ public class FuelJobsTests
 	[Fact]
 	public void BuyingFuelWithPlusALongPressAndFullPaysTheDiscountedPrice()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			OpenFuelTrade(s);
 			Assert.Equal("80 Mℓ", Text("FuelTradeVC/fuelStorageCapacity"));
@@ -72,15 +62,15 @@ public class FuelJobsTests
 			Assert.Equal(500000000L - 23250, s.Gl.CompanyCash);
 			Assert.Equal("( Average purchase price : $ 523/Mℓ )", Text("FuelTradeVC/fuelAveragePrice"));
 			Assert.Equal("$499,976,750K", Text("MoneyVC/cash"));
-			Assert.Equal(s.Gl.CompanyCash, s.Server.World.FindById("1000000001").Cash);
-			Assert.Equal(523, s.Server.World.FindById("1000000001").AveFuelPrice);
+			Assert.Equal(s.Gl.CompanyCash, s.Tester.Cash);
+			Assert.Equal(523, s.Tester.AveFuelPrice);
 		}
 	}
 
 	[Fact]
 	public void SellingFuelWithFullSellsAllThatIsHeldAndKeepsTheAverage()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			OpenFuelTrade(s);
 			s.Do("send FuelTradeVC SelectTab 1");
@@ -93,14 +83,14 @@ public class FuelJobsTests
 			Assert.Equal(0.5f, s.Gl.HoldingFuel);
 			Assert.Equal(620, s.Gl.AveFuelPrice);
 			Assert.Equal(500013671L, s.Gl.CompanyCash);
-			Assert.Equal(0.5f, s.Server.World.FindById("1000000001").HoldingFuel);
+			Assert.Equal(0.5f, s.Tester.HoldingFuel);
 		}
 	}
 
 	[Fact]
 	public void TheCapsFollowCashAndFuelAndTheServerRefusesWhatItsWorldDoesNotAllow()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			OpenFuelTrade(s);
 			s.Gl.CompanyCash = 1000;
@@ -116,7 +106,7 @@ public class FuelJobsTests
 
 			// The world has less cash than the client thinks: refused, nothing changes.
 			s.Gl.CompanyCash = 500000000;
-			s.Server.World.FindById("1000000001").Cash = 100;
+			s.Tester.Cash = 100;
 			s.Do("send FuelTradeVC OnTouchPlus 0");
 			s.Do("send FuelTradeVC OnTouchPurchase");
 			s.UntilBox(2, 15);
@@ -130,7 +120,7 @@ public class FuelJobsTests
 			Assert.Equal("32 Mℓ", Text("FuelTradeVC/fuelSellCount"));
 			s.Do("send FuelTradeVC OnTouchPlus 1");
 			Assert.Equal("32 Mℓ", Text("FuelTradeVC/fuelSellCount"));
-			s.Server.World.FindById("1000000001").HoldingFuel = 10;
+			s.Tester.HoldingFuel = 10;
 			s.Do("send FuelTradeVC OnTouchSell");
 			s.UntilBox(2, 15);
 			Assert.EndsWith("[lack_of_fuel]", s.Box.message);
@@ -140,7 +130,7 @@ public class FuelJobsTests
 	[Fact]
 	public void TheFuelScreensGraphShowsTheMonthsWithPricesScaledByAThousand()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			OpenFuelTrade(s);
 			// 12 months of prices (newest first in the history); the 48 empty months before them are dropped.
@@ -161,7 +151,7 @@ public class FuelJobsTests
 	[Fact]
 	public void EachHistoryGraphHasItsTitleAndGridLabelsInItsUnit()
 	{
-		using (Session s = LoggedIn())
+		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			string[] expected = { "Company Value History 700M", "Passengers History 40K", "Cargo History 900",
 				"World Travellers History 2M", "Fuel Price History 700K" };

@@ -22,17 +22,12 @@ public class RouteJobsTests
 
     static ServerRoute ServerRoute(Session s, int idx)
     {
-        return s.Server.World.FindByNickname("Tester").Routes.FirstOrDefault(r => r.Idx == idx);
+        return s.Tester.Routes.FirstOrDefault(r => r.Idx == idx);
     }
 
     static Session ListOpen(Session s = null)
     {
-        s = s ?? new Session();
-        s.ToTitle();
-        s.Do("type TitleVC/inputNickname Tester");
-        s.Do("send TitleVC OnInputNickname");
-        s.Do("send TitleVC OnLoginDev");
-        s.Until(() => s.Scene == "GameMain" && s.Gl.CurrentTime != 0 && Player.FindObject("AirportObjectManager") != null);
+        s = (s ?? new Session()).ToTitle().LogInDev();
         s.Do("open RouteList");
         s.Until(() => Player.FindObject("scroll_content_0/textCity1") != null && Text("scroll_content_0/textCity1").Length > 0);
         return s;
@@ -99,7 +94,7 @@ public class RouteJobsTests
         Session s = new Session();
         for (int i = 0; i < 20; i++)
         {
-            s.Server.World.FindByNickname("Tester").Routes.Add(new ServerRoute { Idx = 100 + i, City = new[] { 120, 200 + i }, Schedule = 1 });
+            s.Tester.Routes.Add(new ServerRoute { Idx = 100 + i, City = new[] { 120, 200 + i }, Schedule = 1 });
         }
         using (ListOpen(s))
         {

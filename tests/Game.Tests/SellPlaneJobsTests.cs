@@ -1,4 +1,3 @@
-extern alias server;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,31 +7,15 @@ using Xunit;
 /// renovation threshold.</summary>
 public class SellPlaneJobsTests
 {
-    static Session LoggedIn()
-    {
-        Session s = new Session().ToTitle();
-        s.Do("type TitleVC/inputNickname Tester");
-        s.Do("send TitleVC OnInputNickname");
-        s.Do("send TitleVC OnLoginDev");
-        s.Until(() => s.Scene == "GameMain" && s.Gl.PlaneNum[0] == Tester(s).Planes.Count
-            && Player.FindObject("AirportObjectManager") != null);
-        return s;
-    }
-
     /// <summary>The idx of the player's planes on the server, less the ones given, in the server's order.</summary>
     static int[] PlanesLess(Session s, params int[] sold)
     {
-        return Tester(s).Planes.Select(p => p.Idx).Where(i => !sold.Contains(i)).ToArray();
+        return s.Tester.Planes.Select(p => p.Idx).Where(i => !sold.Contains(i)).ToArray();
     }
 
     static int[] ClientPlanes(Session s)
     {
         return Enumerable.Range(0, s.Gl.PlaneNum[0]).Select(i => s.Gl.Plane[0, i].idx).ToArray();
-    }
-
-    static server::GameServerStandIn.Player Tester(Session s)
-    {
-        return s.Server.World.FindById("1000000001");
     }
 
     static string Text(string path)
@@ -43,7 +26,7 @@ public class SellPlaneJobsTests
     [Fact]
     public void SellingNowWithTheOptionSweepsTheIdlePlanesAndTheScreenClosesWithoutAPlaneDetail()
     {
-        using (Session s = LoggedIn())
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             int[] kept = PlanesLess(s, 3);
             s.Do("open SellPlane");
@@ -58,7 +41,7 @@ public class SellPlaneJobsTests
             Assert.Equal(500000000L + 46800000, s.Gl.CompanyCash);
             Assert.Equal(650000000L - 31200000, s.Gl.CompanyValue[0]);
             Assert.Equal(kept, ClientPlanes(s));
-            Assert.Equal(s.Gl.CompanyCash, Tester(s).Cash);
+            Assert.Equal(s.Gl.CompanyCash, s.Tester.Cash);
             Assert.Equal(kept, PlanesLess(s));
 
             s.Do("send MessageBox OnOk");
@@ -70,7 +53,7 @@ public class SellPlaneJobsTests
     [Fact]
     public void SellingOnePlaneShiftsTheFleetAndTheListOrderDown()
     {
-        using (Session s = LoggedIn())
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             int n = s.Gl.PlaneNum[0];
             int[] kept = PlanesLess(s, 2);
@@ -91,7 +74,7 @@ public class SellPlaneJobsTests
             int value = 55000000;
             Assert.Equal(500000000L + (int)(value * 0.6f), s.Gl.CompanyCash);
             Assert.Equal(650000000L - (int)(value * 0.4f), s.Gl.CompanyValue[0]);
-            Assert.Equal(s.Gl.CompanyCash, Tester(s).Cash);
+            Assert.Equal(s.Gl.CompanyCash, s.Tester.Cash);
             Assert.Equal(kept, ClientPlanes(s));
             Assert.Equal(new[] { 1, 0 }.Concat(Enumerable.Range(2, n - 3)), s.Gl.ItemOrder.Take(n - 1));
             Assert.Equal(n - 1, s.Gl.OrderMaxNum);
@@ -99,14 +82,14 @@ public class SellPlaneJobsTests
             // The copied slot keeps its own seats.
             Assert.NotSame(s.Gl.Plane[0, 1].seat_num, s.Gl.Plane[0, 2].seat_num);
             // The server takes the plane off its route.
-            Assert.Equal(-1, Tester(s).Routes[1].PlaneIdx[0]);
+            Assert.Equal(-1, s.Tester.Routes[1].PlaneIdx[0]);
         }
     }
 
     [Fact]
     public void APlaneGoesOnTheUsedMarketAtAPriceChosenUnderEightyPercent()
     {
-        using (Session s = LoggedIn())
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             s.Do("open SellPlane");
             s.Player.Run(0.1);
@@ -122,15 +105,15 @@ public class SellPlaneJobsTests
 
             Assert.Null(Player.FindObject("SetSellPriceVC(Clone)"));
             Assert.Equal(-12, s.Gl.Plane[0, 0].order_status);
-            Assert.Equal(-12, Tester(s).Planes[0].OrderStatus);
-            Assert.Equal(31999900, Tester(s).Planes[0].SellPrice);
+            Assert.Equal(-12, s.Tester.Planes[0].OrderStatus);
+            Assert.Equal(31999900, s.Tester.Planes[0].SellPrice);
         }
     }
 
     [Fact]
     public void TheUsedMarketRefusesLongLivedPlanesAndPricesUnderSixtyPercent()
     {
-        using (Session s = LoggedIn())
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             s.Gl.SelectedPlaneIndex = 1;
             s.Do("open SellPlane");
@@ -154,7 +137,7 @@ public class SellPlaneJobsTests
             s.Do("send SetSellPrice OK");
             s.UntilBox(2, 15);
             Assert.EndsWith("[wrong_request]", s.Box.message);
-            Assert.Equal(0, Tester(s).Planes[0].OrderStatus);
+            Assert.Equal(0, s.Tester.Planes[0].OrderStatus);
         }
     }
 

@@ -68,6 +68,17 @@ sealed class Session : IDisposable
         return this;
     }
 
+    /// <summary>Logs in from the title through the developer login and waits until GameMain shows the airports and
+    /// the clock runs.</summary>
+    public Session LogInDev(string nickname = "Tester")
+    {
+        Do("type TitleVC/inputNickname " + nickname);
+        Do("send TitleVC OnInputNickname");
+        Do("send TitleVC OnLoginDev");
+        Until(() => Scene == "GameMain" && Gl.CurrentTime != 0 && Player.FindObject("AirportObjectManager") != null);
+        return this;
+    }
+
     /// <summary>What the server stand-in printed: a line a request, with its fields and reply.</summary>
     public string ServerLog
     {
@@ -78,6 +89,12 @@ sealed class Session : IDisposable
                 return serverText.ToString();
             }
         }
+    }
+
+    /// <summary>The seeded player as the server stand-in holds it.</summary>
+    public server::GameServerStandIn.Player Tester
+    {
+        get { return Server.World.FindById(server::GameServerStandIn.World.SeedId); }
     }
 
     public Global Gl

@@ -60,7 +60,7 @@ public class SmallPartsTests
     [Fact]
     public void ThePreviewLoadsScalesColoursAndTurnsTheModelAndRemovesItOnClose()
     {
-        using (Session s = BuyPlaneJobsTests.LoggedIn("Tester"))
+        using (Session s = new Session().ToTitle().LogInDev())
         {
             Material body = new Material { name = "body_1 (Instance)", color = Color.red };
             Material logo = new Material { name = "logo (Instance)", color = Color.red };

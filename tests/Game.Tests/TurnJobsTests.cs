@@ -21,10 +21,8 @@ public class TurnJobsTests
         {
             before(s);
         }
-        s.Do("type TitleVC/inputNickname Tester");
-        s.Do("send TitleVC OnInputNickname");
-        s.Do("send TitleVC OnLoginDev");
-        s.Until(() => s.Scene == "GameMain" && s.ServerLog.Contains("get_time_ok"));
+        s.LogInDev();
+        s.Until(() => s.ServerLog.Contains("get_time_ok"));
         s.Player.Run(0.2);
         return s;
     }
@@ -190,7 +188,7 @@ public class TurnJobsTests
         using (Session s = InGame())
         {
             Assert.False(Player.FindObject("MoneyVC/new_mail_mark").activeSelf);
-            s.Server.World.FindById(World.SeedId).AllianceMail = 2;
+            s.Tester.AllianceMail = 2;
             int timer = (int)Timer("mail_timer").GetValue(Manager);
             Timer("mail_check_time_offset").SetValue(Manager, (timer + 2) % 120);
 
@@ -207,7 +205,7 @@ public class TurnJobsTests
         return s =>
         {
             World w = s.Server.World;
-            server::GameServerStandIn.Player p = w.FindById(World.SeedId);
+            server::GameServerStandIn.Player p = s.Tester;
             p.Planes.Find(a => a.DeliveryTime != 0).DeliveryTime = InSeconds(w, seconds);
             p.Airports.Find(a => a.RequestTime != 0).RequestTime = InSeconds(w, seconds + 1);
             w.GetAirport(300, 1).BuildTime = InSeconds(w, seconds + 2);
@@ -322,7 +320,7 @@ public class TurnJobsTests
             Assert.Contains("get_turn.php", s.ServerLog);
             Assert.False(s.Gl.IsBackToForeground);
 
-            s.Server.World.FindById(World.SeedId).Password = "changed000";
+            s.Tester.Password = "changed000";
             s.Do("send GameManager OnApplicationPause false");
             s.UntilBox(2, 196);
             Assert.Equal("Title", s.Scene);
