@@ -23,18 +23,16 @@ public class Player
         this.output = output;
         EngineHost.SceneRoots = SceneRoots;
         EngineHost.PrefabContent = PrefabContent;
-        // A prefab saved inactive: its scripts wake when the code shows it.
-        Resources.Load<GameObject>("SubView/BuyPlane/BuyPlaneOverlayVC").SetActive(false);
     }
 
     /// <summary>
     /// The prefab table: the prefabs whose scripts the code's own lines look for or talk to, with where each script
-    /// sits ("CHILD/COMPONENT" on a child, "COMPONENT" on the root). Other prefabs stay blank.
+    /// sits ("COMPONENT" on the root, "COMPONENT/" on a blank child named after it, which holds it). Other prefabs stay blank.
     /// </summary>
     static readonly Dictionary<string, string[]> prefabContent = new Dictionary<string, string[]>
     {
-        { "SubView/RouteListVC", new[] { "RouteList/RouteList" } },
-        { "SubView/MakeRoute/RouteManagementVC", new[] { "RouteManagement/RouteManagement" } },
+        { "SubView/RouteListVC", new[] { "RouteList/" } },
+        { "SubView/MakeRoute/RouteManagementVC", new[] { "RouteManagement/" } },
         { "MoreGames/MoreGamesVC", new[] { "MoreGames" } },
         { "SubView/Misc/TurnOverVC", new[] { "TurnOverVC" } },
         { "SubView/Investment/FuelTradeVC", new[] { "FuelTradeVC", "FuelTradeLongClick" } },
@@ -47,22 +45,28 @@ public class Player
         {
             foreach (string script in scripts)
             {
-                int slash = script.LastIndexOf('/');
-                GameObject holder = slash < 0 ? prefab : prefab.transform.Find(script.Substring(0, slash)).gameObject;
-                Type type = typeof(Global).Assembly.GetType(script.Substring(slash + 1));
-                // A blank child named after a script already holds it.
-                if (!holder.GetComponents<Component>().Any(c => c.GetType() == type))
+                if (script.EndsWith("/"))
                 {
-                    holder.AddComponent(type);
+                    // Looking the child up makes it, with the script it is named after.
+                    prefab.transform.Find(script.TrimEnd('/'));
+                }
+                else
+                {
+                    prefab.AddComponent(typeof(Global).Assembly.GetType(script));
                 }
             }
+        }
+        if (path == "SubView/BuyPlane/BuyPlaneOverlayVC")
+        {
+            // A prefab saved inactive: its scripts wake when the code shows it.
+            prefab.SetActive(false);
         }
     }
 
     /// <summary>The prefab of the table that holds a component on a child of its own name, or null.</summary>
     static string PrefabHolding(string component)
     {
-        return prefabContent.Where(p => p.Value.Contains(component + "/" + component)).Select(p => p.Key).FirstOrDefault();
+        return prefabContent.Where(p => p.Value.Contains(component + "/")).Select(p => p.Key).FirstOrDefault();
     }
 
     /// <summary>
