@@ -1,6 +1,6 @@
-// Stand-in for the Vectrosity plug-in (lines drawn on a canvas of their own): each line keeps its name, points,
-// width, type and colour, and Draw places it on the shared canvas, which is made on first use (and again after it
-// is destroyed). Nothing is drawn.
+// Stand-in for the Vectrosity plug-in (lines drawn on a canvas of their own): each line keeps its name and colour,
+// and Draw places it on the shared canvas, which is made on first use (and again after it is destroyed). Nothing is
+// drawn.
 using UnityEngine;
 
 namespace Vectrosity
@@ -25,19 +25,12 @@ namespace Vectrosity
         }
 
         public readonly string name;
-        public readonly Vector2[] points;
-        public readonly float width;
-        public readonly LineType lineType;
         public Color color = Color.white;
         GameObject lineObject;
 
-        // The points are copied, as the caller goes on changing its array.
         public VectorLine(string name, Vector2[] points, Texture texture, float width, LineType lineType)
         {
             this.name = name;
-            this.points = (Vector2[])points.Clone();
-            this.width = width;
-            this.lineType = lineType;
         }
 
         public void SetColor(Color color)

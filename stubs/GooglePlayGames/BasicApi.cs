@@ -1,5 +1,6 @@
 // Stand-in for the Google Play Games plug-in (the part that is not in src/GooglePlayGames): the client interface
-// and configuration the client factory names, and the dummy client it gives in the editor, which signs no one in.
+// and configuration the client factory names, the dummy client it gives in the editor, which signs no one in, and
+// the plug-in's logger.
 using System;
 
 namespace GooglePlayGames.BasicApi
@@ -7,7 +8,6 @@ namespace GooglePlayGames.BasicApi
     public interface IPlayGamesClient
     {
         void Authenticate(Action<bool> callback);
-        bool IsAuthenticated();
         string GetUserId();
         void ShowLeaderboardUI();
     }
@@ -25,14 +25,9 @@ namespace GooglePlayGames.BasicApi
             callback(false);
         }
 
-        public bool IsAuthenticated()
-        {
-            return false;
-        }
-
         public string GetUserId()
         {
-            return "DummyID";
+            return string.Empty;
         }
 
         public void ShowLeaderboardUI()

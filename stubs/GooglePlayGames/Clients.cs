@@ -24,13 +24,11 @@ namespace GooglePlayGames.Native
 {
     public class NativeClient : IPlayGamesClient
     {
-        readonly PlayGamesClientConfiguration config;
         readonly Android.AndroidClient android;
         string user_id = string.Empty;
 
         public NativeClient(PlayGamesClientConfiguration config, Android.AndroidClient android)
         {
-            this.config = config;
             this.android = android;
         }
 
@@ -41,7 +39,7 @@ namespace GooglePlayGames.Native
             callback(IsAuthenticated());
         }
 
-        public bool IsAuthenticated()
+        bool IsAuthenticated()
         {
             return user_id.Length > 0;
         }

@@ -30,7 +30,7 @@ namespace GooglePlayGames
 
         public string GetUserId()
         {
-            return client.IsAuthenticated() ? client.GetUserId() : string.Empty;
+            return client.GetUserId();
         }
 
         public void ShowLeaderboardUI()
