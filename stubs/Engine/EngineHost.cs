@@ -158,7 +158,7 @@ namespace UnityEngine
             Resources.Clear();
             PlayerPrefs.Unload();
             EventSystems.EventSystem.current = null;
-            Input.mouseHeld = Input.mouseReleased = false;
+            Input.mouseHeld = Input.mouseDown = Input.mouseReleased = false;
         }
 
         // ---- objects and their lifecycle ----
