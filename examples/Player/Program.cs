@@ -244,7 +244,12 @@ public class Player
                 return true;
             }
             // The view is named after its first game script (UI components such as Text may stand before it).
-            string view = names.First(n => typeof(Global).Assembly.GetType(n) != null);
+            string view = names.FirstOrDefault(n => typeof(Global).Assembly.GetType(n) != null);
+            if (view == null)
+            {
+                output.WriteLine("usage: open COMPONENT... (one of them the game's)");
+                return true;
+            }
             string prefab = PrefabHolding(view);
             if (prefab != null)
             {
