@@ -42,11 +42,18 @@ public class GameMainObjectManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaves the map view for the airport view from a sub-view: the map and the sub-view are hidden.
+	/// Leaves the map view for the airport view from sub-views (a screen and the list under it, when
+	/// that is open): the map and the sub-views are hidden.
 	/// </summary>
-	public void SetGameMainObject(GameObject sub_view)
+	public void SetGameMainObject(params GameObject[] sub_views)
 	{
 		SetGameMainObject(false, false);
-		sub_view.SetActive(false);
+		foreach (GameObject sub_view in sub_views)
+		{
+			if (sub_view != null)
+			{
+				sub_view.SetActive(false);
+			}
+		}
 	}
 }

@@ -173,6 +173,13 @@ public class RouteJobsTests
             s.Do("send RouteManagement Left");
             Assert.Equal("City 300¹", Text("RouteManagement/textEndCity"));
             Assert.StartsWith("1 Company", Text("RouteManagement/textCompetitors"));
+
+            GameObject screen = Player.FindObject("RouteManagement").transform.parent.gameObject;
+            s.Do("send RouteManagement SelectStartAirport");
+            s.Player.Run(0.2);
+            Assert.Equal(s.Gl.Route[0, s.Gl.SelectedRoute].city[0], s.Gl.SelectedCityforAirport);
+            Assert.False(screen.activeSelf || SceneLoader.GameMainScene.gameObject.activeSelf);
+            Assert.True(SceneLoader.AirportScene.gameObject.activeSelf);
         }
     }
 
