@@ -554,7 +554,7 @@ public partial class Global : MonoBehaviour
 		}
 	}
 
-	static string LoadServerSetting(string name)
+	internal static string LoadServerSetting(string name)
 	{
 		Lang settings = new Lang("settings", "server");
 		return settings.getString(name);

@@ -37,7 +37,7 @@ namespace WELTAREL.Advertisement
         const int MaxGameNum = 100; // 最大广告数量
         const bool IsDebug = false;
         // The ad server's address: the "settings" resource (section "server", "ad_ip").
-        public static string ServerIP = new Etc.Classes.Lang.Lang("settings", "server").getString("ad_ip");
+        public static string ServerIP = Global.LoadServerSetting("ad_ip");
 
         int download_trial;
         string[] version_file_path;
