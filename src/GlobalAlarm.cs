@@ -1,4 +1,3 @@
-using UnityEngine;
 using Etc.Classes.Lang;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Game data of the plane screens: the plane catalogue's makers and seat rules (gamedata), and the
 /// purchase state that BuyPlane and LeasePlane hand on to the seat configuration and upgrade screens.

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Game data of the plane list and its sale screens (SellPlane, SetSellPrice, SetRenovation).
 /// </summary>
