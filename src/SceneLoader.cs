@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using GalroVo;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
+using Vectrosity;
 
 /// <summary>
 /// Scene loader. Holds shared references to scene objects.
