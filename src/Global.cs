@@ -90,7 +90,7 @@ public partial class Global : MonoBehaviour
 		public int landing_success;
 		public int landing_trial;
 
-		public int[] value_history = new int[HISTORY_NUM];
+		public long[] value_history = new long[HISTORY_NUM];
 		public int[] passenger_history = new int[HISTORY_NUM];
 		public int[] cargo_history = new int[HISTORY_NUM];
 

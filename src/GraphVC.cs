@@ -37,7 +37,7 @@ public class GraphVC : MonoBehaviour
             // oldest first. Company value is scaled by 1,000,000 and fuel price by 1,000 before it
             // is stored as a long.
             if (SceneLoader.gl.GraphIndex == 0)
-                SceneLoader.gl.GraphData[0, GraphDataNum - 1 - i] = (long)SceneLoader.gl.User.value_history[i] * 1000000;
+                SceneLoader.gl.GraphData[0, GraphDataNum - 1 - i] = SceneLoader.gl.User.value_history[i] * 1000000;
             else if (SceneLoader.gl.GraphIndex == 1)
                 SceneLoader.gl.GraphData[0, GraphDataNum - 1 - i] = SceneLoader.gl.User.passenger_history[i];
             else if (SceneLoader.gl.GraphIndex == 2)
