@@ -20,18 +20,6 @@ namespace GameServerStandIn
             s.Map("airport/build_airport_2.php", f => BuildAirport(s.World, f));
         }
 
-        static int Int(string[] f, int i)
-        {
-            int v;
-            return int.TryParse(LoginPaths.Field(f, i), out v) ? v : int.MinValue;
-        }
-
-        static Airport Find(World w, int city, int airport)
-        {
-            bool inRange = city >= 0 && city < World.CityCount && airport >= 0 && airport < World.AirportsPerCity;
-            return inRange ? w.GetAirport(city, airport) : null;
-        }
-
         // REQID` CITY` AIRPORT` NUM` COUNTER` OFFICE` WAREHOUSE` ID` PW. A negative NUM gives back unused owned
         // slots. Standard → SECONDS` request_ok (the slots come when the seconds are over); express → the slots at
         // once, CREDITS_CHARGED` request_ok (a Platinum player pays none). Too few free slots → USED` lack_of_slot.
@@ -42,8 +30,8 @@ namespace GameServerStandIn
             {
                 return LoginPaths.Mismatch;
             }
-            int city = Int(f, 1), airport = Int(f, 2), num = Int(f, 3);
-            Airport ap = Find(w, city, airport);
+            int city = LoginPaths.Int(f, 1), airport = LoginPaths.Int(f, 2), num = LoginPaths.Int(f, 3);
+            Airport ap = w.GetAirport(city, airport);
             if (ap == null || num == int.MinValue || num == 0)
             {
                 return Wrong;
@@ -72,17 +60,17 @@ namespace GameServerStandIn
 
             if (ua.OwnedSlot <= 0 && ua.Counter <= 0 && ua.Office <= 0 && ua.Warehouse <= 0)
             {
-                if (Int(f, 4) == 1)
+                if (LoginPaths.Int(f, 4) == 1)
                 {
                     ua.Counter = 1;
                     ua.CounterUsage = 0f;
                 }
-                if (Int(f, 5) == 1)
+                if (LoginPaths.Int(f, 5) == 1)
                 {
                     ua.Office = 1;
                     ua.OfficeUsage = 0f;
                 }
-                if (Int(f, 6) == 1)
+                if (LoginPaths.Int(f, 6) == 1)
                 {
                     ua.Warehouse = 1;
                 }
@@ -107,7 +95,7 @@ namespace GameServerStandIn
             {
                 return LoginPaths.Mismatch;
             }
-            int city = Int(f, 1), airport = Int(f, 2);
+            int city = LoginPaths.Int(f, 1), airport = LoginPaths.Int(f, 2);
             UserAirport ua = p.Airports.FirstOrDefault(a => a.City == city && a.Airport == airport && a.RequestSlot != 0);
             if (ua == null)
             {
@@ -127,11 +115,10 @@ namespace GameServerStandIn
             {
                 return LoginPaths.Mismatch;
             }
-            int city = Int(f, 1), airport = Int(f, 2);
+            int city = LoginPaths.Int(f, 1), airport = LoginPaths.Int(f, 2);
             string name = LoginPaths.Field(f, 3), code = LoginPaths.Field(f, 4);
             bool building = w.AllAirports().Any(a => a.Owner == p.Num && a.BuildTime > 0);
-            if (city < 0 || city >= World.CityCount || airport < 0 || airport >= World.AirportsPerCity
-                || name.Length < 4 || code.Length != 3 || !code.All(c => c >= 'A' && c <= 'Z' || c >= '0' && c <= '9')
+            if (!World.OnMap(city, airport) || name.Length < 4 || code.Length != 3 || !code.All(c => c >= 'A' && c <= 'Z' || c >= '0' && c <= '9')
                 || building || p.Cash < w.AirportBuildCost || p.Credit < w.AirportBuildCredit)
             {
                 return Wrong;

@@ -1,5 +1,4 @@
 // Stand-in for the game server: removing alarms (AlarmVC), and the seeded player's alarms and announcements.
-using System.Globalization;
 
 namespace GameServerStandIn
 {
@@ -14,12 +13,12 @@ namespace GameServerStandIn
         public static string RemoveAlarm(World w, string[] f)
         {
             Player p = LoginPaths.Auth(w, f, 1);
-            int idx;
             if (p == null)
             {
                 return LoginPaths.Mismatch;
             }
-            if (!int.TryParse(LoginPaths.Field(f, 0), NumberStyles.Integer, CultureInfo.InvariantCulture, out idx))
+            int idx = LoginPaths.Int(f, 0);
+            if (idx == int.MinValue)
             {
                 return "wrong_request";
             }

@@ -26,6 +26,13 @@ namespace GameServerStandIn
             return i < f.Length ? f[i] : "";
         }
 
+        // Field i as a number, or int.MinValue when it is none.
+        public static int Int(string[] f, int i)
+        {
+            int v;
+            return int.TryParse(Field(f, i), out v) ? v : int.MinValue;
+        }
+
         // The player named by fields at..at+1 (id, password), or null.
         public static Player Auth(World w, string[] f, int at)
         {

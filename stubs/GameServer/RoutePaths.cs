@@ -39,8 +39,8 @@ namespace GameServerStandIn
                 return LoginPaths.Mismatch;
             }
             Route r = Find(p, LoginPaths.Field(f, 0));
-            int favorite;
-            if (r == null || !int.TryParse(LoginPaths.Field(f, 1), out favorite) || favorite < 0 || favorite > 5)
+            int favorite = LoginPaths.Int(f, 1);
+            if (r == null || favorite < 0 || favorite > 5)
             {
                 return NoRoute;
             }
@@ -110,10 +110,8 @@ namespace GameServerStandIn
                 return LoginPaths.Mismatch;
             }
             Route r = Find(p, LoginPaths.Field(f, 0));
-            int city, airport;
-            if (r == null || !int.TryParse(LoginPaths.Field(f, 1), out city) || !r.City.Contains(city)
-                || !int.TryParse(LoginPaths.Field(f, 2), out airport) || airport < 0 || airport >= World.AirportsPerCity
-                || w.GetAirport(city, airport) == null)
+            int city = LoginPaths.Int(f, 1), airport = LoginPaths.Int(f, 2);
+            if (r == null || !r.City.Contains(city) || w.GetAirport(city, airport) == null)
             {
                 return NoRoute;
             }

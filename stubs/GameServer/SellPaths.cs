@@ -71,8 +71,8 @@ namespace GameServerStandIn
             {
                 return NoPlane;
             }
-            int price;
-            if (!int.TryParse(LoginPaths.Field(f, 1), out price) || price < (int)(a.Value * 0.6) || price > (int)(a.Value * 0.8)
+            int price = LoginPaths.Int(f, 1);
+            if (price < (int)(a.Value * 0.6) || price > (int)(a.Value * 0.8)
                 || a.LifetimeLeft < 36 || a.LifetimeLeft > 180)
             {
                 return WrongRequest;

@@ -30,7 +30,7 @@ namespace GameServerStandIn
             {
                 return LoginPaths.Mismatch;
             }
-            Airport a = w.GetAirport(int.Parse(LoginPaths.Field(f, 0)), int.Parse(LoginPaths.Field(f, 1)));
+            Airport a = w.GetAirport(LoginPaths.Int(f, 0), LoginPaths.Int(f, 1));
             if (a == null)
             {
                 return "no_airport";

@@ -127,9 +127,15 @@ namespace GameServerStandIn
 
         // ---- airports ---------------------------------------------------------------------
 
+        public static bool OnMap(int city, int airport)
+        {
+            return city >= 0 && city < CityCount && airport >= 0 && airport < AirportsPerCity;
+        }
+
+        // The airport at that site, or null (none built there, or no such site).
         public Airport GetAirport(int city, int airport)
         {
-            return Airports[city, airport];
+            return OnMap(city, airport) ? Airports[city, airport] : null;
         }
 
         public IEnumerable<Airport> AllAirports()
