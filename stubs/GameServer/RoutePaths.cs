@@ -133,7 +133,8 @@ namespace GameServerStandIn
     {
         // More routes for the seeded player, so that every list type and sort has rows: a cargo route opened
         // this turn and a cargo route with no plane, a stop-over route in two legs, and a route code-shared with
-        // a rival that flies it too; the second route is a favourite.
+        // a rival that flies it too; the second route is a favourite. The player holds the slots they use at the far
+        // ends' airports (the hub's 36 cover its 35).
         private void SeedRoute()
         {
             Player p = FindByNickname(SeedNickname);
@@ -162,6 +163,10 @@ namespace GameServerStandIn
             SetFigures(leg2, 79, 77, -150000);
             SetFigures(shared, 88, 91, 400000);
             p.Routes.AddRange(new[] { cargo, cargoNoPlane, leg1, leg2, shared });
+            p.Airports.Add(NewUserAirport(200, 0, 6, 0, 0, 0, 0));
+            p.Airports.Add(NewUserAirport(150, 0, 26, 1, 0, 0, 0));
+            p.Airports.Add(NewUserAirport(28, 0, 13, 1, 0, 0, 0));
+            p.Airports.Add(NewUserAirport(121, 0, 4, 1, 0, 0, 0));
 
             RivalRoutes.Add(new RivalRoute { City0 = SeedHub, City1 = 121, Classify = 0, Schedule = 5 });
         }

@@ -17,7 +17,6 @@ namespace GameServerStandIn
 
         private void Seed()
         {
-            NextTurnOverTime = ToLong(Clock().AddMinutes(TurnMinutes));
             SeedCities();
             SeedPlaneModels();
             SeedRivals();
@@ -194,7 +193,7 @@ namespace GameServerStandIn
                 p.CargoHistory[j] = 800 - 20 * j;
             }
 
-            p.Airports.Add(NewUserAirport(SeedHub, 0, 20, 2, 1, 1, 1));
+            p.Airports.Add(NewUserAirport(SeedHub, 0, 36, 2, 1, 1, 1));
             p.Airports.Add(NewUserAirport(45, 0, 10, 1, 0, 0, 0));
             p.Airports.Add(NewUserAirport(300, 0, 8, 1, 0, 0, 0));
             p.Airports.Add(NewUserAirport(SeedHub, 1, 10, 1, 1, 0, 1));

@@ -94,7 +94,7 @@ public class StartJobsTests
             Assert.Equal(24, s.Gl.TurnNum);
             Assert.Equal(7, s.Gl.PlaneNum[0]);
             Assert.Equal(7, s.Gl.RouteNum[0]);
-            Assert.Equal(20, s.Gl.UserAirport[120, 0].owned_slot);
+            Assert.Equal(36, s.Gl.UserAirport[120, 0].owned_slot);
 
             long time = s.Gl.CurrentTime;
             s.Player.Run(2.2);
