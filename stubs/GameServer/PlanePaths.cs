@@ -60,7 +60,7 @@ namespace GameServerStandIn
             };
             for (int i = 0; i < inService + onOrder; i++)
             {
-                Plane plane = NewPlane(i + 1, 12, 40000000, 200, 0.82f, 5000, 3.0f, new[] { 150, 0, 0 }, new[] { 31, 0, 0 }, -1);
+                Plane plane = NewPlane(i + 1, 12, 40000000, 200, 850f, 5000, 3.0f, new[] { 150, 0, 0 }, new[] { 31, 0, 0 }, -1);
                 if (i >= inService)
                 {
                     plane.OrderStatus = 1;
