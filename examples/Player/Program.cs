@@ -318,7 +318,7 @@ public class Player
                 break;
             case "click":
                 Button button = target.GetComponents<Button>().FirstOrDefault();
-                if (button == null || !button.interactable || !target.activeInHierarchy)
+                if (button == null || !button.enabled || !button.interactable || !target.activeInHierarchy)
                 {
                     output.WriteLine("no button to click at " + words[1]);
                 }
@@ -418,18 +418,22 @@ public class Player
         return (object)FindObject(text) ?? text;
     }
 
-    /// <summary>Prints the texts under an object (or the active scene's) and any open message box.</summary>
+    /// <summary>Prints the texts under an object (or the active scene's), or whether an object without text is shown, and
+    /// any open message box.</summary>
     void Show(GameObject target)
     {
         IEnumerable<GameObject> roots = target != null ? new[] { target } : EngineHost.AllObjects.Where(o => o.transform.parent == null && o.activeInHierarchy);
         foreach (GameObject root in roots)
         {
-            foreach (Text text in root.GetComponentsInChildren<Text>())
+            Text[] texts = root.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)).ToArray();
+            foreach (Text text in texts)
             {
-                if (!string.IsNullOrEmpty(text.text))
-                {
-                    output.WriteLine(string.Format("{0}: {1}", PathOf(text.transform), text.text));
-                }
+                output.WriteLine(string.Format("{0}: {1}", PathOf(text.transform), text.text));
+            }
+            if (target != null && texts.Length == 0)
+            {
+                // An object with no text (a mark, an icon): whether the screen shows it.
+                output.WriteLine(string.Format("{0}: {1}", PathOf(target.transform), target.activeInHierarchy ? "shown" : "hidden"));
             }
         }
         foreach (MessageBox box in EngineHost.AllObjects.SelectMany(o => o.GetComponents<MessageBox>()))

@@ -48,7 +48,7 @@ namespace GameServerStandIn
 
     public partial class World
     {
-        // The seeded player's three finished games.
+        // The seeded player's three finished games, and Hangar's twenty.
         private void SeedHistory()
         {
             List<FinishedGame> history = FindById(SeedId).FinishHistory;
@@ -58,6 +58,14 @@ namespace GameServerStandIn
                 PlaneNum = 42, RouteNum = 35, Point = 450, Date = 20251215093000L });
             history.Add(new FinishedGame { Channel = 2, CompanyName = "Tester Air", Rank = 1, Value = 9700000000L,
                 PlaneNum = 77, RouteNum = 60, Point = 1000, Date = 20260610180000L });
+
+            // "Hangar" finished more games than the list has rows.
+            for (int i = 1; i <= 20; i++)
+            {
+                FindById("1000000902").FinishHistory.Add(new FinishedGame { Channel = i, CompanyName = "Hangar Air " + i,
+                    Rank = i, Value = 100000000L * i, PlaneNum = 10 + i, RouteNum = 5 + i, Point = 10 * i,
+                    Date = 20240101120000L + 1000000L * i });
+            }
         }
     }
 }

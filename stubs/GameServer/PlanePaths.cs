@@ -44,9 +44,10 @@ namespace GameServerStandIn
             // "Fleet": all order slots busy, credit for one more slot only.
             Player fleet = AddFleetPlayer("1000000901", "Fleet", 4, 4);
             fleet.OrderPlaneMax = 3;
-            // "Hangar": more than 50 idle planes. "Lessor": a small fleet that may lease.
+            // "Hangar": more than 50 idle planes. "Lessor": a small fleet that may lease, with a company value under
+            // the bar of level 2, so its turn-over brings no level-up.
             AddFleetPlayer("1000000902", "Hangar", 52, 0);
-            AddFleetPlayer("1000000903", "Lessor", 5, 0);
+            AddFleetPlayer("1000000903", "Lessor", 5, 0).CompanyValue = 350000;
         }
 
         // A player with a company at the seeded hub: idle planes of model 12 in service, then planes on

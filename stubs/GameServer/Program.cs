@@ -1,5 +1,5 @@
 // Stand-in for the game server: the command line.
-//   dotnet run --project stubs/GameServer -- [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--turn-over SECONDS]
+//   dotnet run --project stubs/GameServer -- [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--turn-over SECONDS] [--turn N]
 // Runs until killed or Ctrl-C.
 using System;
 using System.Globalization;
@@ -15,6 +15,7 @@ namespace GameServerStandIn
             string version = "1.7.2";
             long maintenance = 0;
             int turnOver = World.FirstTurnOverSeconds;
+            int turn = -1;
             try
             {
                 for (int i = 0; i < args.Length; i++)
@@ -33,6 +34,9 @@ namespace GameServerStandIn
                         case "--turn-over":
                             turnOver = int.Parse(args[++i], CultureInfo.InvariantCulture);
                             break;
+                        case "--turn":
+                            turn = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                            break;
                         default:
                             throw new ArgumentException("unknown option " + args[i]);
                     }
@@ -41,7 +45,7 @@ namespace GameServerStandIn
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
             {
                 Console.Error.WriteLine(e.Message);
-                Console.Error.WriteLine("usage: GameServer [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--turn-over SECONDS]");
+                Console.Error.WriteLine("usage: GameServer [--port N] [--version V] [--maintenance YYYYMMDDhhmmss] [--turn-over SECONDS] [--turn N]");
                 return 2;
             }
 
@@ -49,6 +53,10 @@ namespace GameServerStandIn
             server.Version = version;
             server.MaintenanceTime = maintenance;
             server.World.NextTurnOverTime = World.ToLong(server.World.Clock().AddSeconds(turnOver));
+            if (turn >= 0)
+            {
+                server.World.TurnNum = turn;
+            }
             server.Start();
             Console.WriteLine("Game server stand-in listening on " + server.Url);
             Console.WriteLine("Seeded player: nickname " + World.SeedNickname + ", id " + World.SeedId

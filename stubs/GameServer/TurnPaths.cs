@@ -86,6 +86,15 @@ namespace GameServerStandIn
             {
                 TurnNum++;
                 NextTurnOverTime = ToLong(Clock().AddMinutes(TurnMinutes));
+                if (EndTurnNum == 720)
+                {
+                    // A 720-turn world's turn grants the daily credit (the one that closing the turn-over result adds).
+                    foreach (Player p in Players.FindAll(q => q.DailyCredit == 1))
+                    {
+                        p.DailyCredit = 0;
+                        p.Credit += 1;
+                    }
+                }
             }
             foreach (Player p in Players)
             {

@@ -23,13 +23,13 @@ namespace GameServerStandIn
             SeedPlayer();
             SeedShared();
             SeedFuel();
-            SeedHistory();
             SeedAlarm();
             SeedSocial();
             SeedAirport();
             SeedRoute();
             SeedTurn();
             SeedPlane();
+            SeedHistory();
         }
 
         private void SeedCities()
@@ -155,7 +155,7 @@ namespace GameServerStandIn
                 Id = SeedId, Password = SeedPassword, Nickname = SeedNickname, Channel = SeedChannel,
                 CompanyName = "Tester Air", LogoIndex = 1, HubCity = SeedHub, TutorialDone = 1, Level = 2,
                 Credit = 100, Cash = 500000000, CompanyValue = 650000000, AirportValue = 50000000,
-                Depreciation = 1500000, LoginTurnNumBit = TurnNum, LoginBit = 1000000000L,
+                Depreciation = 1500000, LoginTurnNumBit = TurnNum, LoginBit = 1000000000L, AlarmMail = 1, AllianceMail = 2,
             };
             int[] colors = { 0xFFFFFF, 0x2060C0, 0x2060C0, 0xFFFFFF, 0xC02020, 0x808080, 0xFFFFFF, 0x202020 };
             for (int j = 0; j < 8; j++)

@@ -59,25 +59,44 @@ public class TurnJobsTests
     }
 
     [Fact]
-    public void AtTheWorldsTurnOverTheClockAsksTheTurnDownloadsAgainAndShowsTheResult()
+    public void AtTheWorldsLastTurnOverTheClockDownloadsAgainShowsTheResultThenTheEndingAndKeepsTheDailyCredit()
     {
-        using (Session s = InGame(s0 => s0.Server.World.NextTurnOverTime = InSeconds(s0.Server.World, 10)))
+        using (Session s = InGame(s0 =>
+        {
+            s0.Server.World.TurnNum = 719;
+            s0.Server.World.NextTurnOverTime = InSeconds(s0.Server.World, 10);
+        }))
         {
             Timer("turn_over_time_offset").SetValue(Manager, 2);
-            Assert.Equal("1962.1", Text("MoneyVC/date"));
+            Assert.Equal("2019.12", Text("MoneyVC/date"));
 
-            s.Until(() => Player.FindObject("TurnOverVC(Clone)") != null && s.Gl.TurnNum == 25);
+            s.Until(() => Player.FindObject("TurnOverVC(Clone)") != null && s.Gl.TurnNum == 720);
             s.Player.Run(0.3);
-            Assert.Equal(25, s.Server.World.TurnNum);
-            Assert.Contains("get_turn.php: 1000000001 | abcdefgh12 => 25` ", s.ServerLog);
+            Assert.Contains("get_turn.php: 1000000001 | abcdefgh12 => 720` ", s.ServerLog);
             Assert.Equal(2, Count(s.ServerLog, "load_user_data7.php"));
-            Assert.Equal("1962.2", Text("MoneyVC/date"));
-            Assert.Equal("2", Text("TurnOverVC(Clone)/text_date_1"));
+            Assert.Equal("2020.1", Text("MoneyVC/date"));
+            Assert.Equal("1", Text("TurnOverVC(Clone)/text_date_1"));
+            Assert.Equal("End Turn", Text("TurnOverVC(Clone)/text_left_turn"));
+            Assert.Equal("101", Text("MoneyVC/credit"));
 
             long time = s.Gl.CurrentTime;
             s.Player.Run(2.2);
             Assert.True(s.Gl.CurrentTime > time);
             Assert.Equal(1, Count(s.Screen.ToString(), "[scene] GameMain"));
+
+            s.Do("send TurnOverVC(Clone) OnTouchDestroy");
+            s.Until(() => Player.FindObject("EndingVC(Clone)") != null);
+            Assert.DoesNotContain("company_level_up", s.ServerLog);
+            Assert.Equal(1, PlayerPrefs.GetInt("CHECK_ENDING"));
+            Assert.Equal("101", Text("MoneyVC/credit"));
+
+            int versions = Count(s.ServerLog, "check_version.php");
+            s.Do("send GameManager logOut");
+            s.Until(() => Count(s.ServerLog, "check_version.php") > versions);
+            s.Player.Run(0.3);
+            s.LogInDev();
+            s.Player.Run(0.3);
+            Assert.Equal("101", Text("MoneyVC/credit"));
         }
     }
 
@@ -185,7 +204,7 @@ public class TurnJobsTests
     [Fact]
     public void TheMailCheckSetsTheNewMailMarks()
     {
-        using (Session s = InGame())
+        using (Session s = InGame(s0 => s0.Tester.AlarmMail = s0.Tester.AllianceMail = 0))
         {
             Assert.False(Player.FindObject("MoneyVC/new_mail_mark").activeSelf);
             s.Tester.AllianceMail = 2;
