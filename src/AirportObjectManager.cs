@@ -13,14 +13,6 @@ public class AirportObjectManager : BaseObject
 		SceneLoader.AirportScene = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.AirportScene == this)
-		{
-			SceneLoader.AirportScene = null;
-		}
-	}
-
 	void Start()
 	{
 		// The interface of the view is the AirportUIManager on the object tagged "UICanvas".

@@ -14,14 +14,6 @@ public class BaseObject : MonoBehaviour
 	protected virtual void Awake()
 	{
 		ij = SceneLoader.gl;
-		if (ij == null)
-		{
-			GameObject global = GameObject.FindWithTag("Global");
-			if (global != null)
-			{
-				ij = global.GetComponent<Global>();
-			}
-		}
 	}
 
 	//==========================================================================================

@@ -14,14 +14,6 @@ public class CameraManager : BaseObject
 		SceneLoader.Cmgr = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.Cmgr == this)
-		{
-			SceneLoader.Cmgr = null;
-		}
-	}
-
 	void Start()
 	{
 		SetCityLabel();

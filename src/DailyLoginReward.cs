@@ -14,14 +14,6 @@ public class DailyLoginReward : BaseObject
 		SceneLoader.iDailyLoginRewardVC = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.iDailyLoginRewardVC == this)
-		{
-			SceneLoader.iDailyLoginRewardVC = null;
-		}
-	}
-
 	void Start()
 	{
 		for (int i = 0; i < day_check.Length && i < ij.DailyLoginCheck.Length; i++)

@@ -22,14 +22,6 @@ public class GameCenterMgr : MonoBehaviour
 		Global.SocialID = success ? PlayGamesPlatform.Instance.GetUserId() : string.Empty;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.gameCenterMgr == this)
-		{
-			SceneLoader.gameCenterMgr = null;
-		}
-	}
-
 	void ShowLeaderboard()
 	{
 		PlayGamesPlatform.Instance.ShowLeaderboardUI();

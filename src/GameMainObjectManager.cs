@@ -15,14 +15,6 @@ public class GameMainObjectManager : MonoBehaviour
 		SceneLoader.GameMainScene = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.GameMainScene == this)
-		{
-			SceneLoader.GameMainScene = null;
-		}
-	}
-
 	/// <summary>
 	/// Shows or hides the map view and its interface.
 	/// </summary>

@@ -20,7 +20,7 @@ public partial class Global : MonoBehaviour
 	// Id of the signed-in social account, empty when not signed in.
 	public static string SocialID = string.Empty;
 
-	static int request_id = (int)(DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond % 1000000000);
+	static int request_id;
 
 	public enum VIP
 	{
@@ -494,12 +494,6 @@ public partial class Global : MonoBehaviour
 	//==========================================================================================
 	void Awake()
 	{
-		if (SceneLoader.gl != null && SceneLoader.gl != this)
-		{
-			Destroy(gameObject);
-			return;
-		}
-
 		SceneLoader.gl = this;
 		DontDestroyOnLoad(gameObject);
 
@@ -512,14 +506,6 @@ public partial class Global : MonoBehaviour
 		LoadAlarmContent();
 
 		InitGameData();
-	}
-
-	void OnDestroy()
-	{
-		if (SceneLoader.gl == this)
-		{
-			SceneLoader.gl = null;
-		}
 	}
 
 	/// <summary>
@@ -561,8 +547,7 @@ public partial class Global : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A request id for the server: increasing, seeded from the clock so a restarted client does not
-	/// repeat the ids of the last run.
+	/// A request id for the server: a counter.
 	/// </summary>
 	public static int GetRequestID()
 	{

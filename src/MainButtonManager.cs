@@ -22,14 +22,6 @@ public class MainButtonManager : BaseObject
 		SceneLoader.MainButtonMgr = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.MainButtonMgr == this)
-		{
-			SceneLoader.MainButtonMgr = null;
-		}
-	}
-
 	void Start()
 	{
 		OnTouchButton(-1);

@@ -22,7 +22,6 @@ public class MessageBox : MonoBehaviour
 
 	BaseObject opener;
 	int close_arg;
-	bool closed;
 
 	public void Init(BaseObject _opener, int _type, int _index, string _message, int _close_arg)
 	{
@@ -61,27 +60,18 @@ public class MessageBox : MonoBehaviour
 		close(OK);
 	}
 
-	/// <summary>
-	/// Yes on a box without a question is the same as OK.
-	/// </summary>
 	public void OnYes()
 	{
-		close(type == 3 ? YES : OK);
+		close(YES);
 	}
 
 	public void OnNo()
 	{
-		close(type == 3 ? NO : OK);
+		close(NO);
 	}
 
 	void close(int answer)
 	{
-		if (closed)
-		{
-			return;
-		}
-		closed = true;
-
 		Destroy(gameObject);
 
 		if (opener != null)

@@ -23,14 +23,6 @@ public class MoneyVC : BaseObject
 		SceneLoader.MoneyVCmgr = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.MoneyVCmgr == this)
-		{
-			SceneLoader.MoneyVCmgr = null;
-		}
-	}
-
 	void Start()
 	{
 		isOptionShow = false;

@@ -15,14 +15,6 @@ public class News : BaseObject
 		SceneLoader.iNewsVC = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.iNewsVC == this)
-		{
-			SceneLoader.iNewsVC = null;
-		}
-	}
-
 	void Start()
 	{
 		StringBuilder text = new StringBuilder();

@@ -30,14 +30,6 @@ public class PlanetManager : BaseObject
 		SceneLoader.Pmgr = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.Pmgr == this)
-		{
-			SceneLoader.Pmgr = null;
-		}
-	}
-
 	void Start()
 	{
 		city_info.SetActive(ij.CityInfoOn);

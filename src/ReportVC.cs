@@ -16,14 +16,6 @@ public class ReportVC : BaseObject
 		SceneLoader.iReportVC = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.iReportVC == this)
-		{
-			SceneLoader.iReportVC = null;
-		}
-	}
-
 	void Start()
 	{
 		updateView();

@@ -13,14 +13,6 @@ public class Tutorial : BaseObject
 		SceneLoader.tutorialMgr = this;
 	}
 
-	void OnDestroy()
-	{
-		if (SceneLoader.tutorialMgr == this)
-		{
-			SceneLoader.tutorialMgr = null;
-		}
-	}
-
 	void Start()
 	{
 		updateStep();

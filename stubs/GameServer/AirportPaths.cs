@@ -10,38 +10,32 @@ namespace GameServerStandIn
     {
         public const string RequestOk = "request_ok";
         public const string LackOfSlot = "lack_of_slot";
-        public const string Wrong = "wrong_request";
 
         public static void Register(GameServer s)
         {
-            s.Map("airport/request_slot_3.php", f => RequestSlot(s.World, f, false));
-            s.Map("airport/request_slot_express_4.php", f => RequestSlot(s.World, f, true));
-            s.Map("airport/request_cancel_slot_1.php", f => CancelSlot(s.World, f));
-            s.Map("airport/build_airport_2.php", f => BuildAirport(s.World, f));
+            s.Map("airport/request_slot_3.php", LoginPaths.Authed(s, 7, (p, f) => RequestSlot(s.World, p, f, false)));
+            s.Map("airport/request_slot_express_4.php", LoginPaths.Authed(s, 7, (p, f) => RequestSlot(s.World, p, f, true)));
+            s.Map("airport/request_cancel_slot_1.php", LoginPaths.Authed(s, 3, (p, f) => CancelSlot(s.World, p, f)));
+            s.Map("airport/build_airport_2.php", LoginPaths.Authed(s, 5, (p, f) => BuildAirport(s.World, p, f)));
         }
 
         // REQID` CITY` AIRPORT` NUM` COUNTER` OFFICE` WAREHOUSE` ID` PW. A negative NUM gives back unused owned
         // slots. Standard → SECONDS` request_ok (the slots come when the seconds are over); express → the slots at
         // once, CREDITS_CHARGED` request_ok (a Platinum player pays none). Too few free slots → USED` lack_of_slot.
-        public static string RequestSlot(World w, string[] f, bool express)
+        public static string RequestSlot(World w, Player p, string[] f, bool express)
         {
-            Player p = LoginPaths.Auth(w, f, 7);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             int city = LoginPaths.Int(f, 1), airport = LoginPaths.Int(f, 2), num = LoginPaths.Int(f, 3);
             Airport ap = w.GetAirport(city, airport);
             if (ap == null || num == int.MinValue || num == 0)
             {
-                return Wrong;
+                return LoginPaths.WrongRequest;
             }
             UserAirport ua = p.Airports.FirstOrDefault(a => a.City == city && a.Airport == airport)
                 ?? new UserAirport { City = city, Airport = airport };
             bool linesBusy = p.Airports.Count(a => a.RequestTime != 0) >= p.RequestSlotMax;
             if (ua.RequestSlot != 0 || (!express && linesBusy) || ua.OwnedSlot + num < World.UsedSlot(p, city, airport))
             {
-                return Wrong;
+                return LoginPaths.WrongRequest;
             }
             int used = w.UsedSlot(ap);
             if (num > ap.TotalSlot - used)
@@ -88,18 +82,13 @@ namespace GameServerStandIn
         }
 
         // REQID` CITY` AIRPORT` ID` PW → request_cancel_ok, the pending request dropped.
-        public static string CancelSlot(World w, string[] f)
+        public static string CancelSlot(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 3);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             int city = LoginPaths.Int(f, 1), airport = LoginPaths.Int(f, 2);
             UserAirport ua = p.Airports.FirstOrDefault(a => a.City == city && a.Airport == airport && a.RequestSlot != 0);
             if (ua == null)
             {
-                return Wrong;
+                return LoginPaths.WrongRequest;
             }
             ua.RequestSlot = 0;
             ua.RequestTime = 0;
@@ -108,20 +97,15 @@ namespace GameServerStandIn
 
         // REQID` CITY` AIRPORT` NAME` CODE` ID` PW → SECONDS` build_airport_ok, cash and credit paid; an airport
         // already on the site → existing_airport; a code another airport has → existing_airport_code.
-        public static string BuildAirport(World w, string[] f)
+        public static string BuildAirport(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 5);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             int city = LoginPaths.Int(f, 1), airport = LoginPaths.Int(f, 2);
             string name = LoginPaths.Field(f, 3), code = LoginPaths.Field(f, 4);
             bool building = w.AllAirports().Any(a => a.Owner == p.Num && a.BuildTime > 0);
             if (!World.OnMap(city, airport) || name.Length < 4 || code.Length != 3 || !code.All(c => c >= 'A' && c <= 'Z' || c >= '0' && c <= '9')
                 || building || p.Cash < w.AirportBuildCost || p.Credit < w.AirportBuildCredit)
             {
-                return Wrong;
+                return LoginPaths.WrongRequest;
             }
             if (w.GetAirport(city, airport) != null)
             {

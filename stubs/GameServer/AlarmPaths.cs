@@ -6,21 +6,16 @@ namespace GameServerStandIn
     {
         public static void Register(GameServer s)
         {
-            s.Map("info/remove_alarm.php", f => RemoveAlarm(s.World, f));
+            s.Map("info/remove_alarm.php", LoginPaths.Authed(s, 1, (p, f) => RemoveAlarm(s.World, p, f)));
         }
 
         // ALARM_IDX` ID` PW → remove_alarm_ok; -1 removes all; an unknown alarm → no_alarm.
-        public static string RemoveAlarm(World w, string[] f)
+        public static string RemoveAlarm(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 1);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             int idx = LoginPaths.Int(f, 0);
             if (idx == int.MinValue)
             {
-                return "wrong_request";
+                return LoginPaths.WrongRequest;
             }
             if (idx == -1)
             {

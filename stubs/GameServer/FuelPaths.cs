@@ -13,22 +13,17 @@ namespace GameServerStandIn
 
         public static void Register(GameServer s)
         {
-            s.Map("invest/trade_fuel_1.php", f => TradeFuel(s.World, f));
+            s.Map("invest/trade_fuel_1.php", LoginPaths.Authed(s, 3, (p, f) => TradeFuel(s.World, p, f)));
         }
 
         // REQID` AMOUNT` 1 (buy) or 0 (sell)` ID` PW → trade_fuel_ok; lack_of_cash or lack_of_tank when
         // buying, lack_of_fuel when selling.
-        public static string TradeFuel(World w, string[] f)
+        public static string TradeFuel(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 3);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             long n;
             if (!long.TryParse(LoginPaths.Field(f, 1), out n) || n <= 0)
             {
-                return "wrong_request";
+                return LoginPaths.WrongRequest;
             }
             float price = p.History.Count > 0 ? p.History[0].FuelPrice : 0f;
             if (LoginPaths.Field(f, 2) == "1")

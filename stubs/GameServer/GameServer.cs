@@ -51,10 +51,6 @@ namespace GameServerStandIn
             PlanePaths.Register(this);
         }
 
-        public GameServer() : this(8284)
-        {
-        }
-
         public int Port { get; private set; }
 
         public string Url
@@ -99,7 +95,6 @@ namespace GameServerStandIn
         {
             listener = new HttpListener();
             listener.Prefixes.Add(Url);
-            listener.Prefixes.Add("http://localhost:" + Port + "/");
             listener.Start();
             loop = new Thread(Listen) { IsBackground = true, Name = "GameServer" };
             loop.Start();
@@ -157,8 +152,7 @@ namespace GameServerStandIn
             {
                 if (pair.StartsWith("ato=", StringComparison.Ordinal))
                 {
-                    // Base64 has no '%'; unescape in case a client did escape it, but keep '+' as is.
-                    string value = Uri.UnescapeDataString(pair.Substring(4));
+                    string value = pair.Substring(4);
                     return value.Length == 0 ? "" : ElneZa.Decode(value);
                 }
             }
@@ -212,11 +206,6 @@ namespace GameServerStandIn
                     status = 404;
                     reply = UnknownRequest;
                 }
-            }
-            catch (FormatException)
-            {
-                status = 400;
-                reply = "bad_request";
             }
             catch (Exception e)
             {

@@ -26,17 +26,12 @@ namespace GameServerStandIn
     {
         public static void Register(GameServer s)
         {
-            s.Map("info/get_finish_history.php", f => GetFinishHistory(s.World, f));
+            s.Map("info/get_finish_history.php", LoginPaths.Authed(s, 0, (p, f) => GetFinishHistory(s.World, p, f)));
         }
 
         // ID` PW → N` N x (CHANNEL` COMPANY` RANK` VALUE` PLANES` ROUTES` POINT` DATE)` get_finish_history_ok
-        public static string GetFinishHistory(World w, string[] f)
+        public static string GetFinishHistory(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 0);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             Reply r = new Reply().Add(p.FinishHistory.Count);
             foreach (FinishedGame g in p.FinishHistory)
             {

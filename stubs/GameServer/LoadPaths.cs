@@ -12,19 +12,13 @@ namespace GameServerStandIn
 
         public static void Register(GameServer s)
         {
-            s.Map("login/load_user_data1_7.php", f => Load(s, f, Load1));
-            s.Map("login/load_user_data2_a.php", f => Load(s, f, Load2));
-            s.Map("login/load_user_data3_1.php", f => Load(s, f, Load3));
-            s.Map("login/load_user_data4_1.php", f => Load(s, f, Load4));
-            s.Map("login/load_user_data5_1.php", f => Load(s, f, Load5));
-            s.Map("login/load_user_data6_1.php", f => Load(s, f, Load6));
-            s.Map("login/load_user_data7.php", f => Load(s, f, Load7));
-        }
-
-        private static string Load(GameServer s, string[] f, Func<World, Player, string> build)
-        {
-            Player p = LoginPaths.Auth(s.World, f, 0);
-            return p == null ? LoginPaths.Mismatch : build(s.World, p);
+            s.Map("login/load_user_data1_7.php", LoginPaths.Authed(s, 0, (p, f) => Load1(s.World, p)));
+            s.Map("login/load_user_data2_a.php", LoginPaths.Authed(s, 0, (p, f) => Load2(s.World, p)));
+            s.Map("login/load_user_data3_1.php", LoginPaths.Authed(s, 0, (p, f) => Load3(s.World, p)));
+            s.Map("login/load_user_data4_1.php", LoginPaths.Authed(s, 0, (p, f) => Load4(s.World, p)));
+            s.Map("login/load_user_data5_1.php", LoginPaths.Authed(s, 0, (p, f) => Load5(s.World, p)));
+            s.Map("login/load_user_data6_1.php", LoginPaths.Authed(s, 0, (p, f) => Load6(s.World, p)));
+            s.Map("login/load_user_data7.php", LoginPaths.Authed(s, 0, (p, f) => Load7(s.World, p)));
         }
 
         // 298 + 5N fields: the company, finances, history and game rules.
@@ -136,7 +130,7 @@ namespace GameServerStandIn
                 r.Add(c.Exist, c.Business, c.Touristic, c.Demand);
             }
 
-            // The client reads at most 30 news and 50 alarms and would misread more (notes, slip 4).
+            // The client reads at most 30 news and 50 alarms and would misread more.
             List<NewsItem> news = w.News.GetRange(0, Math.Min(30, w.News.Count));
             r.Add(news.Count);
             foreach (NewsItem a in news)

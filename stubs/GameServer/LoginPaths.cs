@@ -1,12 +1,14 @@
 // Stand-in for the game server: version check, register, log in, clock, turn and mail polls.
 // Each handler gets the decoded request fields and returns the reply the client parses
 // (GameManager.cs / TitleManager.cs).
+using System;
 
 namespace GameServerStandIn
 {
     public static class LoginPaths
     {
         public const string Mismatch = "userinfo_mismatch";
+        public const string WrongRequest = "wrong_request";
 
         public static void Register(GameServer s)
         {
@@ -15,9 +17,9 @@ namespace GameServerStandIn
             s.Map("initial_set/register_user_1.php", f => RegisterUser(s.World, f));
             s.Map("login/login_dev.php", f => LoginDev(s.World, f));
             s.Map("login/check_login_1.php", f => CheckLogin(s, f));
-            s.Map("login/get_server_time.php", f => GetServerTime(s.World, f));
-            s.Map("info/get_turn.php", f => GetTurn(s.World, f));
-            s.Map("message/check_message.php", f => CheckMessage(s, f));
+            s.Map("login/get_server_time.php", Authed(s, 0, (p, f) => GetServerTime(s.World, p, f)));
+            s.Map("info/get_turn.php", Authed(s, 0, (p, f) => GetTurn(s.World, p, f)));
+            s.Map("message/check_message.php", Authed(s, 0, (p, f) => CheckMessage(s, p, f)));
         }
 
         // Field i, or "" when the request is short.
@@ -39,6 +41,17 @@ namespace GameServerStandIn
             return w.Authenticate(Field(f, at), Field(f, at + 1));
         }
 
+        // The handler of a path whose fields at..at+1 name the player: userinfo_mismatch when they name none, else
+        // the handler's reply for that player.
+        public static Func<string[], string> Authed(GameServer s, int at, Func<Player, string[], string> handler)
+        {
+            return f =>
+            {
+                Player p = Auth(s.World, f, at);
+                return p == null ? Mismatch : handler(p, f);
+            };
+        }
+
         // (empty) → VERSION` MAINTENANCE_TIME
         public static string CheckVersion(GameServer s)
         {
@@ -55,18 +68,13 @@ namespace GameServerStandIn
         // PW` NICKNAME` 1` SOCIAL` TOKEN → NEWID` register_ok, or used_nickname.
         public static string RegisterUser(World w, string[] f)
         {
-            string password = Field(f, 0);
             string nickname = Field(f, 1);
-            if (password.Length != 10 || nickname.Trim().Length == 0 || nickname.Length > 20 || nickname.Contains("`"))
-            {
-                return "wrong_request";
-            }
             if (w.IsNicknameTaken(nickname))
             {
                 return "used_nickname";
             }
             string social = Field(f, 3) == "1" ? Field(f, 4) : "";
-            Player p = w.Register(password, nickname, social);
+            Player p = w.Register(Field(f, 0), nickname, social);
             return Reply.Join(p.Id, "register_ok");
         }
 
@@ -98,33 +106,20 @@ namespace GameServerStandIn
         }
 
         // ID` PW → NOW` get_time_ok
-        public static string GetServerTime(World w, string[] f)
+        public static string GetServerTime(World w, Player p, string[] f)
         {
-            if (Auth(w, f, 0) == null)
-            {
-                return Mismatch;
-            }
             return Reply.Join(w.Now(), "get_time_ok");
         }
 
         // ID` PW → TURN` NEXT_TURN_OVER_TIME` get_turn_ok
-        public static string GetTurn(World w, string[] f)
+        public static string GetTurn(World w, Player p, string[] f)
         {
-            if (Auth(w, f, 0) == null)
-            {
-                return Mismatch;
-            }
             return Reply.Join(w.TurnNum, w.NextTurnOverTime, "get_turn_ok");
         }
 
         // ID` PW → ALARM_MAIL` ALLIANCE_MAIL` NOW` VERSION` MAINT_TIME` ALLIANCE_ID` mail_check_ok
-        public static string CheckMessage(GameServer s, string[] f)
+        public static string CheckMessage(GameServer s, Player p, string[] f)
         {
-            Player p = Auth(s.World, f, 0);
-            if (p == null)
-            {
-                return Mismatch;
-            }
             return Reply.Join(p.AlarmMail, p.AllianceMail, s.World.Now(), s.Version, s.MaintenanceTime,
                 p.AllianceId, "mail_check_ok");
         }

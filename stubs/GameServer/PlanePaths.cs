@@ -9,18 +9,13 @@ namespace GameServerStandIn
 
         public static void Register(GameServer s)
         {
-            s.Map("plane/expand_order_slot_1.php", f => ExpandOrderSlot(s.World, f));
+            s.Map("plane/expand_order_slot_1.php", LoginPaths.Authed(s, 1, (p, f) => ExpandOrderSlot(s.World, p, f)));
         }
 
         // REQID` ID` PW → expand_order_slot_ok (one more order slot for 100 credits), or
         // not_enough_credit.
-        public static string ExpandOrderSlot(World w, string[] f)
+        public static string ExpandOrderSlot(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 1);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             if (p.Credit < OrderSlotCredit)
             {
                 return "not_enough_credit";

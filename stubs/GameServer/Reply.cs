@@ -13,11 +13,6 @@ namespace GameServerStandIn
 
         private readonly List<string> tokens = new List<string>();
 
-        public int Count
-        {
-            get { return tokens.Count; }
-        }
-
         public Reply Add(params object[] values)
         {
             foreach (object v in values)

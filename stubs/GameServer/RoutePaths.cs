@@ -11,10 +11,10 @@ namespace GameServerStandIn
 
         public static void Register(GameServer s)
         {
-            s.Map("route/change_favorite.php", f => ChangeFavorite(s.World, f));
-            s.Map("route/swap_cities.php", f => SwapCities(s.World, f));
-            s.Map("route/close_route_1.php", f => CloseRoute(s.World, f));
-            s.Map("route/change_airport.php", f => ChangeAirport(s.World, f));
+            s.Map("route/change_favorite.php", LoginPaths.Authed(s, 2, (p, f) => ChangeFavorite(s.World, p, f)));
+            s.Map("route/swap_cities.php", LoginPaths.Authed(s, 1, (p, f) => SwapCities(s.World, p, f)));
+            s.Map("route/close_route_1.php", LoginPaths.Authed(s, 2, (p, f) => CloseRoute(s.World, p, f)));
+            s.Map("route/change_airport.php", LoginPaths.Authed(s, 3, (p, f) => ChangeAirport(s.World, p, f)));
         }
 
         // The player's route with that index, or null.
@@ -31,13 +31,8 @@ namespace GameServerStandIn
         }
 
         // ROUTE_IDX` FAVORITE(0..5)` ID` PW → change_favorite_ok
-        public static string ChangeFavorite(World w, string[] f)
+        public static string ChangeFavorite(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 2);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             Route r = Find(p, LoginPaths.Field(f, 0));
             int favorite = LoginPaths.Int(f, 1);
             if (r == null || favorite < 0 || favorite > 5)
@@ -49,13 +44,8 @@ namespace GameServerStandIn
         }
 
         // ROUTE_IDX` ID` PW → swap_cities_ok
-        public static string SwapCities(World w, string[] f)
+        public static string SwapCities(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 1);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             Route r = Find(p, LoginPaths.Field(f, 0));
             if (r == null || r.StopOver > 0)
             {
@@ -68,13 +58,8 @@ namespace GameServerStandIn
 
         // REQUEST_ID` ROUTE_IDX` ID` PW → close_route_ok. A code-share route (cs 4) loses its code-share;
         // any other route is closed, both legs of a stop-over, its planes go idle and its cancelled-flight alarms go.
-        public static string CloseRoute(World w, string[] f)
+        public static string CloseRoute(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 2);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             Route r = Find(p, LoginPaths.Field(f, 1));
             if (r == null)
             {
@@ -102,13 +87,8 @@ namespace GameServerStandIn
 
         // ROUTE_IDX` CITY` AIRPORT(0..2)` ID` PW → change_airport_ok: the route's end in that city (and the
         // other leg's, at a stop-over city) moves to the airport, its slots with it.
-        public static string ChangeAirport(World w, string[] f)
+        public static string ChangeAirport(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 3);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             Route r = Find(p, LoginPaths.Field(f, 0));
             int city = LoginPaths.Int(f, 1), airport = LoginPaths.Int(f, 2);
             if (r == null || !r.City.Contains(city) || w.GetAirport(city, airport) == null)

@@ -7,12 +7,11 @@ namespace GameServerStandIn
     public static class SellPaths
     {
         public const string NoPlane = "no_plane";
-        public const string WrongRequest = "wrong_request";
 
         public static void Register(GameServer s)
         {
-            s.Map("plane/sell_plane_3.php", f => SellPlane(s.World, f));
-            s.Map("plane/register_used_plane.php", f => RegisterUsedPlane(s.World, f));
+            s.Map("plane/sell_plane_3.php", LoginPaths.Authed(s, 3, (p, f) => SellPlane(s.World, p, f)));
+            s.Map("plane/register_used_plane.php", LoginPaths.Authed(s, 2, (p, f) => RegisterUsedPlane(s.World, p, f)));
         }
 
         public static Plane FindPlane(Player p, string idx)
@@ -23,13 +22,8 @@ namespace GameServerStandIn
         // REQ_ID` PLANE_IDX` OPTION` ID` PW → sell_plane_ok. Option 0 sells the plane; option 1 sells, as the
         // client sweeps them, the idle planes in service with a value and no more life left than it. The cash
         // gets 60% of the value sold and the company value loses the other 40%.
-        public static string SellPlane(World w, string[] f)
+        public static string SellPlane(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 3);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             Plane selected = FindPlane(p, LoginPaths.Field(f, 1));
             if (selected == null)
             {
@@ -59,13 +53,8 @@ namespace GameServerStandIn
 
         // PLANE_IDX` PRICE` ID` PW → register_used_plane_ok: the plane is listed (order status -12) at the price,
         // which must lie between 60% and 80% of its value, for a plane with 36 to 180 months of life left.
-        public static string RegisterUsedPlane(World w, string[] f)
+        public static string RegisterUsedPlane(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 2);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             Plane a = FindPlane(p, LoginPaths.Field(f, 0));
             if (a == null)
             {
@@ -75,7 +64,7 @@ namespace GameServerStandIn
             if (price < (int)(a.Value * 0.6) || price > (int)(a.Value * 0.8)
                 || a.LifetimeLeft < 36 || a.LifetimeLeft > 180)
             {
-                return WrongRequest;
+                return LoginPaths.WrongRequest;
             }
             a.OrderStatus = -12;
             a.SellPrice = price;

@@ -10,7 +10,7 @@ namespace GameServerStandIn
         {
             s.Map("account/check_account.php", f => CheckAccount(s.World, f));
             s.Map("account/copy_social_account.php", f => CopySocialAccount(s.World, f));
-            s.Map("account/register_social_1.php", f => RegisterSocial(s.World, f));
+            s.Map("account/register_social_1.php", LoginPaths.Authed(s, 3, (p, f) => RegisterSocial(s.World, p, f)));
         }
 
         // 1` SOCIAL_ID` ID` PW → check_account_ok (linked to this player), COMPANY` exist_social_id (linked to
@@ -35,25 +35,19 @@ namespace GameServerStandIn
         public static string CopySocialAccount(World w, string[] f)
         {
             Player owner = w.FindBySocialId(LoginPaths.Field(f, 1));
-            string password = LoginPaths.Field(f, 3);
-            if (owner == null || password.Length != 10)
+            if (owner == null)
             {
                 return "no_social_account";
             }
-            owner.Password = password;
+            owner.Password = LoginPaths.Field(f, 3);
             return Reply.Join(owner.Id, "copy_account_ok");
         }
 
         // 1` SOCIAL_ID` MOVE` ID` PW → register_social_ok, already_registered (linked to this player already), or
         // other_account_registered (linked to another player, unless MOVE is 1: then the link moves here).
-        public static string RegisterSocial(World w, string[] f)
+        public static string RegisterSocial(World w, Player local, string[] f)
         {
             string social = LoginPaths.Field(f, 1);
-            Player local = LoginPaths.Auth(w, f, 3);
-            if (local == null || social.Length == 0)
-            {
-                return LoginPaths.Mismatch;
-            }
             Player owner = w.FindBySocialId(social);
             if (owner == local)
             {

@@ -10,26 +10,17 @@ namespace GameServerStandIn
     {
         public static void Register(GameServer s)
         {
-            s.Map("plane/order_done.php", f => Done(s.World, f, "order_done_ok"));
-            s.Map("airport/request_slot_done.php", f => Done(s.World, f, "request_done_ok"));
-            s.Map("airport/build_airport_done.php", f => Done(s.World, f, "build_airport_done_ok"));
-            s.Map("airport/get_airport_info.php", f => GetAirportInfo(s.World, f));
-            s.Map("company/company_level_up_1.php", f => CompanyLevelUp(s.World, f));
-        }
-
-        // ID` PW → order_done_ok, request_done_ok, build_airport_done_ok: what was due is done by then (World.CatchUp).
-        public static string Done(World w, string[] f, string ok)
-        {
-            return LoginPaths.Auth(w, f, 0) == null ? LoginPaths.Mismatch : ok;
+            // ID` PW → what was due is done by then (World.CatchUp).
+            s.Map("plane/order_done.php", LoginPaths.Authed(s, 0, (p, f) => "order_done_ok"));
+            s.Map("airport/request_slot_done.php", LoginPaths.Authed(s, 0, (p, f) => "request_done_ok"));
+            s.Map("airport/build_airport_done.php", LoginPaths.Authed(s, 0, (p, f) => "build_airport_done_ok"));
+            s.Map("airport/get_airport_info.php", LoginPaths.Authed(s, 3, (p, f) => GetAirportInfo(s.World, p, f)));
+            s.Map("company/company_level_up_1.php", LoginPaths.Authed(s, 0, (p, f) => CompanyLevelUp(s.World, p, f)));
         }
 
         // CITY` AIRPORT` 0` ID` PW → OWNER` TOTAL_SLOT` LEVEL` RUNWAY_NUM` get_airport_info_ok; no_airport when none stands there.
-        public static string GetAirportInfo(World w, string[] f)
+        public static string GetAirportInfo(World w, Player p, string[] f)
         {
-            if (LoginPaths.Auth(w, f, 3) == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             Airport a = w.GetAirport(LoginPaths.Int(f, 0), LoginPaths.Int(f, 1));
             if (a == null)
             {
@@ -40,13 +31,8 @@ namespace GameServerStandIn
 
         // ID` PW → company_level_up_ok: the next level that the company value reaches, with its cash reward
         // (20,000K in a 720-turn world, else 50,000K); no_level_up when the value has not reached it.
-        public static string CompanyLevelUp(World w, string[] f)
+        public static string CompanyLevelUp(World w, Player p, string[] f)
         {
-            Player p = LoginPaths.Auth(w, f, 0);
-            if (p == null)
-            {
-                return LoginPaths.Mismatch;
-            }
             if (World.NextLevel(p.CompanyValue, p.Level) <= p.Level)
             {
                 return "no_level_up";

@@ -17,9 +17,6 @@ namespace GameServerStandIn
 
         public readonly object Sync = new object();
 
-        // The clock; a test may replace it.
-        public Func<DateTime> Clock = () => DateTime.Now;
-
         public int TurnNum = 24;
         public int EndTurnNum = 720;
         public long NextTurnOverTime;
@@ -54,6 +51,11 @@ namespace GameServerStandIn
         }
 
         // ---- time -------------------------------------------------------------------------
+
+        public DateTime Clock()
+        {
+            return DateTime.Now;
+        }
 
         public static long ToLong(DateTime t)
         {

@@ -1,7 +1,8 @@
 // Stand-in for the game server: the world's starting data.
 // One seeded player ("Tester", id 1000000001, password abcdefgh12) with a company on channel 1,
-// hub city 120, three planes, two routes, four airports with slots, alarms and history; four rival
-// companies for the rankings, airports and route sums. All values are made up and deterministic.
+// hub city 120, planes, routes, airports with slots, new mail, alarms and history (each area's Seed
+// method adds its part, the other seeded players too); four rival companies for the rankings, airports
+// and route sums. All values are made up and deterministic.
 using System;
 using System.Collections.Generic;
 
@@ -104,11 +105,6 @@ namespace GameServerStandIn
                 Leasing = leasing, MaxPayload = payload, FlightRange = range, Speed = speed,
                 FuelEfficiency = fuel, Preference = preference,
             });
-        }
-
-        public PlaneModel FindModel(int idx)
-        {
-            return PlaneModels.Find(m => m.Idx == idx);
         }
 
         private void SeedRivals()
