@@ -26,7 +26,7 @@ namespace UnityEngine
 
     public static class ImageConversion
     {
-        // Keeps the encoded bytes; the size comes from the PNG, GIF or JPEG header.
+        // Keeps the encoded bytes; the size comes from the PNG header.
         public static bool LoadImage(this Texture2D tex, byte[] data) => LoadImage(tex, data, false);
         public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
         {
@@ -50,32 +50,6 @@ namespace UnityEngine
                 h = d[20] << 24 | d[21] << 16 | d[22] << 8 | d[23];
                 return true;
             }
-            if (d.Length >= 10 && d[0] == 'G' && d[1] == 'I' && d[2] == 'F')
-            {
-                w = d[6] | d[7] << 8;
-                h = d[8] | d[9] << 8;
-                return true;
-            }
-            if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8)
-            {
-                return false;
-            }
-            for (int i = 2; i + 8 < d.Length;)
-            {
-                if (d[i] != 0xFF || d[i + 1] == 0xFF)
-                {
-                    i++;
-                    continue;
-                }
-                int marker = d[i + 1];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    h = d[i + 5] << 8 | d[i + 6];
-                    w = d[i + 7] << 8 | d[i + 8];
-                    return true;
-                }
-                i += 2 + (d[i + 2] << 8 | d[i + 3]);
-            }
             return false;
         }
     }
@@ -84,25 +58,19 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-            => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name ?? "" };
+            => new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" };
     }
 
     public sealed class TextAsset : Object
     {
         internal byte[] m_bytes = Array.Empty<byte>();
         public TextAsset() { }
-        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-        public byte[] bytes => m_bytes;
         public string text => new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF');
     }
 
-    public sealed class AudioClip : Object
-    {
-        public float length => 0f;
-    }
+    public sealed class AudioClip : Object { }
 
     public sealed class Material : Object
     {
@@ -113,7 +81,6 @@ namespace UnityEngine
     {
         Material[] m_materials;
         public Material[] materials { get => m_materials ??= new[] { new Material { name = "Default-Material" } }; set => m_materials = value; }
-        public Material material { get => materials[0]; set => materials = new[] { value }; }
     }
 
     public sealed class AudioSource : Behaviour
@@ -122,11 +89,9 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool isPlaying => playing;
         public void Play() => playing = clip is not null;
         public void Stop() => playing = false;
-        public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
@@ -147,6 +112,5 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }

@@ -183,7 +183,7 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static Object Instantiate(Object original, Transform parent)
+        internal static Object Instantiate(Object original)
         {
             if (!Object.Alive(original))
             {
@@ -195,7 +195,7 @@ namespace UnityEngine
                 return original.CloneAsset();
             }
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            GameObject copy = CopyTree(source, parent, map);
+            GameObject copy = CopyTree(source, null, map);
             copy.name = source.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map.ToArray())
             {

@@ -90,7 +90,7 @@ namespace UnityEngine
             Type type = systemTypeInstance;
             if (type == typeof(Object))
             {
-                bool sprite = path.StartsWith("Sprite", StringComparison.OrdinalIgnoreCase) || path.StartsWith("Moregames/", StringComparison.OrdinalIgnoreCase);
+                bool sprite = path.StartsWith("Sprite", StringComparison.OrdinalIgnoreCase);
                 type = file is not null ? typeof(TextAsset) : sprite ? typeof(Sprite) : typeof(GameObject);
             }
             if (file is null && (type == typeof(Sprite) || type == typeof(Texture2D)) && path.StartsWith("Moregames/", StringComparison.OrdinalIgnoreCase))
@@ -124,11 +124,8 @@ namespace UnityEngine
         volatile string failure;
         byte[] body = Array.Empty<byte>();
 
-        public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             HttpRequestMessage request;
             try
             {
@@ -181,7 +178,6 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; }
         public bool isDone => done;
         public float progress => done || started ? 1f : 0f;
         public string error => done ? failure : null;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop: the host API (EngineHost), the messages Unity sends to scripts by reflection,
-// coroutines, Invoke, deferred Destroy and scene loading.
+// coroutines, deferred Destroy and scene loading.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,8 +33,8 @@ namespace UnityEngine
         public static TextWriter Log;
         // Whether the game runs in the editor (Application.isEditor) rather than as a built player.
         public static bool Editor;
-        // Not in Unity: called with every exception a script throws inside a message, coroutine, Invoke or tween
-        // callback (Unity logs those and goes on; so does this, through Debug.LogException).
+        // Not in Unity: called with every exception a script throws inside a message, coroutine or tween callback
+        // (Unity logs those and goes on; so does this, through Debug.LogException).
         public static Action<Exception> ScriptException;
 
         internal const string DontDestroyScene = "DontDestroyOnLoad";
@@ -43,19 +43,10 @@ namespace UnityEngine
         static readonly List<string> sceneIndex = new List<string>();
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
         static readonly List<SceneLoad> loads = new List<SceneLoad>();
         static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
         static bool inFrame;
-
-        sealed class InvokeEntry
-        {
-            public MonoBehaviour owner;
-            public string name;
-            public float time;
-            public bool dead;
-        }
 
         sealed class SceneLoad
         {
@@ -91,7 +82,6 @@ namespace UnityEngine
                     }
                 }
                 Broadcast("Update", true);
-                RunInvokes();
                 RunCoroutines();
                 DG.Tweening.DOTween.Step();
                 Broadcast("LateUpdate", true);
@@ -127,17 +117,6 @@ namespace UnityEngine
             return parent.Lookup(path, false);
         }
 
-        public static void Pause(bool paused)
-        {
-            foreach (Component c in LiveComponents())
-            {
-                if (c.awoken && !c.destroyed && c.go.activeInHierarchy)
-                {
-                    Call(c, "OnApplicationPause", true, paused);
-                }
-            }
-        }
-
         public static void Reset()
         {
             foreach (GameObject go in objects.Where(g => g.m_transform.m_parent is null).ToArray())
@@ -146,7 +125,6 @@ namespace UnityEngine
             }
             objects.Clear();
             coroutines.Clear();
-            invokes.Clear();
             destroyQueue.Clear();
             loads.Clear();
             loadedScenes.Clear();
@@ -597,28 +575,6 @@ namespace UnityEngine
                 }
             }
             coroutines.RemoveAll(c => c.done);
-        }
-
-        // ---- Invoke ----
-
-        internal static void AddInvoke(MonoBehaviour owner, string name, float delay)
-            => invokes.Add(new InvokeEntry { owner = owner, name = name, time = Time.realtimeSinceStartup + delay });
-
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry i in invokes.ToArray())
-            {
-                if (i.dead || Time.time < i.time)
-                {
-                    continue;
-                }
-                i.dead = true;
-                if (!i.owner.destroyed)
-                {
-                    Call(i.owner, i.name);
-                }
-            }
-            invokes.RemoveAll(i => i.dead);
         }
 
         // ---- scenes ----

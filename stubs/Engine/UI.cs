@@ -18,13 +18,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void Invoke() => calls.ToList().ForEach(call => call());
     }
-
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void Invoke(T0 arg0) => calls.ToList().ForEach(call => call(arg0));
-    }
 }
 
 namespace UnityEngine.EventSystems
@@ -73,9 +66,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        float m_FillAmount = 1f;
         public Sprite sprite { get; set; }
-        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public override float preferredWidth => sprite is null ? 0f : sprite.rect.width;
         public override float preferredHeight => sprite is null ? 0f : sprite.rect.height;
     }
@@ -110,13 +101,8 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
-        public class OnChangeEvent : UnityEvent<string> { }
-
         string m_Text = "";
         Text m_TextComponent;
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
         public string text
         {
@@ -124,15 +110,10 @@ namespace UnityEngine.UI
             set
             {
                 string v = value ?? "";
-                bool changed = v != m_Text;
                 m_Text = v;
                 if (gameObject is not null)
                 {
                     textComponent.text = v;
-                }
-                if (changed)
-                {
-                    onValueChanged.Invoke(v);
                 }
             }
         }
@@ -154,50 +135,10 @@ namespace UnityEngine.UI
         }
     }
 
+    // The value stays in Unity's default range, 0 to 1.
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
         float m_Value;
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
-        public virtual float value
-        {
-            get => m_Value;
-            set
-            {
-                float v = Mathf.Clamp(value, Mathf.Min(minValue, maxValue), Mathf.Max(minValue, maxValue));
-                if (v != m_Value)
-                {
-                    m_Value = v;
-                    onValueChanged.Invoke(v);
-                }
-            }
-        }
-    }
-
-    public class ScrollRect : MonoBehaviour
-    {
-        RectTransform m_Content;
-        public Vector2 normalizedPosition { get; set; }
-        public float verticalNormalizedPosition
-        {
-            get => normalizedPosition.y;
-            set => normalizedPosition = new Vector2(normalizedPosition.x, value);
-        }
-
-        // The scrolled "Content" child, made when the object has none.
-        public RectTransform content
-        {
-            get
-            {
-                if ((m_Content is null || m_Content.destroyed) && gameObject is not null)
-                {
-                    m_Content = (RectTransform)(transform.Find("Content") ?? new GameObject("Content", transform, gameObject.blank).transform);
-                }
-                return m_Content;
-            }
-            set => m_Content = value;
-        }
+        public virtual float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
     }
 }

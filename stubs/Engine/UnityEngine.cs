@@ -49,10 +49,8 @@ namespace UnityEngine
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Blanks.Instantiate(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Blanks.Instantiate(original, parent);
-        public static Object Instantiate(Object original) => Blanks.Instantiate(original, null);
-        public static Object Instantiate(Object original, Transform parent) => Blanks.Instantiate(original, parent);
+        public static T Instantiate<T>(T original) where T : Object => (T)Blanks.Instantiate(original);
+        public static Object Instantiate(Object original) => Blanks.Instantiate(original);
 
     }
 
@@ -63,15 +61,7 @@ namespace UnityEngine
         internal bool m_active = true, blank, asset;
         internal string scene;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null, false) { }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
-        }
         internal GameObject(string name, Transform parent, bool blank, bool asset = false)
         {
             this.name = name;
@@ -123,16 +113,6 @@ namespace UnityEngine
             return t is null ? null : GetComponent(t);
         }
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            T found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-            if (found is null && blank)
-            {
-                found = GetComponent<T>();
-            }
-            return found;
-        }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -156,30 +136,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) => EngineHost.Send(this, methodName, true, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => EngineHost.Send(this, methodName, false, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => EngineHost.Send(this, methodName, true, value, options);
-        public static GameObject Find(string name)
-        {
-            if (name is null)
-            {
-                return null;
-            }
-            string[] parts = name.TrimStart('/').Split('/', 2);
-            foreach (GameObject go in EngineHost.AllObjects)
-            {
-                if (go.name == parts[0] && go.activeInHierarchy && (parts.Length == 1 || go.m_transform.m_parent is null))
-                {
-                    if (parts.Length == 1)
-                    {
-                        return go;
-                    }
-                    Transform t = go.m_transform.Lookup(parts[1], false);
-                    if (t is not null && t.go.activeInHierarchy)
-                    {
-                        return t.go;
-                    }
-                }
-            }
-            return null;
-        }
+        public static GameObject Find(string name) => EngineHost.AllObjects.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag)
@@ -214,8 +171,6 @@ namespace UnityEngine
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(string type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
 
@@ -244,7 +199,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => m_enabled && go is not null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -265,8 +219,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, c => ReferenceEquals(c.routine, routine));
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, c => ReferenceEquals(c, routine));
         public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, c => c.method == methodName);
-
-        public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time);
     }
 
     public class Transform : Component, IEnumerable
@@ -293,7 +245,7 @@ namespace UnityEngine
             set => localPosition = m_parent is null ? value : value - m_parent.position;
         }
 
-        public Transform parent { get => m_parent; set => SetParent(value); }
+        public Transform parent => m_parent;
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays) => EngineHost.Reparent(this, p);
         public Transform root => m_parent is null ? this : m_parent.root;
