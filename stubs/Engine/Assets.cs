@@ -66,7 +66,6 @@ namespace UnityEngine
     public sealed class TextAsset : Object
     {
         internal byte[] m_bytes = Array.Empty<byte>();
-        public TextAsset() { }
         public string text => new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF');
     }
 

@@ -21,7 +21,7 @@ namespace UnityEngine
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
         static bool Serialized(FieldInfo f) => !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !NonSerialized(f)
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+            && f.IsPublic;
 
         static bool NonSerialized(FieldInfo f) => f.IsDefined(typeof(NonSerializedAttribute), false);
 
@@ -237,7 +237,7 @@ namespace UnityEngine
             return dst;
         }
 
-        // Unity copies the serialized fields (public or [SerializeField]); the rest keep their initial values.
+        // Unity copies the serialized fields (the public ones); the rest keep their initial values.
         static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
         {
             if (src is Behaviour b)
