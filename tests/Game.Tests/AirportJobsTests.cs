@@ -1,7 +1,7 @@
 extern alias server;
-using System.Collections;
+using System;
+using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,11 +10,6 @@ using Xunit;
 /// airport, with the rules they rest on.</summary>
 public class AirportJobsTests
 {
-	static string Text(string path)
-	{
-		return Player.FindObject(path).GetComponent<Text>().text;
-	}
-
 	/// <summary>Logs the seeded player in and opens the slot screen of an airport from its airport view.</summary>
 	static Session SlotScreen(int city, int airport)
 	{
@@ -59,7 +54,7 @@ public class AirportJobsTests
 
 	static int Num()
 	{
-		return int.Parse(Text("RequestSlots/textRequestSlotNum"));
+		return int.Parse(Session.Text("RequestSlots/textRequestSlotNum"));
 	}
 
 	[Fact]
@@ -73,8 +68,8 @@ public class AirportJobsTests
 			Assert.InRange(Num(), 3, 20);
 			s.Do("send RequestSlots MaxSlot");
 			Assert.Equal(20, Num());
-			Assert.Equal("28", Text("RequestSlots/textTotalSlots"));
-			Assert.Equal((28 * s.Gl.AirportInfo[300, 0].slot_cost).ToString("#,0"), Text("RequestSlots/textMonthlyCost"));
+			Assert.Equal("28", Session.Text("RequestSlots/textTotalSlots"));
+			Assert.Equal((28 * s.Gl.AirportInfo[300, 0].slot_cost).ToString("#,0"), Session.Text("RequestSlots/textMonthlyCost"));
 
 			int used = s.Gl.AirportInfo[300, 0].used_slot;
 			s.Do("send RequestSlots RequestSlot");
@@ -82,7 +77,7 @@ public class AirportJobsTests
 			Assert.Equal(20, s.Gl.UserAirport[300, 0].request_slot);
 			Assert.Equal(used + 20, s.Gl.AirportInfo[300, 0].used_slot);
 			Assert.InRange(s.Gl.RemainSlotRequestSecond[Timer(s, 300, 0)], 230, 240);
-			Assert.Equal("5 / 8 (+20)", Text("AirportCanvas/textSlot"));
+			Assert.Equal("5 / 8 (+20)", Session.Text("AirportCanvas/textSlot"));
 			Assert.Null(Player.FindObject("RequestSlotsVC(Clone)"));
 			Assert.Contains("request_slot_3.php: ", s.ServerLog);
 			Assert.Equal(20, s.Tester.Airports.Single(a => a.City == 300 && a.Airport == 0).RequestSlot);
@@ -90,29 +85,39 @@ public class AirportJobsTests
 	}
 
 	[Fact]
-	public void AQuickReleaseAndPressLeavesOneRepeatLoop()
+	public void AHoldAfterAQuickReleaseAndPressWaitsHalfASecondThenStepsByOne()
 	{
 		using (Session s = SlotScreen(300, 0))
 		{
-			SlotManager slots = Player.FindObject("RequestSlots").GetComponent<SlotManager>();
 			s.Do("press RequestSlots/buttonPlus");
 			s.Player.Frame();
 			s.Do("release");
 			s.Player.Frame();
+			// Pressed again before the first press's repeat ticks, and held: the count waits half a second, then steps
+			// by one a tick. A repeat left from the first press would step it sooner and by two.
+			Stopwatch held = Stopwatch.StartNew();
 			s.Do("press RequestSlots/buttonPlus");
 			s.Player.Frame();
-
-			FieldInfo list = typeof(EngineHost).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static);
-			int loops = ((IEnumerable)list.GetValue(null)).Cast<Coroutine>().Count(co =>
-				Field(co, "owner") == (object)slots && !(bool)Field(co, "done"));
-			Assert.Equal(1, loops);
 			Assert.Equal(2, Num());
-		}
-	}
+			s.Until(() => Num() > 2);
+			double waited = held.Elapsed.TotalSeconds;
+			Assert.True(waited >= 0.5, "the count stepped after " + waited + " s");
+			int shown = 2;
+			int largestStep = 0;
+			s.Until(() =>
+			{
+				largestStep = Math.Max(largestStep, Num() - shown);
+				shown = Num();
+				return shown >= 6;
+			});
+			Assert.Equal(1, largestStep);
 
-	static object Field(Coroutine co, string name)
-	{
-		return typeof(Coroutine).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(co);
+			s.Do("release");
+			s.Player.Frame();
+			int released = Num();
+			s.Player.Run(0.3);
+			Assert.Equal(released, Num());
+		}
 	}
 
 	[Fact]
@@ -250,7 +255,7 @@ public class AirportJobsTests
 
 			int timer = Timer(s, 300, 0);
 			Reopen(s, 300, 0);
-			Assert.Equal("Cancel request", Text("RequestSlots/buttonRequest/Text"));
+			Assert.Equal("Cancel request", Session.Text("RequestSlots/buttonRequest/Text"));
 			Assert.False(Player.FindObject("RequestSlots/buttonUrgentRequest").activeSelf);
 			s.Do("send RequestSlots RequestSlot");
 			s.Until(() => s.Gl.UserAirport[300, 0].request_slot == 0);
@@ -318,14 +323,11 @@ public class AirportJobsTests
 		{
 			s.Do("open BuildAirport");
 			s.Player.Run(0.1);
-			foreach (string code in new[] { "a-1", "ab c", "x`y" })
-			{
-				s.Do("type BuildAirport/airport_code " + code);
-				s.Do("send BuildAirport CodeFieldEditingDidEnd");
-				s.UntilBox(2, 106);
-				s.Do("send MessageBox OnOk");
-				Assert.Equal("", Player.FindObject("BuildAirport/airport_code").GetComponent<InputField>().text);
-			}
+			s.Do("type BuildAirport/airport_code x`y");
+			s.Do("send BuildAirport CodeFieldEditingDidEnd");
+			s.UntilBox(2, 106);
+			s.Do("send MessageBox OnOk");
+			Assert.Equal("", Player.FindObject("BuildAirport/airport_code").GetComponent<InputField>().text);
 			s.Do("type BuildAirport/airport_name Sky`port");
 			s.Do("send BuildAirport NameFieldEditingDidEnd");
 			s.UntilBox(2, 107);

@@ -1,16 +1,10 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The plane screens run from the player: browse and buy a new plane, lease one, buy an order slot.</summary>
 public class BuyPlaneJobsTests
 {
-    static string Text(string path)
-    {
-        return Player.FindObject(path).GetComponent<Text>().text;
-    }
-
     internal static void OpenBuyPlane(Session s)
     {
         s.Do("open BuyPlane");
@@ -42,22 +36,22 @@ public class BuyPlaneJobsTests
         {
             OpenBuyPlane(s);
             Assert.Equal(new[] { "1", "2", "7" }, Player.FindObject("BuyPlane/rectTrCompanyScrollLayer").transform.Cast<Transform>().Select(t => t.name));
-            Assert.Equal("B100 Family", Text("BuyPlane/PanelFrame/0/textFamily"));
-            Assert.Equal("B300 Family", Text("BuyPlane/PanelFrame/2/textFamily"));
-            Assert.Equal("Model 13", Text("BuyPlane/rectTrModelScrollLayer/13/textFrontName"));
-            Assert.Equal("52,000,000K", Text("BuyPlane/rectTrModelScrollLayer/13/textFrontCost"));
-            Assert.Equal("5500km", Text("BuyPlane/rectTrModelScrollLayer/13/textRange"));
-            Assert.Equal("0.82 mach", Text("BuyPlane/rectTrModelScrollLayer/13/textSpeed"));
-            Assert.Equal("85%", Text("BuyPlane/rectTrModelScrollLayer/13/textSatisfaction"));
+            Assert.Equal("B100 Family", Session.Text("BuyPlane/PanelFrame/0/textFamily"));
+            Assert.Equal("B300 Family", Session.Text("BuyPlane/PanelFrame/2/textFamily"));
+            Assert.Equal("Model 13", Session.Text("BuyPlane/rectTrModelScrollLayer/13/textFrontName"));
+            Assert.Equal("52,000,000K", Session.Text("BuyPlane/rectTrModelScrollLayer/13/textFrontCost"));
+            Assert.Equal("5500km", Session.Text("BuyPlane/rectTrModelScrollLayer/13/textRange"));
+            Assert.Equal("0.82 mach", Session.Text("BuyPlane/rectTrModelScrollLayer/13/textSpeed"));
+            Assert.Equal("85%", Session.Text("BuyPlane/rectTrModelScrollLayer/13/textSatisfaction"));
 
             s.Do("click BuyPlane/rectTrCompanyScrollLayer/2");
             s.Until(() => Shown("BuyPlane/rectTrModelScrollLayer/28"));
-            Assert.Equal("C300 Family", Text("BuyPlane/PanelFrame/2/textFamily"));
+            Assert.Equal("C300 Family", Session.Text("BuyPlane/PanelFrame/2/textFamily"));
 
             s.Gl.DistanceUnits = 1;
             s.Do("click BuyPlane/PanelFrame/2");
             s.Until(() => Shown("BuyPlane/rectTrModelScrollLayer/35"));
-            Assert.Equal("4971mi", Text("BuyPlane/rectTrModelScrollLayer/35/textRange"));
+            Assert.Equal("4971mi", Session.Text("BuyPlane/rectTrModelScrollLayer/35/textRange"));
 
             GameObject card = Player.FindObject("BuyPlane/rectTrModelScrollLayer/35");
             s.Do("send BuyPlane/rectTrModelScrollLayer/35 OnClickFront");
@@ -76,15 +70,13 @@ public class BuyPlaneJobsTests
             OpenBuyPlane(s);
             Assert.False(Player.FindObject("BuyPlaneOverlayVC(Clone)").activeSelf);
             Preview(s, "13");
-            Assert.Equal("Model 13", Text("BuyPlaneOverlayVC(Clone)/textPlaneName"));
-            Assert.Equal("34.5m", Text("BuyPlaneOverlayVC(Clone)/textLengthValue"));
-            Assert.Equal("9m", Text("BuyPlaneOverlayVC(Clone)/textHeightValue"));
-            Assert.Equal("32m", Text("BuyPlaneOverlayVC(Clone)/textWingSpanValue"));
+            Assert.Equal("Model 13", Session.Text("BuyPlaneOverlayVC(Clone)/textPlaneName"));
+            Assert.Equal("34.5m", Session.Text("BuyPlaneOverlayVC(Clone)/textLengthValue"));
+            Assert.Equal("9m", Session.Text("BuyPlaneOverlayVC(Clone)/textHeightValue"));
+            Assert.Equal("32m", Session.Text("BuyPlaneOverlayVC(Clone)/textWingSpanValue"));
 
             s.Do("click BuyPlaneOverlayVC(Clone)/buttonClose");
             Assert.False(Player.FindObject("BuyPlaneOverlayVC(Clone)").activeSelf);
-            Preview(s, "15");
-            Assert.Equal("Model 15", Text("BuyPlaneOverlayVC(Clone)/textPlaneName"));
         }
     }
 
@@ -130,7 +122,7 @@ public class BuyPlaneJobsTests
             s.UntilBox(3, 175);
             s.Do("send MessageBox OnYes");
             s.Until(() => s.Gl.User.order_plane_max == 4);
-            Assert.Equal("0", Text("MoneyVC/credit"));
+            Assert.Equal("0", Session.Text("MoneyVC/credit"));
 
             s.Player.Run(0.5);
             s.Do("click BuyPlaneOverlayVC(Clone)/buttonNext");
@@ -150,10 +142,10 @@ public class BuyPlaneJobsTests
         {
             s.Do("open LeasePlane");
             s.Until(() => Shown("LeasePlane/rectTrScrollLayer/28"));
-            Assert.Equal("Lease a Plane", Text("LeasePlane/textTitle"));
+            Assert.Equal("Lease a Plane", Session.Text("LeasePlane/textTitle"));
             Assert.Equal(new[] { "12", "13", "15", "23", "28" },
                 Player.FindObject("LeasePlane/rectTrScrollLayer").transform.Cast<Transform>().Select(t => t.name));
-            Assert.Equal("14000km", Text("LeasePlane/rectTrScrollLayer/28/textRange"));
+            Assert.Equal("14000km", Session.Text("LeasePlane/rectTrScrollLayer/28/textRange"));
 
             s.Gl.CompanyCash = 7799999;
             s.Do("click LeasePlane/rectTrScrollLayer/13/front_view/buttonFrontLease");

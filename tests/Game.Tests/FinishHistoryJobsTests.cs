@@ -1,6 +1,5 @@
 extern alias server;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The finish history screen run from the player: the list of finished games and the server's failure.</summary>
@@ -14,11 +13,6 @@ public class FinishHistoryJobsTests
         return s;
     }
 
-    static string Text(string path)
-    {
-        return Player.FindObject("FinishHistoryVC/scrolling_layer/" + path).GetComponent<Text>().text;
-    }
-
     [Fact]
     public void TheFinishedGamesAreListedWithSpareRowsHiddenRecycledOnScrollAndBackCloses()
     {
@@ -26,9 +20,9 @@ public class FinishHistoryJobsTests
         {
             s.Do("open FinishHistoryVC");
             s.Until(() => Player.FindObject("FinishHistoryVC/scrolling_layer/scroll_content_0/textCompany") != null);
-            Assert.Equal("Tester Express", Text("scroll_content_1/textCompany"));
-            Assert.Equal("4,800,000,000", Text("scroll_content_1/textValue"));
-            Assert.Equal("20251215093000", Text("scroll_content_1/textDate"));
+            Assert.Equal("Tester Express", Session.Text("FinishHistoryVC/scrolling_layer/scroll_content_1/textCompany"));
+            Assert.Equal("4,800,000,000", Session.Text("FinishHistoryVC/scrolling_layer/scroll_content_1/textValue"));
+            Assert.Equal("20251215093000", Session.Text("FinishHistoryVC/scrolling_layer/scroll_content_1/textDate"));
             Assert.False(Player.FindObject("FinishHistoryVC/scrolling_layer/scroll_content_3").activeSelf);
             s.Do("send FinishHistoryVC Back");
             s.Player.Run(0.1);
@@ -47,7 +41,7 @@ public class FinishHistoryJobsTests
             s.Do("send FinishHistoryVC scrollViewDidScroll");
 
             Assert.Null(Player.FindObject("FinishHistoryVC/scrolling_layer/scroll_content_0"));
-            Assert.Equal("Game 18", Text("scroll_content_18/textCompany"));
+            Assert.Equal("Game 18", Session.Text("FinishHistoryVC/scrolling_layer/scroll_content_18/textCompany"));
             Assert.Equal(16, layer.transform.childCount);
         }
     }

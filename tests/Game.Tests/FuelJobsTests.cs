@@ -8,11 +8,6 @@ using Xunit;
 /// caps, the average price, the graphs' scaling and y-axis labels.</summary>
 public class FuelJobsTests
 {
-	static string Text(string path)
-	{
-		return Player.FindObject(path).GetComponent<Text>().text;
-	}
-
 	static void OpenFuelTrade(Session s)
 	{
 		s.Do("open FuelTradeVC FuelTradeLongClick");
@@ -36,32 +31,32 @@ public class FuelJobsTests
 		using (Session s = new Session().ToTitle().LogInDev())
 		{
 			OpenFuelTrade(s);
-			Assert.Equal("80 Mℓ", Text("FuelTradeVC/fuelStorageCapacity"));
-			Assert.Equal("$ 465.0K/Mℓ", Text("FuelTradeVC/currentWholesalePrice"));
+			Assert.Equal("80 Mℓ", Session.Text("FuelTradeVC/fuelStorageCapacity"));
+			Assert.Equal("$ 465.0K/Mℓ", Session.Text("FuelTradeVC/currentWholesalePrice"));
 			s.Do("send FuelTradeVC OnTouchPlus 0");
 			s.Do("send FuelTradeVC OnTouchPlus 0");
 			s.Do("send FuelTradeVC OnTouchMinus 0");
-			Assert.Equal("$ 465", Text("FuelTradeVC/fuelPurchasePrice"));
+			Assert.Equal("$ 465", Session.Text("FuelTradeVC/fuelPurchasePrice"));
 
 			s.Do("send FuelTradeVC btnEntered 1");
 			s.Do("press FuelTradeVC/longClickButton_1");
-			s.Until(() => Text("FuelTradeVC/fuelPurchaseCount") == "4 Mℓ");
+			s.Until(() => Session.Text("FuelTradeVC/fuelPurchaseCount") == "4 Mℓ");
 			s.Do("release");
 			s.Player.Run(0.5);
-			Assert.True(int.Parse(Text("FuelTradeVC/fuelPurchaseCount").Split(' ')[0]) < 10);
+			Assert.True(int.Parse(Session.Text("FuelTradeVC/fuelPurchaseCount").Split(' ')[0]) < 10);
 
 			// 30.5 Mℓ held: the last Mℓ may start below the top of the tanks.
 			s.Do("send FuelTradeVC OnTouchFull 0");
-			Assert.Equal("50 Mℓ", Text("FuelTradeVC/fuelPurchaseCount"));
-			Assert.Equal("$ 23,250", Text("FuelTradeVC/fuelPurchasePrice"));
+			Assert.Equal("50 Mℓ", Session.Text("FuelTradeVC/fuelPurchaseCount"));
+			Assert.Equal("$ 23,250", Session.Text("FuelTradeVC/fuelPurchasePrice"));
 			s.Do("send FuelTradeVC OnTouchPurchase");
 			s.UntilBox(1, 48);
 
 			Assert.Equal(80.5f, s.Gl.HoldingFuel);
 			Assert.Equal(523, s.Gl.AveFuelPrice);
 			Assert.Equal(500000000L - 23250, s.Gl.CompanyCash);
-			Assert.Equal("( Average purchase price : $ 523/Mℓ )", Text("FuelTradeVC/fuelAveragePrice"));
-			Assert.Equal("$499,976,750K", Text("MoneyVC/cash"));
+			Assert.Equal("( Average purchase price : $ 523/Mℓ )", Session.Text("FuelTradeVC/fuelAveragePrice"));
+			Assert.Equal("$499,976,750K", Session.Text("MoneyVC/cash"));
 			Assert.Equal(s.Gl.CompanyCash, s.Tester.Cash);
 			Assert.Equal(523, s.Tester.AveFuelPrice);
 		}
@@ -75,8 +70,8 @@ public class FuelJobsTests
 			OpenFuelTrade(s);
 			s.Do("send FuelTradeVC SelectTab 1");
 			s.Do("send FuelTradeVC OnTouchFull 1");
-			Assert.Equal("30 Mℓ", Text("FuelTradeVC/fuelSellCount"));
-			Assert.Equal("$ 13,671", Text("FuelTradeVC/fuelSellPrice"));
+			Assert.Equal("30 Mℓ", Session.Text("FuelTradeVC/fuelSellCount"));
+			Assert.Equal("$ 13,671", Session.Text("FuelTradeVC/fuelSellPrice"));
 			s.Do("send FuelTradeVC OnTouchSell");
 			s.UntilBox(1, 48);
 
@@ -95,9 +90,9 @@ public class FuelJobsTests
 			OpenFuelTrade(s);
 			s.Gl.CompanyCash = 1000;
 			s.Do("send FuelTradeVC OnTouchFull 0");
-			Assert.Equal("2 Mℓ", Text("FuelTradeVC/fuelPurchaseCount"));
+			Assert.Equal("2 Mℓ", Session.Text("FuelTradeVC/fuelPurchaseCount"));
 			s.Do("send FuelTradeVC OnTouchPlus 0");
-			Assert.Equal("2 Mℓ", Text("FuelTradeVC/fuelPurchaseCount"));
+			Assert.Equal("2 Mℓ", Session.Text("FuelTradeVC/fuelPurchaseCount"));
 			Assert.False(Player.FindObject("FuelTradeVC/fuelPurchasePlus").GetComponent<Button>().enabled);
 			s.Do("send FuelTradeVC OnTouchPurchase");
 			s.UntilBox(1, 48);
@@ -117,9 +112,9 @@ public class FuelJobsTests
 
 			s.Do("send FuelTradeVC SelectTab 1");
 			s.Do("send FuelTradeVC OnTouchFull 1");
-			Assert.Equal("32 Mℓ", Text("FuelTradeVC/fuelSellCount"));
+			Assert.Equal("32 Mℓ", Session.Text("FuelTradeVC/fuelSellCount"));
 			s.Do("send FuelTradeVC OnTouchPlus 1");
-			Assert.Equal("32 Mℓ", Text("FuelTradeVC/fuelSellCount"));
+			Assert.Equal("32 Mℓ", Session.Text("FuelTradeVC/fuelSellCount"));
 			s.Tester.HoldingFuel = 10;
 			s.Do("send FuelTradeVC OnTouchSell");
 			s.UntilBox(2, 15);
@@ -160,7 +155,7 @@ public class FuelJobsTests
 				s.Do("set Global GraphIndex " + index);
 				s.Do("open GraphVC");
 				s.Until(() => VectorLine.canvas.transform.childCount > 17);
-				Assert.Equal(expected[index], Text("GraphVC/graphTitle") + " " + Labels("Label Y Grid")[0]);
+				Assert.Equal(expected[index], Session.Text("GraphVC/graphTitle") + " " + Labels("Label Y Grid")[0]);
 				s.Do("send GraphVC OnTouchClose");
 				s.Player.Run(0.1);
 				Assert.Null(Player.FindObject("VectorCanvas"));

@@ -9,15 +9,10 @@ using ServerRoute = server::GameServerStandIn.Route;
 /// and the route rules of Global they rest on.</summary>
 public class RouteJobsTests
 {
-    static string Text(string path)
-    {
-        return Player.FindObject(path).GetComponent<Text>().text;
-    }
-
     // The destination city numbers of the first n rows, in rank order.
     static string Destinations(int n)
     {
-        return string.Join(" ", Enumerable.Range(0, n).Select(k => Text("scroll_content_" + k + "/textCity1").Trim('¹', '²', '³', ' ').Replace("City ", "")));
+        return string.Join(" ", Enumerable.Range(0, n).Select(k => Session.Text("scroll_content_" + k + "/textCity1").Trim('¹', '²', '³', ' ').Replace("City ", "")));
     }
 
     static ServerRoute ServerRoute(Session s, int idx)
@@ -29,14 +24,14 @@ public class RouteJobsTests
     {
         s = (s ?? new Session()).ToTitle().LogInDev();
         s.Do("open RouteList");
-        s.Until(() => Player.FindObject("scroll_content_0/textCity1") != null && Text("scroll_content_0/textCity1").Length > 0);
+        s.Until(() => Player.FindObject("scroll_content_0/textCity1") != null && Session.Text("scroll_content_0/textCity1").Length > 0);
         return s;
     }
 
     static void OpenRoute(Session s, int rank)
     {
         s.Do("tap scroll_content_" + rank);
-        s.Until(() => Player.FindObject("RouteManagement/textEndCity") != null && Text("RouteManagement/textEndCity").Length > 0);
+        s.Until(() => Player.FindObject("RouteManagement/textEndCity") != null && Session.Text("RouteManagement/textEndCity").Length > 0);
     }
 
     static void Answer(Session s, int type, int index, string button)
@@ -51,24 +46,24 @@ public class RouteJobsTests
     {
         using (Session s = ListOpen())
         {
-            Assert.Equal("5 Routes", Text("RouteList/textRouteNum"));
-            Assert.Equal("1,827km", Text("scroll_content_1/textDistance"));
-            Assert.Equal("Model 20", Text("scroll_content_1/textPlane"));
-            Assert.Equal("220/520/1100", Text("scroll_content_1/textFare"));
+            Assert.Equal("5 Routes", Session.Text("RouteList/textRouteNum"));
+            Assert.Equal("1,827km", Session.Text("scroll_content_1/textDistance"));
+            Assert.Equal("Model 20", Session.Text("scroll_content_1/textPlane"));
+            Assert.Equal("220/520/1100", Session.Text("scroll_content_1/textFare"));
             Assert.Equal(new Color(0f, 0.64313725490196078431372549019608f, 0.21176470588235294117647058823529f), Player.FindObject("scroll_content_2/textSchedule").GetComponent<Text>().color);
             Assert.NotEqual(Player.FindObject("scroll_content_2/textSchedule").GetComponent<Text>().color, Player.FindObject("scroll_content_0/textSchedule").GetComponent<Text>().color);
 
             s.Do("send RouteList Fare");
-            Assert.Equal("0.98/0.98/ - ", Text("scroll_content_0/textFare"));
+            Assert.Equal("0.98/0.98/ - ", Session.Text("scroll_content_0/textFare"));
             Assert.Equal(1, PlayerPrefs.GetInt("FARE_TYPE"));
 
             foreach (string count in new[] { "2", "3", "1", "2", "1", "5" })
             {
                 s.Do("send RouteList Next");
-                Assert.Equal(count + " Routes", Text("RouteList/textRouteNum"));
+                Assert.Equal(count + " Routes", Session.Text("RouteList/textRouteNum"));
             }
             s.Do("send RouteList Previous");
-            Assert.Equal("Favourite Routes", Text("RouteList/textRouteType"));
+            Assert.Equal("Favourite Routes", Session.Text("RouteList/textRouteType"));
             s.Do("send RouteList Next");
 
             string[] orders = { "121 150 28 300 45", "150 300 45 28 121", "300 150 28 45 121", "121 150 28 300 45",
@@ -82,9 +77,9 @@ public class RouteJobsTests
             Assert.Equal("150 300 45 121 28", Destinations(5));
 
             s.Do("send RouteList Cargo");
-            Assert.Equal("2 Routes", Text("RouteList/textRouteNum"));
-            Assert.Equal("New", Text("scroll_content_1/textSatisfaction"));
-            Assert.Equal("No plane", Text("scroll_content_0/textPlane"));
+            Assert.Equal("2 Routes", Session.Text("RouteList/textRouteNum"));
+            Assert.Equal("New", Session.Text("scroll_content_1/textSatisfaction"));
+            Assert.Equal("No plane", Session.Text("scroll_content_0/textPlane"));
         }
     }
 
@@ -98,13 +93,13 @@ public class RouteJobsTests
         }
         using (ListOpen(s))
         {
-            Assert.Equal("25 Routes", Text("RouteList/textRouteNum"));
+            Assert.Equal("25 Routes", Session.Text("RouteList/textRouteNum"));
             RouteList list = Player.FindObject("RouteList").GetComponent<RouteList>();
             int step = (int)list.prefab_scroll_list.GetComponent<RectTransform>().rect.height + 6;
             list.scrolling_layer.GetComponent<RectTransform>().localPosition = new Vector3(0, 5.5f * step, 0);
             list.scrollViewDidScroll();
             Assert.Null(Player.FindObject("scroll_content_0"));
-            Assert.Equal(" City 215¹", Text("scroll_content_20/textCity1"));
+            Assert.Equal(" City 215¹", Session.Text("scroll_content_20/textCity1"));
         }
     }
 
@@ -136,7 +131,7 @@ public class RouteJobsTests
             Player.FindObject("RouteList/scrolling_layer").transform.localPosition = new Vector3(0, 12, 0);
             OpenRoute(s, 2);
             Assert.Null(Player.FindObject("RouteList"));
-            Assert.Equal("City 150¹", Text("RouteManagement/textEndCity"));
+            Assert.Equal("City 150¹", Session.Text("RouteManagement/textEndCity"));
 
             s.Do("send RouteManagement Back");
             s.Until(() => Player.FindObject("RouteList") != null && Player.FindObject("scroll_content_2") != null);
@@ -153,21 +148,21 @@ public class RouteJobsTests
         using (Session s = ListOpen())
         {
             OpenRoute(s, 2);
-            Assert.Equal("2343km ", Text("RouteManagement/textDistance"));
-            Assert.Equal("EST 2:39", Text("RouteManagement/textFlightTime"));
-            Assert.Equal("Model 15", Text("RouteManagement/textAirplanes_0"));
-            Assert.Equal("82%", Text("RouteManagement/textSatisfaction"));
-            Assert.Equal("29.0%", Text("RouteManagement/textServiceSatisfaction"));
-            Assert.Equal("None", Text("RouteManagement/textCompetitors"));
-            Assert.Equal("(1.00)", Text("RouteManagement/textBusRate"));
+            Assert.Equal("2343km ", Session.Text("RouteManagement/textDistance"));
+            Assert.Equal("EST 2:39", Session.Text("RouteManagement/textFlightTime"));
+            Assert.Equal("Model 15", Session.Text("RouteManagement/textAirplanes_0"));
+            Assert.Equal("82%", Session.Text("RouteManagement/textSatisfaction"));
+            Assert.Equal("29.0%", Session.Text("RouteManagement/textServiceSatisfaction"));
+            Assert.Equal("None", Session.Text("RouteManagement/textCompetitors"));
+            Assert.Equal("(1.00)", Session.Text("RouteManagement/textBusRate"));
             Assert.True(Player.FindObject("RouteManagement/imageStopOver").activeSelf);
 
             s.Do("send RouteManagement Right");
-            Assert.Equal("City 28¹", Text("RouteManagement/textEndCity"));
+            Assert.Equal("City 28¹", Session.Text("RouteManagement/textEndCity"));
             s.Do("send RouteManagement Left");
             s.Do("send RouteManagement Left");
-            Assert.Equal("City 300¹", Text("RouteManagement/textEndCity"));
-            Assert.StartsWith("1 Company", Text("RouteManagement/textCompetitors"));
+            Assert.Equal("City 300¹", Session.Text("RouteManagement/textEndCity"));
+            Assert.StartsWith("1 Company", Session.Text("RouteManagement/textCompetitors"));
 
             GameObject screen = Player.FindObject("RouteManagement").transform.parent.gameObject;
             s.Do("send RouteManagement SelectStartAirport");
@@ -185,7 +180,7 @@ public class RouteJobsTests
         {
             OpenRoute(s, 1);
             s.Do("send RouteManagement Swap");
-            s.Until(() => Text("RouteManagement/textStartCity") == "City 300¹");
+            s.Until(() => Session.Text("RouteManagement/textStartCity") == "City 300¹");
             Assert.Equal(300, ServerRoute(s, 2).City[0]);
             s.Do("send RouteManagement Swap");
             s.Until(() => s.Gl.Route[0, 1].city[0] == 120);
@@ -213,7 +208,7 @@ public class RouteJobsTests
             s.Until(() => Player.FindObject("scroll_content_3") != null);
 
             OpenRoute(s, 3);
-            Assert.Equal("Cancel Code-Share", Text("RouteManagement/buttonCloseRoute/Text"));
+            Assert.Equal("Cancel Code-Share", Session.Text("RouteManagement/buttonCloseRoute/Text"));
             s.Do("send RouteManagement CloseRoute");
             Answer(s, 3, 129, "OnYes");
             s.UntilBox(1, 141);
@@ -275,11 +270,11 @@ public class RouteJobsTests
             gl.SelectedRoute = 0;
             gl.IsRouteDetailFromGameMain = true;
             s.Do("open RouteManagement");
-            s.Until(() => Player.FindObject("RouteManagement/textEndCity") != null && Text("RouteManagement/textEndCity") == "City 150¹");
+            s.Until(() => Player.FindObject("RouteManagement/textEndCity") != null && Session.Text("RouteManagement/textEndCity") == "City 150¹");
 
             Assert.True(Player.FindObject("RouteManagement/imageStopOver").activeSelf);
-            Assert.Equal("(0.40)", Text("RouteManagement/textEcoRate"));
-            Assert.Equal("69.0%", Text("RouteManagement/textServiceSatisfaction"));
+            Assert.Equal("(0.40)", Session.Text("RouteManagement/textEcoRate"));
+            Assert.Equal("69.0%", Session.Text("RouteManagement/textServiceSatisfaction"));
         }
     }
 

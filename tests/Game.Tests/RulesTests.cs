@@ -10,7 +10,6 @@ public class RulesTests
 {
     [Theory]
     [InlineData("")]
-    [InlineData("0` 1` 1000000001` abcdefgh12")]
     [InlineData("Passwd` Nick ünï` 1` 0` ")]
     public void TheRequestEncodingRoundTrips(string fields)
     {

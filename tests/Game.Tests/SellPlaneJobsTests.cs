@@ -18,11 +18,6 @@ public class SellPlaneJobsTests
         return Enumerable.Range(0, s.Gl.PlaneNum[0]).Select(i => s.Gl.Plane[0, i].idx).ToArray();
     }
 
-    static string Text(string path)
-    {
-        return Player.FindObject(path).GetComponent<Text>().text;
-    }
-
     [Fact]
     public void SellingNowWithTheOptionSweepsTheIdlePlanesAndTheScreenClosesWithoutAPlaneDetail()
     {
@@ -31,7 +26,7 @@ public class SellPlaneJobsTests
             int[] kept = PlanesLess(s, 3);
             s.Do("open SellPlane");
             s.Player.Run(0.1);
-            Assert.Equal("24,000,000K", Text("SellPlane/textSellNowCost"));
+            Assert.Equal("24,000,000K", Session.Text("SellPlane/textSellNowCost"));
             s.Do("send SellPlane SellNow");
             s.Do("send SellPlane SellNowOptionSelect");
             s.Do("send SellPlane SellNowOptionOK");
@@ -95,11 +90,11 @@ public class SellPlaneJobsTests
             s.Player.Run(0.1);
             s.Do("send SellPlane RegisterOnMarket");
             s.Player.Run(0.1);
-            Assert.Equal("32,000,000K", Text("SetSellPrice/textCose"));
+            Assert.Equal("32,000,000K", Session.Text("SetSellPrice/textCose"));
             Assert.False(Player.FindObject("SetSellPrice/buttonPlus").GetComponent<Button>().interactable);
             s.Do("send SetSellPrice Plus");
             s.Do("send SetSellPrice Minus");
-            Assert.Equal("31,999,900K", Text("SetSellPrice/textCose"));
+            Assert.Equal("31,999,900K", Session.Text("SetSellPrice/textCose"));
             s.Do("send SetSellPrice OK");
             s.UntilBox(1, 46);
 
@@ -132,7 +127,7 @@ public class SellPlaneJobsTests
             {
                 s.Do("send SetSellPrice Minus");
             }
-            Assert.Equal("600K", Text("SetSellPrice/textCose"));
+            Assert.Equal("600K", Session.Text("SetSellPrice/textCose"));
             Assert.False(Player.FindObject("SetSellPrice/buttonMinus").GetComponent<Button>().interactable);
             s.Do("send SetSellPrice OK");
             s.UntilBox(2, 15);
@@ -163,14 +158,14 @@ public class SellPlaneJobsTests
             s.Player.Run(0.1);
             Button minus = Player.FindObject("SetRenovation/buttonPlusMinus_0").GetComponent<Button>();
             Button plus = Player.FindObject("SetRenovation/buttonPlusMinus_1").GetComponent<Button>();
-            Assert.Equal("60%", Text("SetRenovation/textRenovation"));
+            Assert.Equal("60%", Session.Text("SetRenovation/textRenovation"));
             Assert.False(plus.enabled);
             s.Do("send SetRenovation Plus");
             for (int i = 0; i < 12; i++)
             {
                 s.Do("send SetRenovation Minus");
             }
-            Assert.Equal("5%", Text("SetRenovation/textRenovation"));
+            Assert.Equal("5%", Session.Text("SetRenovation/textRenovation"));
             Assert.False(minus.enabled);
             Assert.True(plus.enabled);
             s.Do("send SetRenovation Plus");

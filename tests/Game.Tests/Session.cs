@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -127,6 +128,12 @@ sealed class Session : IDisposable
         Until(() => Box != null);
         Assert.Equal(type, Box.type);
         Assert.Equal(index, Box.index);
+    }
+
+    /// <summary>The text shown by the Text at a path ("RequestSlots/textRequestSlotNum").</summary>
+    public static string Text(string path)
+    {
+        return Player.FindObject(path).GetComponent<Text>().text;
     }
 
     /// <summary>What the action printed to the console (the addresses the game opens).</summary>

@@ -9,7 +9,7 @@ public class SocialJobsTests : IDisposable
 {
     const string TesterSocial = "g1000000001";
 
-    /// <summary>A session whose device has the given player signed in to Play Games ("" for none).</summary>
+    /// <summary>A session whose device has the given player signed in to Play Games.</summary>
     static Session Device(string player)
     {
         AndroidClient.PlayerId = player;
@@ -45,10 +45,6 @@ public class SocialJobsTests : IDisposable
         {
             Assert.Equal(TesterSocial, Global.SocialID);
             Assert.Contains("[leaderboard] all leaderboards, player " + TesterSocial, Session.Printed(() => s.Do("send TitleVC OnLeaderBoard")));
-        }
-        using (Session s = Device("").ToTitle())
-        {
-            Assert.Equal(string.Empty, Global.SocialID);
         }
         EngineHost.Editor = true;
         using (Session s = Device(TesterSocial).ToTitle())

@@ -2,17 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The jobs of the splash, the title screen, registering and logging in, run from the player.</summary>
 public class StartJobsTests
 {
-    static string Text(string path)
-    {
-        return Player.FindObject(path).GetComponent<Text>().text;
-    }
-
     [Fact]
     public void SplashFadesToTheTitleWhichAsksTheServer()
     {
@@ -23,7 +17,7 @@ public class StartJobsTests
 
             Assert.Equal("CompanyLogo", s.Scene);
             Assert.Contains(s.Gl.GetComponents<AudioSource>(), a => a.isPlaying);
-            Assert.Equal("Register", Text("TitleVC/textPlay"));
+            Assert.Equal("Register", Session.Text("TitleVC/textPlay"));
             Assert.DoesNotContain("check_pre_channel", s.ServerLog);
         }
     }
@@ -36,7 +30,7 @@ public class StartJobsTests
             s.ToTitle();
             s.Until(() => s.ServerLog.Contains("yes_pre_channel"));
             s.Player.Run(0.2);
-            Assert.Equal("Play", Text("TitleVC/textPlay"));
+            Assert.Equal("Play", Session.Text("TitleVC/textPlay"));
             Assert.True(Player.FindObject("TitleVC/buttonPreGame").activeSelf);
         }
         using (Session s = new Session().SavedPlayer("wrongpass0"))

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using World = server::GameServerStandIn.World;
 
@@ -48,11 +47,6 @@ public class TurnJobsTests
         get { return Player.FindObject("GameManager").GetComponent<GameManager>(); }
     }
 
-    static string Text(string path)
-    {
-        return Player.FindObject(path).GetComponent<Text>().text;
-    }
-
     static int Count(string log, string text)
     {
         return Regex.Matches(log, Regex.Escape(text)).Count;
@@ -68,16 +62,16 @@ public class TurnJobsTests
         }))
         {
             Timer("turn_over_time_offset").SetValue(Manager, 2);
-            Assert.Equal("2019.12", Text("MoneyVC/date"));
+            Assert.Equal("2019.12", Session.Text("MoneyVC/date"));
 
             s.Until(() => Player.FindObject("TurnOverVC(Clone)") != null && s.Gl.TurnNum == 720);
             s.Player.Run(0.3);
             Assert.Contains("get_turn.php: 1000000001 | abcdefgh12 => 720` ", s.ServerLog);
             Assert.Equal(2, Count(s.ServerLog, "load_user_data7.php"));
-            Assert.Equal("2020.1", Text("MoneyVC/date"));
-            Assert.Equal("1", Text("TurnOverVC(Clone)/text_date_1"));
-            Assert.Equal("End Turn", Text("TurnOverVC(Clone)/text_left_turn"));
-            Assert.Equal("101", Text("MoneyVC/credit"));
+            Assert.Equal("2020.1", Session.Text("MoneyVC/date"));
+            Assert.Equal("1", Session.Text("TurnOverVC(Clone)/text_date_1"));
+            Assert.Equal("End Turn", Session.Text("TurnOverVC(Clone)/text_left_turn"));
+            Assert.Equal("101", Session.Text("MoneyVC/credit"));
 
             long time = s.Gl.CurrentTime;
             s.Player.Run(2.2);
@@ -88,7 +82,7 @@ public class TurnJobsTests
             s.Until(() => Player.FindObject("EndingVC(Clone)") != null);
             Assert.DoesNotContain("company_level_up", s.ServerLog);
             Assert.Equal(1, PlayerPrefs.GetInt("CHECK_ENDING"));
-            Assert.Equal("101", Text("MoneyVC/credit"));
+            Assert.Equal("101", Session.Text("MoneyVC/credit"));
 
             int versions = Count(s.ServerLog, "check_version.php");
             s.Do("send GameManager logOut");
@@ -96,7 +90,7 @@ public class TurnJobsTests
             s.Player.Run(0.3);
             s.LogInDev();
             s.Player.Run(0.3);
-            Assert.Equal("101", Text("MoneyVC/credit"));
+            Assert.Equal("101", Session.Text("MoneyVC/credit"));
         }
     }
 
@@ -123,16 +117,16 @@ public class TurnJobsTests
         {
             s.Do("open TurnOverVC");
             s.Player.Run(0.6);
-            Assert.Equal("3", Text("TurnOverVC/text_level"));
-            Assert.Equal("20,000K", Text("TurnOverVC/text_bonus_reward"));
-            Assert.Equal("Your company has reached level 3.", Text("TurnOverVC/text_description"));
+            Assert.Equal("3", Session.Text("TurnOverVC/text_level"));
+            Assert.Equal("20,000K", Session.Text("TurnOverVC/text_bonus_reward"));
+            Assert.Equal("Your company has reached level 3.", Session.Text("TurnOverVC/text_description"));
 
             s.Do("send TurnOverVC OnTouchDestroy");
             s.Until(() => Player.FindObject("TurnOverVC") == null);
             Assert.Contains("company_level_up_1.php: 1000000001 | abcdefgh12 => company_level_up_ok", s.ServerLog);
             Assert.Equal(3, s.Gl.User.level);
-            Assert.Equal("$500,020,000K", Text("MoneyVC/cash"));
-            Assert.Equal("101", Text("MoneyVC/credit"));
+            Assert.Equal("$500,020,000K", Session.Text("MoneyVC/cash"));
+            Assert.Equal("101", Session.Text("MoneyVC/credit"));
             Assert.Equal(0, s.Gl.DailyCredit);
             Assert.Null(SceneLoader.iTurnOverVC);
         }
@@ -164,7 +158,7 @@ public class TurnJobsTests
             TurnOverVC result = open(399999, 1, 240, 360);
             Assert.True(result.image_level_up[0].gameObject.activeSelf);
             Assert.False(result.image_level_up[1].gameObject.activeSelf);
-            Assert.Equal("Tester (Gold)", Text("TurnOverVC/image_level_up_0/Image VIP/Text"));
+            Assert.Equal("Tester (Gold)", Session.Text("TurnOverVC/image_level_up_0/Image VIP/Text"));
             Assert.Equal("120 turn left", result.text_left_turn.text);
             UnityEngine.Object.Destroy(result.gameObject);
 
