@@ -55,9 +55,10 @@ namespace GameServerStandIn
                 PlaneNum = 77, RouteNum = 60, Point = 1000, Date = 20260610180000L });
 
             // "Hangar" finished more games than the list has rows.
+            List<FinishedGame> hangar = FindByNickname("Hangar").FinishHistory;
             for (int i = 1; i <= 20; i++)
             {
-                FindById("1000000902").FinishHistory.Add(new FinishedGame { Channel = i, CompanyName = "Hangar Air " + i,
+                hangar.Add(new FinishedGame { Channel = i, CompanyName = "Hangar Air " + i,
                     Rank = i, Value = 100000000L * i, PlaneNum = 10 + i, RouteNum = 5 + i, Point = 10 * i,
                     Date = 20240101120000L + 1000000L * i });
             }
