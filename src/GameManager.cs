@@ -1428,6 +1428,8 @@ public class GameManager : BaseObject
 						{
 							ij.RouteSum[0,j,k].company_num[l] = 0;
 							ij.RouteSum[0,j,k].schedule_num[l] = 0;
+							ij.RouteSumOrg[j,k].company_num[l] = 0;
+							ij.RouteSumOrg[j,k].schedule_num[l] = 0;
 						}
 					}
 				}
@@ -2462,6 +2464,10 @@ public class GameManager : BaseObject
 			float start_time = Time.time;
 			bool failed = false;
 		
+			if (www != null)
+			{
+				www.Dispose ();
+			}
 			www = new WWW (url, Encoding.UTF8.GetBytes (data), headers);
 			
 			while ((!failed) && (!www.isDone))
@@ -2539,6 +2545,11 @@ public class GameManager : BaseObject
 				ResponseFromServer (content);
 			}
 		}
+		
+		if (www != null)
+		{
+			www.Dispose ();
+		}
 	}
 	
 	void RequestToServer2(string php_file, string body, REQUEST2 req_type)
@@ -2572,6 +2583,10 @@ public class GameManager : BaseObject
 			float start_time = Time.time;
 			bool failed = false;
 		
+			if (www != null)
+			{
+				www.Dispose ();
+			}
 			www = new WWW (url, Encoding.UTF8.GetBytes (data), headers);
 			
 			while ((!failed) && (!www.isDone))
@@ -2665,6 +2680,11 @@ public class GameManager : BaseObject
 			{
 				ResponseFromServer2 (content, req_type);
 			}			
+		}
+		
+		if (www != null)
+		{
+			www.Dispose ();
 		}
 	}
 	

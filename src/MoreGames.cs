@@ -57,7 +57,7 @@ public class MoreGames : MonoBehaviour
             int index = 0;
             // index only advances when the sprite loaded, so an entry without an image is
             // overwritten by the next one and the arrays stay packed.
-            for (int i = 0; i < ad_list.Count; ++i)
+            for (int i = 0; i < ad_list.Count && index < MaxGameNum; ++i)
             {
                 app_id[index] = ad_list[i].app_id;
                 ad_image_name[index] = ad_list[i].file_name;

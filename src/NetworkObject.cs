@@ -92,6 +92,10 @@ public class NetworkObject : BaseObject
             float start_time = Time.time;
             bool failed = false;
 
+            if (www != null)
+            {
+                www.Dispose();
+            }
             www = new WWW(url, System.Text.Encoding.UTF8.GetBytes(data), headers);
             while (!(failed || www.isDone))
             {
@@ -158,6 +162,11 @@ public class NetworkObject : BaseObject
             {
                 ResponseFromServer(txt);
             }
+        }
+
+        if (www != null)
+        {
+            www.Dispose();
         }
     }
 }

@@ -523,6 +523,10 @@ public class TitleManager : BaseObject
             float start_time = Time.time;
             bool failed = false;
 
+            if (www != null)
+            {
+                www.Dispose();
+            }
 			www = new WWW(url, Encoding.UTF8.GetBytes(data), headers);
 
 			while(!failed && !www.isDone)
@@ -622,6 +626,11 @@ public class TitleManager : BaseObject
             {
                 ResponseFromServer(www.text);
             }
+        }
+
+        if (www != null)
+        {
+            www.Dispose();
         }
     }	
 }

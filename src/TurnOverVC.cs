@@ -54,7 +54,7 @@ public class TurnOverVC : NetworkObject {
 
 	void OnDestroy() {
 		// Daily Credit Check
-		if(ij.EndTurnNum == 720){
+		if(ij != null && ij.EndTurnNum == 720){
 			if(ij.DailyCredit == 1){
 				ij.DailyCredit = 0;
 				ij.Credit += 1;
@@ -200,6 +200,10 @@ public class TurnOverVC : NetworkObject {
 	}
 
 	private void CheckPromotionCityNum() {
+		if(ij == null) {
+			return;
+		}
+		
 		ij.PromotionCityNum = 0;
 		
 		for(int i = 0; i < 487; i++) {

@@ -478,6 +478,7 @@ namespace WELTAREL.Advertisement
             {
                 ResponseFromServerImage(www.texture, request_idx, tag);
             }
+            www.Dispose();
         }
     }
 }
