@@ -474,9 +474,9 @@ public class AlarmVC: NetworkObject {
 				for (int i = 0; i < count; i++) {
 					updateScrollListItem(start_main_idx % total_alarm_obj_num, start_main_idx + total_alarm_obj_num);
 					start_main_idx++;
-					// Stops shifting one row before the end so the window never starts past the
+					// Stops shifting at the last full page so the window never runs past the
 					// last alarm.
-					if (start_main_idx == alarm_item_num-1)
+					if (start_main_idx + total_alarm_obj_num == alarm_item_num)
 						break;
 				}
 				drawScrollList();

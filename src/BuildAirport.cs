@@ -177,7 +177,7 @@ public class BuildAirport : NetworkObject {
 			LoadInAppVC();
 			
 		} else if( ij.MessageIndex == 108 ) {
-			string content = string.Format ("{0}` {1}` {2}` {3}` {4}` {5}` {6}", Global.GetRequestID (), ij.SelectedCityforAirport, ij.SelectedAirportforAirport, airport_name.textComponent.text, airport_code.textComponent.text, ij.UserID, ij.Passwd);
+			string content = string.Format ("{0}` {1}` {2}` {3}` {4}` {5}` {6}", Global.GetRequestID (), ij.SelectedCityforAirport, ij.SelectedAirportforAirport, airport_name.text, airport_code.text, ij.UserID, ij.Passwd);
 			
 			request_idx = REQUEST.BUILD_AIRPORT;
 			RequestToServer ("airport/build_airport_2.php", content);
@@ -201,8 +201,8 @@ public class BuildAirport : NetworkObject {
 				ij.AirportInfo [ij.SelectedCityforAirport, ij.SelectedAirportforAirport].own = ij.UserIDNum [0];
 				ij.AirportInfo [ij.SelectedCityforAirport, ij.SelectedAirportforAirport].level = -2;
 				ij.AirportInfo [ij.SelectedCityforAirport, ij.SelectedAirportforAirport].owner = ij.CompanyName [0];
-				ij.AirportInfo [ij.SelectedCityforAirport, ij.SelectedAirportforAirport].name = airport_name.textComponent.text;
-				ij.AirportInfo [ij.SelectedCityforAirport, ij.SelectedAirportforAirport].code = airport_code.textComponent.text;
+				ij.AirportInfo [ij.SelectedCityforAirport, ij.SelectedAirportforAirport].name = airport_name.text;
+				ij.AirportInfo [ij.SelectedCityforAirport, ij.SelectedAirportforAirport].code = airport_code.text;
 				
 				ij.AirportBuildCityIdx = ij.SelectedCityforAirport;
 				ij.AirportBuildAirportIdx = ij.SelectedAirportforAirport;

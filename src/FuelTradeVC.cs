@@ -236,7 +236,7 @@ public class FuelTradeVC : NetworkObject
                 SetGui.SetButtonEnable(fuelPurchaseMinus);
 
             // 구매할 연료 증가 기능
-            if ((int)((fuel_count + 1) * (ij.FuelPriceHistory[0] * discountRate)) > ij.CompanyCash)
+            if ((int)((fuel_count + 1) * (ij.FuelPriceHistory[0] * discountRate) + 0.5f) > ij.CompanyCash)
             {
                 SetGui.SetButtonDisable(fuelPurchasePlus);
                 SetGui.SetButtonDisable(fuelPurchaseFull);
@@ -338,7 +338,7 @@ public class FuelTradeVC : NetworkObject
     {
         if (now_tab == 0)
         {
-            if ((int)((fuel_count + 1) * (ij.FuelPriceHistory[0] * discountRate)) > ij.CompanyCash) return;
+            if ((int)((fuel_count + 1) * (ij.FuelPriceHistory[0] * discountRate) + 0.5f) > ij.CompanyCash) return;
             if (ij.HoldingFuel + fuel_count >= total_oil_storage * 40) return;
 
             ij.PlaySound_PlusMinus();
@@ -365,7 +365,7 @@ public class FuelTradeVC : NetworkObject
 
         if (now_tab == 0)
         {
-            for (int i = 0; (int)((i + 1) * (ij.FuelPriceHistory[0] * discountRate)) <= ij.CompanyCash; i++)
+            for (int i = 0; (int)((i + 1) * (ij.FuelPriceHistory[0] * discountRate) + 0.5f) <= ij.CompanyCash; i++)
             {
                 if (ij.HoldingFuel + fuel_count >= total_oil_storage * 40)
                 {         

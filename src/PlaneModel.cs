@@ -57,11 +57,13 @@ public class PlaneModel : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The preview is rebuilt on each enable, so it is destroyed on disable to avoid stacking
-	/// copies.
+	/// The preview is rebuilt on each enable, so it is destroyed on disable, with the materials
+	/// instanced for it, to avoid stacking copies.
 	/// </summary>
 	void OnDisable () {
 		if (model_plane != null) {
+			foreach (Material m in model_plane.GetComponent<Renderer>().materials)
+				Destroy(m);
 			Destroy(model_plane);
 			model_plane = null;
 		}

@@ -1038,7 +1038,7 @@ public class RouteList : NetworkObject {
                     if (ij.Route[ij.CompanyIndex, route[k]].stop_over == 0) {
                         int sch = 0;
                         for (int q = 0; q < 5; q++) {
-                            if (ij.Route[ij.CompanyIndex, route[k]].plane_idx[q] >= 0) {
+                            if (ij.Route[ij.CompanyIndex, route[k]].plane_idx[q] > 0) {
                                 sch += ij.GetMaxSchedule(ij.Route[ij.CompanyIndex, route[k]].city[0], ij.Route[ij.CompanyIndex, route[k]].city[1],
                                     ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, route[k]].plane_idx[q])].speed);
                             }
@@ -1051,7 +1051,7 @@ public class RouteList : NetworkObject {
                     } else if (ij.Route[ij.CompanyIndex, route[k]].stop_over == 1) {
                         int sch = 0;
                         for (int q = 0; q < 5; q++) {
-                            if (ij.Route[ij.CompanyIndex, route[k]].plane_idx[q] >= 0) {
+                            if (ij.Route[ij.CompanyIndex, route[k]].plane_idx[q] > 0) {
                                 sch += ij.GetMaxScheduleStopOver(ij.Route[ij.CompanyIndex, route[k]].city[0], ij.Route[ij.CompanyIndex, route[k]].city[1], ij.Route[ij.CompanyIndex, route[k] + 1].city[1],
                                     ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, route[k]].plane_idx[q])].speed);
                             }
@@ -1064,7 +1064,7 @@ public class RouteList : NetworkObject {
                     } else {
                         int sch = 0;
                         for (int q = 0; q < 5; q++) {
-                            if (ij.Route[ij.CompanyIndex, route[k]].plane_idx[q] >= 0) {
+                            if (ij.Route[ij.CompanyIndex, route[k]].plane_idx[q] > 0) {
                                 sch += ij.GetMaxScheduleStopOver(ij.Route[ij.CompanyIndex, route[k] - 1].city[0], ij.Route[ij.CompanyIndex, route[k]].city[0], ij.Route[ij.CompanyIndex, route[k]].city[1],
                                     ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, route[k]].plane_idx[q])].speed);
                             }
@@ -1094,9 +1094,9 @@ public class RouteList : NetworkObject {
                     int basic_fare = ij.GetBasicFare(ij.Route[ij.CompanyIndex, route[k]].city[0], ij.Route[ij.CompanyIndex, route[k]].city[1], ij.IsCargo);
 
                     if (ij.Route[ij.CompanyIndex, route[k]].plane_idx[0] > 0) {
-                        if (ij.Plane[0, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, route[k]].plane_idx[0])].model == 94) {
+                        if (ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, route[k]].plane_idx[0])].model == 94) {
                             // Model 94 triples the basic fare used for the ratios below. The model
-                            // is looked up in company 0's planes.
+                            // is looked up in the listed company's planes.
                             basic_fare *= 3;
                         }
                     }

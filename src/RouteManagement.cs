@@ -1178,9 +1178,8 @@ public class RouteManagement : NetworkObject
 		{
 			for ( int i=0; i<5; i++ )
 			{
-				// A test of >= 0 also lets empty slots (plane_idx 0) through to
-				// getPlaneArrayIndex, unlike the > 0 tests used elsewhere.
-				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] >= 0 ) 
+				// Empty slots hold plane_idx 0, so only slots above 0 are looked up, as elsewhere.
+				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] > 0 ) 
 				{
 					temp_var += ij.GetMaxSchedule( ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
 				}
@@ -1190,7 +1189,7 @@ public class RouteManagement : NetworkObject
 		{
 			for( int i=0; i<5; i++ )
 			{
-				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] >= 0 ) 
+				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] > 0 ) 
 				{
 					temp_var += ij.GetMaxScheduleStopOver( ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Route[ij.CompanyIndex, ij.SelectedRoute+1].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
 				}
@@ -1200,7 +1199,7 @@ public class RouteManagement : NetworkObject
 		{
 			for( int i=0; i<5; i++ )
 			{
-				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] >= 0 ) 
+				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] > 0 ) 
 				{
 					temp_var += ij.GetMaxScheduleStopOver( ij.Route[ij.CompanyIndex, ij.SelectedRoute-1].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
 				}

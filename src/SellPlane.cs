@@ -55,7 +55,7 @@ public class SellPlane : NetworkObject {
 		textTitle.text = lang_mgr.getString ("sell_plane");
 		textMessage.text = lang_mgr.getString ("please_select");
 		textSellNowValue.text = lang_mgr.getString ("sell_now_value");
-		textUsedPlaneValue.text = lang_mgr.getString ("sell_plane");
+		textUsedPlaneValue.text = lang_mgr.getString ("used_plane_value");
 		textSellNowMessage.text = lang_mgr.getString ("sell_now_message");
 		textSellNowOption.text = lang_mgr.getString ("sell_now_option");
 
@@ -188,9 +188,8 @@ public class SellPlane : NetworkObject {
 								if (ij.ItemOrder [j] > ij.ItemOrder [i])
 									ij.ItemOrder [j]--;
 							}
-							// Shifts every later plane down by one; the bound reaches PlaneNum, so
-							// it also reads slot PlaneNum.
-							for (int j = i; j < ij.PlaneNum [0]; j++) {
+							// Shifts every later plane down by one; the last slot is left as is.
+							for (int j = i; j < ij.PlaneNum [0] - 1; j++) {
 								ij.CopyPlaneData (j, j + 1);
 								ij.ItemOrder [j] = ij.ItemOrder [j + 1];
 							}

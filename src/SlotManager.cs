@@ -401,8 +401,8 @@ public class SlotManager : NetworkObject {
             else {
                 break;
             }
-            setNum = maxSetNum;
         }
+        setNum = maxSetNum;
         ij.PlaySound_ClickButton();
         updateView();
     }

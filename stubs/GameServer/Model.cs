@@ -157,7 +157,7 @@ namespace GameServerStandIn
         public int StopOver;
         public int[] City = new int[2];
         public int[] Airport = new int[2];
-        public int[] PlaneIdx = { -1, -1, -1, -1, -1 };   // plane Idx values, -1 = empty
+        public int[] PlaneIdx = new int[5];   // plane Idx values, 0 = empty
         public int[] Fare = new int[3];
         public int Schedule;
         public int CabinService;

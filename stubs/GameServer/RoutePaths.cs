@@ -126,7 +126,7 @@ namespace GameServerStandIn
 
             Route cargo = NewRoute(3, SeedHub, 0, 200, 0, 7, new[] { 120, 0, 0 }, 6, TurnNum);
             cargo.Classify = 1;
-            Route cargoNoPlane = NewRoute(4, SeedHub, 0, 45, 0, -1, new[] { 190, 0, 0 }, 0, 12);
+            Route cargoNoPlane = NewRoute(4, SeedHub, 0, 45, 0, 0, new[] { 190, 0, 0 }, 0, 12);
             cargoNoPlane.Classify = 1;
             Route leg1 = NewRoute(5, SeedHub, 0, 150, 0, 5, new[] { 210, 540, 1050 }, 13, 18);
             leg1.StopOver = 1;

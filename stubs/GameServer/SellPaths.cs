@@ -42,7 +42,7 @@ namespace GameServerStandIn
                     int k = System.Array.IndexOf(r.PlaneIdx, a.Idx);
                     if (k >= 0)
                     {
-                        r.PlaneIdx[k] = -1;
+                        r.PlaneIdx[k] = 0;
                     }
                 }
             }

@@ -287,6 +287,8 @@ public class AirportJobsTests
 			Assert.Equal("TST", Player.FindObject("BuildAirport/airport_code").GetComponent<InputField>().text);
 			s.Do("type BuildAirport/airport_name Skyport East");
 			s.Do("send BuildAirport NameFieldEditingDidEnd");
+			// The field shows only the part of the name that fits its width.
+			Player.FindObject("BuildAirport/airport_name").GetComponent<InputField>().textComponent.text = "Skyport E";
 			s.Do("send BuildAirport OnTouchBuild");
 			s.UntilBox(3, 108);
 			Answer(s, "OnYes");
@@ -303,6 +305,7 @@ public class AirportJobsTests
 			Assert.Equal(credit, s.Gl.Credit);
 			Assert.Equal(-2, s.Gl.AirportInfo[45, 2].level);
 			Assert.Equal("SKP", s.Gl.AirportInfo[45, 2].code);
+			Assert.Equal("Skyport East", s.Gl.AirportInfo[45, 2].name);
 			Assert.InRange(s.Gl.RemainAirportBuildSecond, s.Gl.AirportBuildSecond - 10, s.Gl.AirportBuildSecond);
 			Assert.Equal("Skyport East", s.Server.World.Airports[45, 2].Name);
 			Assert.Equal(credit, s.Tester.Credit);

@@ -55,6 +55,12 @@ public class AlarmJobsTests
 			s.Do("drag AlarmVC/alarmScrollLayer 0 -1000");
 			s.Do("send AlarmVC scrollViewDidScroll");
 			Assert.Equal("A Model 12 has one year of lifetime left.", Row(0));
+
+			// Past the end in one step: the window stops at the last full page, every row of it shown.
+			s.Do("drag AlarmVC/alarmScrollLayer 0 1200");
+			s.Do("send AlarmVC scrollViewDidScroll");
+			Assert.Equal(10, vc.alarmScrollLayer.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+			Assert.Equal("A Model 10 has reached the end of its lifetime.", Row(2));
 		}
 	}
 

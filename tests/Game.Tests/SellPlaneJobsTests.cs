@@ -43,6 +43,20 @@ public class SellPlaneJobsTests
             s.Player.Run(0.1);
             Assert.Null(Player.FindObject("SellPlane(Clone)"));
         }
+        // A full plane table (the slots after the fleet hold no plane in service): the sweep shifts within it.
+        using (Session s = new Session().ToTitle().LogInDev())
+        {
+            int[] kept = PlanesLess(s, 3);
+            s.Gl.PlaneNum[0] = Global.PLANE_MAX;
+            s.Do("open SellPlane");
+            s.Player.Run(0.1);
+            s.Do("send SellPlane SellNow");
+            s.Do("send SellPlane SellNowOptionSelect");
+            s.Do("send SellPlane SellNowOptionOK");
+            s.UntilBox(1, 45);
+            Assert.Equal(Global.PLANE_MAX - 1, s.Gl.PlaneNum[0]);
+            Assert.Equal(kept, ClientPlanes(s).Take(kept.Length));
+        }
     }
 
     [Fact]
@@ -77,7 +91,7 @@ public class SellPlaneJobsTests
             // The copied slot keeps its own seats.
             Assert.NotSame(s.Gl.Plane[0, 1].seat_num, s.Gl.Plane[0, 2].seat_num);
             // The server takes the plane off its route.
-            Assert.Equal(-1, s.Tester.Routes[1].PlaneIdx[0]);
+            Assert.Equal(0, s.Tester.Routes[1].PlaneIdx[0]);
         }
     }
 
