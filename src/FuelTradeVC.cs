@@ -391,7 +391,7 @@ public class FuelTradeVC : NetworkObject
     void AddGraph(int start_array_idx, int lines, Color line_color, float line_width, Color frame_color, float frame_width,
         int x_points, int x_grid_gap, string x_axis_label, string y_axis_label, long y_max_value)
     {
-        GraphView goPortGraph = new GraphView();
+        GraphView goPortGraph = gameObject.AddComponent<GraphView>();
 
         goPortGraph.start_array_idx = start_array_idx;
         goPortGraph.lines = lines;

@@ -96,7 +96,7 @@ public class GraphVC : MonoBehaviour
 
     private void AddGraph(int start_array_idx, int lines, Color line_color, float line_width, Color frame_color, float frame_width, int x_points, int x_grid_gap, string x_axis_label, string y_axis_label, long y_max_value)
     {
-        GraphView graph = new GraphView();
+        GraphView graph = gameObject.AddComponent<GraphView>();
 
         graph.start_array_idx = start_array_idx;
         graph.lines = lines;

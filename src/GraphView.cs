@@ -1,5 +1,6 @@
 using DG.Tweening;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Vectrosity;
@@ -10,8 +11,8 @@ using Vectrosity;
 public class GraphView : MonoBehaviour
 {
     /// <summary>
-    /// Graph segments queued during one drawGraph call; drawn and then cleared at the end, so the
-    /// list never carries lines between calls.
+    /// Graph segments of the last drawGraph call; they stay referenced until the next call, which
+    /// destroys them before drawing its own.
     /// </summary>
     List<VectorLine> line_list;
 
@@ -50,7 +51,7 @@ public class GraphView : MonoBehaviour
     long y_grid_min_value;
 
     float average_ratio = 1;
-    public GraphView()
+    void Awake()
     {
 
         // Mean of horizontal and vertical scale against a 1280x960 reference; at 1920x1080 this is
@@ -81,7 +82,7 @@ public class GraphView : MonoBehaviour
         labelXLabel.rectTransform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
         labelYLabel.rectTransform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
-        // Font sizes are scaled once at construction, so a later resolution change is not
+        // Font sizes are scaled once in Awake, so a later resolution change is not
         // reflected.
         labelXLabel.fontSize = (int)(labelXLabel.fontSize * average_ratio);
         labelYLabel.fontSize = (int)(labelYLabel.fontSize * average_ratio);
@@ -128,6 +129,8 @@ public class GraphView : MonoBehaviour
     /// </summary>
     public void drawGraph(Global gl, RectTransform rt)
     {
+        VectorLine.Destroy(line_list);
+
         float width_ratio = (float)Screen.width / 1280.0f;
         float height_ratio = (float)Screen.height / 960.0f;
 
@@ -244,20 +247,20 @@ public class GraphView : MonoBehaviour
         // Drawing Graph Frame
         Vector2[] points = new Vector2[2];
 
-        // Width is scaled in place on the field, so each call to drawGraph multiplies it again;
-        // the clamp keeps it at least 1.
-        frame_width *= average_ratio;
-        frame_width = Mathf.Clamp(frame_width, 1f, frame_width);
+        // Width is scaled into a local, so the field keeps its value across calls; the clamp keeps
+        // it at least 1.
+        float scaled_frame_width = frame_width * average_ratio;
+        scaled_frame_width = Mathf.Clamp(scaled_frame_width, 1f, scaled_frame_width);
         
         points[0] = new Vector2(xmin, ymax);
         points[1] = new Vector2(xmin, ymin);
-        line_list.Add(new VectorLine("Frame Line X", points, null, frame_width, LineType.Simple));
+        line_list.Add(new VectorLine("Frame Line X", points, null, scaled_frame_width, LineType.Simple));
         line_list[0].SetColor(frame_color);
 
 
         points[0] = new Vector2(xmin, zero_ypos);
         points[1] = new Vector2(xmax + (5.0f * width_ratio), zero_ypos);
-        line_list.Add(new VectorLine("Frame Line Y", points, null, frame_width, LineType.Simple));
+        line_list.Add(new VectorLine("Frame Line Y", points, null, scaled_frame_width, LineType.Simple));
         line_list[1].SetColor(frame_color);
 
         // Setting Grid X lines
@@ -270,11 +273,12 @@ public class GraphView : MonoBehaviour
             points[1] = new Vector2(xmin + (x_pos_gap * (i + 1)) * x_grid_gap, zero_ypos - (6.0f * height_ratio));
             line_list.Add(new VectorLine("X Grid", points, null, 2f, LineType.Simple));
             labelXGrid[i].rectTransform.position = new Vector2(xmin + (x_pos_gap * (i + 1)) * x_grid_gap, zero_ypos - (10.0f * height_ratio));
+            labelXGrid[i].gameObject.SetActive(true);
             x_grid_num = i + 1;
         }
 
-        // Unused X labels are hidden, but nothing here reactivates them on a later call with more
-        // ticks.
+        // Unused X labels are hidden; the tick loop above reactivates them on a later call with
+        // more ticks.
         for (int i = x_grid_num; i < labelXGrid.Length; i++)
         {
             labelXGrid[i].gameObject.SetActive(false);
@@ -361,8 +365,8 @@ public class GraphView : MonoBehaviour
 
         // Drawing Lines
 
-        line_width *= average_ratio;
-        line_width = Mathf.Clamp(line_width, 1f, line_width);
+        float scaled_line_width = line_width * average_ratio;
+        scaled_line_width = Mathf.Clamp(scaled_line_width, 1f, scaled_line_width);
 
         for (int i = start_array_idx; i < (start_array_idx + lines); i++)
         {
@@ -402,7 +406,7 @@ public class GraphView : MonoBehaviour
             for (int j = 1; j < x_points; j++)
             {
                 points[1] = new Vector2(xmin + (x_pos_gap * (j + 1)), zero_ypos + ((float)gl.GraphData[i, j] / (float)y_grid_max_value) * y_pos_gap);
-                line_list.Add(new VectorLine("Graph Line", points, null, line_width, LineType.Simple));
+                line_list.Add(new VectorLine("Graph Line", points, null, scaled_line_width, LineType.Simple));
                 line_list[line_list.Count - 1].SetColor(color);
                 points[0] = points[1];
             }
@@ -414,8 +418,6 @@ public class GraphView : MonoBehaviour
             line_list[i].Draw();
         }
 
-        line_list.Clear();
-
         // Keeps the Vectrosity canvas behind other UI canvases.
         if (VectorLine.canvas.sortingOrder != -5)
         {
@@ -425,26 +427,26 @@ public class GraphView : MonoBehaviour
 
     /// <summary>
     /// Unit suffix is chosen from the grid max, not from value, so all Y labels share one unit; the
-    /// int cast truncates the quotient.
+    /// quotient keeps one decimal, e.g. 1500 gives "1.5K".
     /// </summary>
     private string getConversionValue(long value)
     {        
         string ret_text;       
         if (y_grid_max_value >= 1000000000000)
         {
-            ret_text = ((int)(value / 1000000000000)).ToString() + "T";
+            ret_text = (value / 1000000000000.0).ToString("0.#", CultureInfo.InvariantCulture) + "T";
         }
         else if (y_grid_max_value >= 1000000000)
         {
-            ret_text = ((int)(value / 1000000000)).ToString() + "B";
+            ret_text = (value / 1000000000.0).ToString("0.#", CultureInfo.InvariantCulture) + "B";
         }
         else if (y_grid_max_value >= 1000000)
         {
-            ret_text = ((int)(value / (1000000))).ToString() + "M";
+            ret_text = (value / (1000000.0)).ToString("0.#", CultureInfo.InvariantCulture) + "M";
         }
         else if (y_grid_max_value >= 1000)
         {
-            ret_text = ((int)(value / (1000))).ToString() + "K";
+            ret_text = (value / (1000.0)).ToString("0.#", CultureInfo.InvariantCulture) + "K";
         }
         else
         {

@@ -1,6 +1,7 @@
-// Stand-in for the Vectrosity plug-in (lines drawn on a canvas of their own): each line keeps its name and colour,
-// and Draw places it on the shared canvas, which is made on first use (and again after it is destroyed). Nothing is
-// drawn.
+// Stand-in for the Vectrosity plug-in (lines drawn on a canvas of their own): each line keeps its name, width and
+// colour, and Draw places it on the shared canvas, which is made on first use (and again after it is destroyed);
+// Destroy takes a list of lines off it. Nothing is drawn.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Vectrosity
@@ -25,12 +26,14 @@ namespace Vectrosity
         }
 
         public readonly string name;
+        public readonly float width;
         public Color color = Color.white;
         GameObject lineObject;
 
         public VectorLine(string name, Vector2[] points, Texture texture, float width, LineType lineType)
         {
             this.name = name;
+            this.width = width;
         }
 
         public void SetColor(Color color)
@@ -47,6 +50,19 @@ namespace Vectrosity
                 lineObject.transform.SetParent(canvas.transform);
                 lineObject.AddComponent<VectorLineObject>().line = this;
             }
+        }
+
+        // Destroys the object of each line that was drawn and empties the list.
+        public static void Destroy(List<VectorLine> lines)
+        {
+            foreach (VectorLine line in lines)
+            {
+                if (line.lineObject != null)
+                {
+                    Object.Destroy(line.lineObject);
+                }
+            }
+            lines.Clear();
         }
     }
 

@@ -195,6 +195,13 @@ public class FuelJobsTests
 			DrawHistory(s, 0);
 			Assert.Equal(3000000000L, s.Gl.GraphData[0, 0]);
 			Assert.Equal(new[] { "4B", "2B" }, Labels("Label Y Grid"));
+			s.Do("send GraphVC OnTouchClose");
+			s.Player.Run(0.1);
+
+			// 2,500 passengers: the grid max is 3000 and its half step keeps its decimal.
+			s.Gl.User.passenger_history[0] = 2500;
+			DrawHistory(s, 1);
+			Assert.Equal(new[] { "3K", "1.5K" }, Labels("Label Y Grid"));
 		}
 	}
 
@@ -219,6 +226,28 @@ public class FuelJobsTests
 			s.Gl.User.passenger_history[1] = -3000;
 			DrawHistory(s, 1);
 			Assert.Equal(new[] { "4K", "2K", "0", "-2K" }, Labels("Label Y Grid"));
+		}
+	}
+
+	[Fact]
+	public void DrawingTheScreensGraphAgainReplacesItsLinesAndKeepsTheirWidths()
+	{
+		using (Session s = new Session())
+		{
+			s.Player.Start();
+			s.Player.Run(0.1);
+			s.Gl.User.cargo_history[0] = 40;
+			s.Gl.User.cargo_history[1] = 30;
+			DrawHistory(s, 2);
+			int drawn = VectorLine.canvas.GetComponentsInChildren<VectorLineObject>().Length;
+
+			GameObject screen = Player.FindObject("GraphVC");
+			screen.GetComponent<GraphView>().drawGraph(s.Gl, screen.GetComponent<GraphVC>().graphPanel.rectTransform);
+			s.Player.Run(0.1);
+			Assert.Equal(drawn, VectorLine.canvas.GetComponentsInChildren<VectorLineObject>().Length);
+			// 2.5 scaled once by the stand-in screen's ratio of 0.875.
+			Assert.All(Lines("Frame Line X").Concat(Lines("Frame Line Y")), l => Assert.Equal(2.1875f, l.width));
+			Assert.All(Lines("Graph Line"), l => Assert.Equal(2.1875f, l.width));
 		}
 	}
 }
