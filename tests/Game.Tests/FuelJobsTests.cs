@@ -206,7 +206,7 @@ public class FuelJobsTests
 	}
 
 	[Fact]
-	public void SmallValuesGetTheYAxisFloorAndNegativeValuesExtendIt()
+	public void SmallValuesGetTheYAxisFloorNegativeValuesExtendItAndARedrawReplacesTheLines()
 	{
 		using (Session s = new Session())
 		{
@@ -218,6 +218,16 @@ public class FuelJobsTests
 			s.Gl.User.cargo_history[1] = 30;
 			DrawHistory(s, 2);
 			Assert.Equal(new[] { "200", "100" }, Labels("Label Y Grid"));
+
+			// The screen's graph drawn again: its lines are replaced and keep their widths.
+			int drawn = VectorLine.canvas.GetComponentsInChildren<VectorLineObject>().Length;
+			GameObject screen = Player.FindObject("GraphVC");
+			screen.GetComponent<GraphView>().drawGraph(s.Gl, screen.GetComponent<GraphVC>().graphPanel.rectTransform);
+			s.Player.Run(0.1);
+			Assert.Equal(drawn, VectorLine.canvas.GetComponentsInChildren<VectorLineObject>().Length);
+			// 2.5 scaled once by the stand-in screen's ratio of 0.875.
+			Assert.All(Lines("Frame Line X").Concat(Lines("Frame Line Y")), l => Assert.Equal(2.1875f, l.width));
+			Assert.All(Lines("Graph Line"), l => Assert.Equal(2.1875f, l.width));
 			s.Do("send GraphVC OnTouchClose");
 			s.Player.Run(0.1);
 
@@ -226,28 +236,6 @@ public class FuelJobsTests
 			s.Gl.User.passenger_history[1] = -3000;
 			DrawHistory(s, 1);
 			Assert.Equal(new[] { "4K", "2K", "0", "-2K" }, Labels("Label Y Grid"));
-		}
-	}
-
-	[Fact]
-	public void DrawingTheScreensGraphAgainReplacesItsLinesAndKeepsTheirWidths()
-	{
-		using (Session s = new Session())
-		{
-			s.Player.Start();
-			s.Player.Run(0.1);
-			s.Gl.User.cargo_history[0] = 40;
-			s.Gl.User.cargo_history[1] = 30;
-			DrawHistory(s, 2);
-			int drawn = VectorLine.canvas.GetComponentsInChildren<VectorLineObject>().Length;
-
-			GameObject screen = Player.FindObject("GraphVC");
-			screen.GetComponent<GraphView>().drawGraph(s.Gl, screen.GetComponent<GraphVC>().graphPanel.rectTransform);
-			s.Player.Run(0.1);
-			Assert.Equal(drawn, VectorLine.canvas.GetComponentsInChildren<VectorLineObject>().Length);
-			// 2.5 scaled once by the stand-in screen's ratio of 0.875.
-			Assert.All(Lines("Frame Line X").Concat(Lines("Frame Line Y")), l => Assert.Equal(2.1875f, l.width));
-			Assert.All(Lines("Graph Line"), l => Assert.Equal(2.1875f, l.width));
 		}
 	}
 }
