@@ -2167,6 +2167,10 @@ public class GameManager : BaseObject
 				{
 					getTurnNum();
 				}
+				else
+				{
+					ij.IsBackToForeground = false;
+				}
 			}
 		}
 	}
