@@ -280,15 +280,15 @@ public class AlarmVC: NetworkObject {
 					}
 				}
 				if(route_idx >= 0) {
-					string route_index;
+					string route_text;
 					if (ij.Route[0,route_idx].stop_over == 0) {
-						route_index = string.Format("{0} - {1}", ij.City[ij.Route[0,route_idx].city[0]].name, ij.City[ij.Route[0,route_idx].city[1]].name);
+						route_text = string.Format("{0} - {1}", ij.City[ij.Route[0,route_idx].city[0]].name, ij.City[ij.Route[0,route_idx].city[1]].name);
 					} else { // 기항지 있는 경로
 						// A route with a stop-over occupies two consecutive entries in ij.Route;
 						// the final destination is the second city of the following entry.
-						route_index = string.Format("{0} - {1} - {2}", ij.City[ij.Route[0,route_idx].city[0]].name, ij.City[ij.Route[0,route_idx].city[1]].name, ij.City[ij.Route[0,(route_idx+1)].city[1]].name);
+						route_text = string.Format("{0} - {1} - {2}", ij.City[ij.Route[0,route_idx].city[0]].name, ij.City[ij.Route[0,route_idx].city[1]].name, ij.City[ij.Route[0,(route_idx+1)].city[1]].name);
 					}
-					alarm.msg = string.Format(ij.AlarmContent[ij.Alarm[i].msg_index], ij.PlaneInfo[ij.Alarm[i].arg[1]].name, ij.PlaneInfo[ij.Alarm[i].arg[2]].name, route_index);
+					alarm.msg = string.Format(ij.AlarmContent[ij.Alarm[i].msg_index], ij.PlaneInfo[ij.Alarm[i].arg[1]].name, ij.PlaneInfo[ij.Alarm[i].arg[2]].name, route_text);
 				} else {
 					alarm.msg = string.Empty;
 				}

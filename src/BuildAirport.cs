@@ -91,21 +91,21 @@ public class BuildAirport : NetworkObject {
 		int validStringLen = validString.Length;
 		int checkStringLen = checkString.Length;
 		
-		int chInt = 0;
+		int matchCount = 0;
 		
 		for (int i = 0; i < checkStringLen; i++) {
 			for (int j = 0; j < validStringLen; j++) {
 				
 				if (checkString [i] == validString [j]) {
-					chInt++;
+					matchCount++;
 				}
 			}
 			
-			if (chInt == 0) {
+			if (matchCount == 0) {
 				return false;
 			}
 			
-			chInt = 0;
+			matchCount = 0;
 		}
 
 		return true;

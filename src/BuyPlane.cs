@@ -280,8 +280,8 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 	{
 		foreach (BuyPlaneFamilyUnit bfu in buttonFamily) {
 			if (bfu.gameObject.activeSelf) {
-				int buttom_family_idx = int.Parse (bfu.transform.name);
-				if (buttom_family_idx == family_idx) {
+				int button_family_idx = int.Parse (bfu.transform.name);
+				if (button_family_idx == family_idx) {
 					bfu.setSeleted (true);
 				} else {
 					bfu.setSeleted (false);

@@ -146,11 +146,11 @@ public class FuelTradeLongClick : MonoBehaviour
 
             yield return new WaitForSeconds(now_speed);
 
-            int refeat_cnt = 0;
+            int repeat_cnt = 0;
 
-            refeat_cnt = 1;
+            repeat_cnt = 1;
 
-            for (int i = 0; i < refeat_cnt; ++i)
+            for (int i = 0; i < repeat_cnt; ++i)
             {
                 switch (index)
                 {
@@ -180,16 +180,16 @@ public class FuelTradeLongClick : MonoBehaviour
         Debug.Log("#################");
         Debug.Log(" ");
         
-        string foo = string.Empty;
+        string entered_text = string.Empty;
 
         for (int i = 0; i < entered.Length; ++i)
         {
             if(entered[i] == true)
-                foo += "1 ";
+                entered_text += "1 ";
             else
-                foo += "0 ";
+                entered_text += "0 ";
         }
-        Debug.Log("entered = " + foo);
+        Debug.Log("entered = " + entered_text);
         Debug.Log("first_deley = " + first_delay);
         Debug.Log("delaying = " + delaying);
 

@@ -391,21 +391,21 @@ public class FuelTradeVC : NetworkObject
     void AddGraph(int start_array_idx, int lines, Color line_color, float line_width, Color frame_color, float frame_width,
         int x_points, int x_grid_gap, string x_axis_label, string y_axis_label, long y_max_value)
     {
-        GraphView goPortGraph = gameObject.AddComponent<GraphView>();
+        GraphView graph = gameObject.AddComponent<GraphView>();
 
-        goPortGraph.start_array_idx = start_array_idx;
-        goPortGraph.lines = lines;
-        goPortGraph.line_color = line_color;
-        goPortGraph.line_width = line_width;
-        goPortGraph.frame_color = frame_color;
-        goPortGraph.frame_width = frame_width;
-        goPortGraph.x_points = x_points;
-        goPortGraph.x_grid_gap = x_grid_gap;
-        goPortGraph.x_axis_label = x_axis_label;
-        goPortGraph.y_axis_label = y_axis_label;
-        goPortGraph.y_max_value = y_max_value;
+        graph.start_array_idx = start_array_idx;
+        graph.lines = lines;
+        graph.line_color = line_color;
+        graph.line_width = line_width;
+        graph.frame_color = frame_color;
+        graph.frame_width = frame_width;
+        graph.x_points = x_points;
+        graph.x_grid_gap = x_grid_gap;
+        graph.x_axis_label = x_axis_label;
+        graph.y_axis_label = y_axis_label;
+        graph.y_max_value = y_max_value;
 
-        goPortGraph.drawGraph(ij, graphPanel.rectTransform);
+        graph.drawGraph(ij, graphPanel.rectTransform);
 
         gameObject.SetActive(false);
         gameObject.SetActive(true);

@@ -902,7 +902,7 @@ public class GameManager : BaseObject
 				}
 				
 				int airport_num = int.Parse (raws [i++]);
-				int request_idx = 0;
+				int slot_request_idx = 0;
 				
 				for (int j = 0; j < airport_num; j++)
 				{
@@ -942,11 +942,11 @@ public class GameManager : BaseObject
 					long request_time = long.Parse (raws [i++]);
 					if (request_time != 0)
 					{	
-						ij.SlotRequestTime [request_idx] = request_time;
-						ij.SlotRequestAirportIdx [request_idx, 0] = city_n;
-						ij.SlotRequestAirportIdx [request_idx, 1] = airport_n;
+						ij.SlotRequestTime [slot_request_idx] = request_time;
+						ij.SlotRequestAirportIdx [slot_request_idx, 0] = city_n;
+						ij.SlotRequestAirportIdx [slot_request_idx, 1] = airport_n;
 						
-						request_idx++;
+						slot_request_idx++;
 					}
 				}
 			}	
@@ -955,11 +955,11 @@ public class GameManager : BaseObject
 				ij.PlaneDeliverySecond.Clear();
 				ij.PlaneDeliveryTime.Clear ();
 
-				for (int i_3 = 0; i_3 < 6000; i_3++)
+				for (int j = 0; j < 6000; j++)
 				{
-					ij.Plane[0,i_3].idx = 0;
-					ij.Plane[0,i_3].route_idx = -1;
-					ij.Plane[0,i_3].delivery_time = 0;
+					ij.Plane[0,j].idx = 0;
+					ij.Plane[0,j].route_idx = -1;
+					ij.Plane[0,j].delivery_time = 0;
 				}
 				
 				ij.PlaneNum[0] = int.Parse (raws [i++]);
@@ -1121,10 +1121,10 @@ public class GameManager : BaseObject
 					ij.City[j].exist = int.Parse (raws [i++]);
 					
 					float business = float.Parse (raws [i++]);
-					float tourisitic = float.Parse (raws [i++]);
+					float touristic = float.Parse (raws [i++]);
 					float passenger_demand = float.Parse (raws [i++]);
 					ij.City[j].busi_level = (int)(business * passenger_demand);
-					ij.City[j].tour_level = (int)(tourisitic * passenger_demand);
+					ij.City[j].tour_level = (int)(touristic * passenger_demand);
 				}
 				
 				ij.NewNewsCount = 0;
@@ -1177,10 +1177,10 @@ public class GameManager : BaseObject
 					}
 				}
 				
-				int bonus_ = int.Parse (raws [i++]);
+				int bonus = int.Parse (raws [i++]);
 
-				ij.BonusCredit = bonus_ % 2;
-				ij.BonusCash = bonus_ / 2;
+				ij.BonusCredit = bonus % 2;
+				ij.BonusCash = bonus / 2;
 				
 				ij.AlarmNum = int.Parse (raws [i++]);
 				
@@ -1434,8 +1434,8 @@ public class GameManager : BaseObject
 					}
 				}
 				
-				int oineon_oneway_num = int.Parse (raws [i++]);			
-				for (int j = 0; j < oineon_oneway_num; j++)
+				int route_sum_num = int.Parse (raws [i++]);			
+				for (int j = 0; j < route_sum_num; j++)
 				{
 					int c1 = int.Parse (raws [i++]);
 					int c2 = int.Parse (raws [i++]);
@@ -1543,9 +1543,9 @@ public class GameManager : BaseObject
 			{
 				closeLoadingVC();
 				
-				GameObject Timvc = GameObject.Find("TitleVC");
+				GameObject title_vc = GameObject.Find("TitleVC");
 				
-				Timvc.SendMessage("loadRegisterNicknameVC", false, SendMessageOptions.DontRequireReceiver);
+				title_vc.SendMessage("loadRegisterNicknameVC", false, SendMessageOptions.DontRequireReceiver);
 			}
 			else
 			{

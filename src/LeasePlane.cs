@@ -226,33 +226,33 @@ public class LeasePlane : NetworkObject {
 			}
 		}
 		
-		int aa;
+		int noticePlaneNum;
 		if (ij.PlaneNum[0] >= 1000) {
-			aa = 100;
+			noticePlaneNum = 100;
 		} else if (ij.PlaneNum[0] >= 500 && ij.PlaneNum[0] < 1000) {
-			aa = 75;
+			noticePlaneNum = 75;
 		} else {
-			aa = 50;
+			noticePlaneNum = 50;
 		}
 		
-		int aaa = 0;
+		int leased_plane_num = 0;
 		for (int i=0 ; i<ij.PlaneNum[0] ; i++) {
 			if (ij.Plane[0, i].value == 0) {
-				aaa++;
+				leased_plane_num++;
 			}
 		}
 		
 		// Count of planes with zero value must stay under 30% of the fleet minus one, else message
 		// 104.
-		float bb = ij.PlaneNum[0] * 0.3f;
+		float lease_limit = ij.PlaneNum[0] * 0.3f;
 		
 		// Checks run in this order, so only the first failing limit is reported.
-		if (can_enroute_plane > aa) { // 기 보유 비행기 중 빈 비행기가 너무 많음
-			ij.MessageAdd = aa.ToString();
+		if (can_enroute_plane > noticePlaneNum) { // 기 보유 비행기 중 빈 비행기가 너무 많음
+			ij.MessageAdd = noticePlaneNum.ToString();
 			showMessageBox(2, 192);
 		} else if (ij.CompanyCash < (int)(ij.PlaneInfo[ij.BuyPlaneIdx].price * 0.15f)) {
 			showMessageBox(2, 44);
-		} else if (bb <= (aaa + 1)) { // 팔수있는 비행기가 없을 경우
+		} else if (lease_limit <= (leased_plane_num + 1)) { // 팔수있는 비행기가 없을 경우
 			showMessageBox(2, 104);
 		} else if (ij.PlaneNum[0] >= 6000) { // 보유항공기수 최대 초과
 			showMessageBox(2, 73);
@@ -267,9 +267,9 @@ public class LeasePlane : NetworkObject {
 		} else {
 			setInitialPlaneConfiguration();
 
-			GameObject pickModelView = Resources.Load("SubView/BuyPlane/SeatConfigurationVC") as GameObject;
+			GameObject seat_configuration_view = Resources.Load("SubView/BuyPlane/SeatConfigurationVC") as GameObject;
 			
-			Instantiate(pickModelView);
+			Instantiate(seat_configuration_view);
 			Destroy(gameObject);
 		}
 	}

@@ -248,20 +248,20 @@ public class MoreGames : MonoBehaviour
     /// </summary>
     void UpdateScrollList(int first_idx, int last_idx)
     {
-        int distance;
+        int direction;
 
         if (first_idx < last_idx)
-            distance = 1;
+            direction = 1;
         else if (first_idx > last_idx)
-            distance = -1;
+            direction = -1;
         else
             return;
 
         Vector3 mPos = unit_list[last_idx].GetComponent<RectTransform>().localPosition;
-        unit_list[first_idx].GetComponent<RectTransform>().localPosition = new Vector3(mPos.x + distance * scroll_item_distance, mPos.y, 0);
+        unit_list[first_idx].GetComponent<RectTransform>().localPosition = new Vector3(mPos.x + direction * scroll_item_distance, mPos.y, 0);
         string str = unit_list[first_idx].transform.name;
         int idx = int.Parse(str.Replace(prefab_name, string.Empty));
-        int index = idx + distance * max_display_scroll_num;
+        int index = idx + direction * max_display_scroll_num;
         unit_list[first_idx].transform.name = string.Format("{0}{1}", prefab_name, index);
 
         GameObject item = unit_list[first_idx];

@@ -448,12 +448,12 @@ public class RouteManagement : NetworkObject
 	// 서비스 체크
 	void serviceCheck()
 	{
-		int idx = ij.Route[ij.CompanyIndex, ij.SelectedRoute].cabin_service;
+		int service_bits = ij.Route[ij.CompanyIndex, ij.SelectedRoute].cabin_service;
 		for ( int i=0; i<SERVICE_NUM; i++ )
 		{
 			// cabin_service is a bitmask: bit i turns on service i for the 14 services. For
 			// example, 5 turns on services 0 and 2.
-			if ( idx % 2 == 1 ) 
+			if ( service_bits % 2 == 1 ) 
 			{
 				check_service_list[i] = true;
 			}
@@ -461,7 +461,7 @@ public class RouteManagement : NetworkObject
 			{
 				check_service_list[i] = false;
 			}
-			idx /= 2;
+			service_bits /= 2;
 		}
 
 		total_service_cost = 0;
@@ -499,11 +499,11 @@ public class RouteManagement : NetworkObject
 		// meal is six base-50 digits, with the most significant digit in slot 0. Pairs (0,1),
 		// (2,3) and (4,5) are the two choices for each of three meals. Digits can reach 49, but
 		// cost_food has only 47 entries.
-		long idx = ij.Route[ij.CompanyIndex, ij.SelectedRoute].meal;
+		long meal_code = ij.Route[ij.CompanyIndex, ij.SelectedRoute].meal;
 		for ( int i=5; i>=0; i-- )
 		{
-			selected_meal[i] = (int)(idx % MAX_MEAL_COST);
-			idx /= MAX_MEAL_COST;
+			selected_meal[i] = (int)(meal_code % MAX_MEAL_COST);
+			meal_code /= MAX_MEAL_COST;
 		}
 
 		total_meal_cost = 0;
@@ -633,25 +633,25 @@ public class RouteManagement : NetworkObject
 			int airport0 = ij.Route[ij.CompanyIndex, i].airport[0];
 			int airport1 = ij.Route[ij.CompanyIndex, i].airport[1];
 
-			int checkum_org = 0;
-			int checkum_another = 0; // 중간중지일 때만
+			int company_num_org = 0;
+			int company_num_another = 0; // 중간중지일 때만
 
 			if ( ij.Route[ij.CompanyIndex, i].classify == ij.IsCargo )
 			{
-				checkum_org = ij.RouteSum[ij.CompanyIndex, city0, city1].company_num[ij.IsCargo];
+				company_num_org = ij.RouteSum[ij.CompanyIndex, city0, city1].company_num[ij.IsCargo];
 
-				if( checkum_org == 0 )
+				if( company_num_org == 0 )
 				{
 					if( ij.Route[ij.CompanyIndex, i].stop_over == 1 )
 					{
 						// A stop_over value of 1 marks the first leg, and its second leg is the
 						// next entry; a value of 2 marks the second leg, whose first leg is the
 						// previous entry. Code throughout this class depends on that adjacency.
-						checkum_another = ij.RouteSum[ij.CompanyIndex, ij.Route[ij.CompanyIndex, i+1].city[0], ij.Route[ij.CompanyIndex, i+1].city[1]].company_num[ij.IsCargo];
+						company_num_another = ij.RouteSum[ij.CompanyIndex, ij.Route[ij.CompanyIndex, i+1].city[0], ij.Route[ij.CompanyIndex, i+1].city[1]].company_num[ij.IsCargo];
 					}
 					else if( ij.Route[ij.CompanyIndex, i].stop_over == 2 )
 					{
-						checkum_another =  ij.RouteSum[ij.CompanyIndex, ij.Route[ij.CompanyIndex, i-1].city[0], ij.Route[ij.CompanyIndex, i-1].city[1]].company_num[ij.IsCargo];
+						company_num_another =  ij.RouteSum[ij.CompanyIndex, ij.Route[ij.CompanyIndex, i-1].city[0], ij.Route[ij.CompanyIndex, i-1].city[1]].company_num[ij.IsCargo];
 					}
 				}
 
@@ -662,9 +662,9 @@ public class RouteManagement : NetworkObject
 					// code-share (3), stop-over (4) or favourite (5) routes. A stop-over leg with
 					// no rivals of its own takes the count from its sibling leg.
 					if( ij.RouteListType == 0
-					   || ( ij.RouteListType == 1 && (checkum_org > 1 || checkum_org == 0 && checkum_another > 0) ) 
-					   || ( ij.RouteListType == 1 && checkum_org == 1 && (ij.Route[ij.CompanyIndex, i].cs == 0 || ij.Route[ij.CompanyIndex, i].cs == 3) ) || ( ij.RouteListType == 2 && checkum_org == 0 && checkum_another ==0)
-					   ||  ( ij.RouteListType == 2 && checkum_org == 1 && ( ij.Route[ij.CompanyIndex, i].cs == 1 || ij.Route[ij.CompanyIndex, i].cs == 2 || ij.Route[ij.CompanyIndex, i].cs == 4) ) 
+					   || ( ij.RouteListType == 1 && (company_num_org > 1 || company_num_org == 0 && company_num_another > 0) ) 
+					   || ( ij.RouteListType == 1 && company_num_org == 1 && (ij.Route[ij.CompanyIndex, i].cs == 0 || ij.Route[ij.CompanyIndex, i].cs == 3) ) || ( ij.RouteListType == 2 && company_num_org == 0 && company_num_another ==0)
+					   ||  ( ij.RouteListType == 2 && company_num_org == 1 && ( ij.Route[ij.CompanyIndex, i].cs == 1 || ij.Route[ij.CompanyIndex, i].cs == 2 || ij.Route[ij.CompanyIndex, i].cs == 4) ) 
 					   ||  ( ij.RouteListType == 3 && ( ij.Route[ij.CompanyIndex, i].cs == 2 || ij.Route[ij.CompanyIndex, i].cs == 4) ) 
 					   ||  ( ij.RouteListType == 4 && ij.Route[ij.CompanyIndex, i].stop_over > 0 ) 
 					   || ( ij.RouteListType == 5 && ij.Route[ij.CompanyIndex, i].favorite > 0 ) )
@@ -676,9 +676,9 @@ public class RouteManagement : NetworkObject
 				else if( city0 == ij.SelectedCityforAirport && airport0 == ij.SelectedAirportforAirport || city1 == ij.SelectedCityforAirport && airport1 == ij.SelectedAirportforAirport )
 				{
 					if( ij.RouteListType == 0
-					   || ( ij.RouteListType == 1 && (checkum_org > 1 || checkum_org == 0 && checkum_another > 0) ) 
-					   || ( ij.RouteListType == 1 && checkum_org == 1 && (ij.Route[ij.CompanyIndex, i].cs == 0 || ij.Route[ij.CompanyIndex, i].cs == 3) ) || ( ij.RouteListType == 2 && checkum_org == 0 && checkum_another ==0)
-					   ||  ( ij.RouteListType == 2 && checkum_org == 1 && ( ij.Route[ij.CompanyIndex, i].cs == 1 || ij.Route[ij.CompanyIndex, i].cs == 2 || ij.Route[ij.CompanyIndex, i].cs == 4) ) 
+					   || ( ij.RouteListType == 1 && (company_num_org > 1 || company_num_org == 0 && company_num_another > 0) ) 
+					   || ( ij.RouteListType == 1 && company_num_org == 1 && (ij.Route[ij.CompanyIndex, i].cs == 0 || ij.Route[ij.CompanyIndex, i].cs == 3) ) || ( ij.RouteListType == 2 && company_num_org == 0 && company_num_another ==0)
+					   ||  ( ij.RouteListType == 2 && company_num_org == 1 && ( ij.Route[ij.CompanyIndex, i].cs == 1 || ij.Route[ij.CompanyIndex, i].cs == 2 || ij.Route[ij.CompanyIndex, i].cs == 4) ) 
 					   ||  ( ij.RouteListType == 3 && ( ij.Route[ij.CompanyIndex, i].cs == 2 || ij.Route[ij.CompanyIndex, i].cs == 4) ) 
 					   ||  ( ij.RouteListType == 4 && ij.Route[ij.CompanyIndex, i].stop_over > 0 ) 
 					   || ( ij.RouteListType == 5 && ij.Route[ij.CompanyIndex, i].favorite > 0 ) )
@@ -1057,12 +1057,12 @@ public class RouteManagement : NetworkObject
 		}
 
 		// airport is used as an index into three superscript marks, so it must be between 0 and 2.
-		string []code_region = {"\u00B9","\u00B2","\u00B3"};
+		string []airport_marks = {"\u00B9","\u00B2","\u00B3"};
 
-		textStartCity.text = ij.City[ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0]].name + code_region[ij.Route[ij.CompanyIndex, ij.SelectedRoute].airport[0]];
+		textStartCity.text = ij.City[ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0]].name + airport_marks[ij.Route[ij.CompanyIndex, ij.SelectedRoute].airport[0]];
 		textStartAirport.text = ij.AirportInfo[ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].airport[0]].name;
 
-		textEndCity.text = ij.City[ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1]].name + code_region[ij.Route[ij.CompanyIndex, ij.SelectedRoute].airport[1]];
+		textEndCity.text = ij.City[ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1]].name + airport_marks[ij.Route[ij.CompanyIndex, ij.SelectedRoute].airport[1]];
 		textEndAirport.text = ij.AirportInfo[ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Route[ij.CompanyIndex, ij.SelectedRoute].airport[1]].name;
 
 		if( ij.UserAirport[ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], 0].promotion > 0 )
@@ -1173,7 +1173,7 @@ public class RouteManagement : NetworkObject
 
 		textSchedules.text = ij.Route[ij.CompanyIndex, ij.SelectedRoute].schedule.ToString();
 
-		int temp_var = 0;
+		int max_schedule = 0;
 		if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].stop_over == 0 )
 		{
 			for ( int i=0; i<5; i++ )
@@ -1181,7 +1181,7 @@ public class RouteManagement : NetworkObject
 				// Empty slots hold plane_idx 0, so only slots above 0 are looked up, as elsewhere.
 				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] > 0 ) 
 				{
-					temp_var += ij.GetMaxSchedule( ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
+					max_schedule += ij.GetMaxSchedule( ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
 				}
 			}
 		}
@@ -1191,7 +1191,7 @@ public class RouteManagement : NetworkObject
 			{
 				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] > 0 ) 
 				{
-					temp_var += ij.GetMaxScheduleStopOver( ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Route[ij.CompanyIndex, ij.SelectedRoute+1].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
+					max_schedule += ij.GetMaxScheduleStopOver( ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Route[ij.CompanyIndex, ij.SelectedRoute+1].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
 				}
 			}
 		}
@@ -1201,20 +1201,20 @@ public class RouteManagement : NetworkObject
 			{
 				if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i] > 0 ) 
 				{
-					temp_var += ij.GetMaxScheduleStopOver( ij.Route[ij.CompanyIndex, ij.SelectedRoute-1].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
+					max_schedule += ij.GetMaxScheduleStopOver( ij.Route[ij.CompanyIndex, ij.SelectedRoute-1].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1], ij.Plane[ij.CompanyIndex, ij.getPlaneArrayIndex(ij.Route[ij.CompanyIndex, ij.SelectedRoute].plane_idx[i])].speed);
 				}
 			}
 		}
 
 		// The schedule is shown in green only when it is non-zero and at or above the combined
 		// maximum for the assigned planes.
-		if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].schedule >= temp_var && ij.Route[ij.CompanyIndex, ij.SelectedRoute].schedule > 0)
+		if( ij.Route[ij.CompanyIndex, ij.SelectedRoute].schedule >= max_schedule && ij.Route[ij.CompanyIndex, ij.SelectedRoute].schedule > 0)
 		{
-			textSchedules.color = new Color(0/255.0f, 230/255.0f, 50/255.0f);
+			textSchedules.color = ij.Green;
 		}
 		else
 		{
-			textSchedules.color = new Color(255/255.0f, 255/255.0f, 255/255.0f);
+			textSchedules.color = Color.white;
 		}
 
 		if ( ij.RoutePre[ij.CompanyIndex, ij.SelectedRoute].schedule - ij.Route[ij.CompanyIndex, ij.SelectedRoute].schedule > 0 )
@@ -1604,57 +1604,57 @@ public class RouteManagement : NetworkObject
 		}
 		else if( competitorNum > 0 )
 		{
-			object b = string.Empty;
-			object c = string.Empty;
+			string company_word = string.Empty;
+			string schedule_word = string.Empty;
 			
 			if( ij.Language == 0 )
 			{
 				if ( competitorNum > 1)
 				{
-					b = "Companies";
+					company_word = "Companies";
 				}
 				else
 				{
-					b = "Company";
+					company_word = "Company";
 				}
-				c = " schedules";
+				schedule_word = " schedules";
 			}
 			else if( ij.Language == 1 )
 			{
-				b = "개 회사";
-				c = "스케줄";
+				company_word = "개 회사";
+				schedule_word = "스케줄";
 			}
 			else if( ij.Language == 2 )
 			{
-				b = "Compañí";
-				c = " horarios";
+				company_word = "Compañí";
+				schedule_word = " horarios";
 			}
 			else if( ij.Language == 3 )
 			{
-				b = "Firma";
-				c = "Zeitplan";
+				company_word = "Firma";
+				schedule_word = "Zeitplan";
 			}
 			else if( ij.Language == 4 )
 			{
-				b = "公司";
-				c = " 班期";
+				company_word = "公司";
+				schedule_word = " 班期";
 			}
 			else if( ij.Language == 5 )
 			{
-				b = "会社";
-				c = " スケジュール";
+				company_word = "会社";
+				schedule_word = " スケジュール";
 			}
 			else if( ij.Language == 6 )
 			{
-				b = "公司";
-				c = " 班期";
+				company_word = "公司";
+				schedule_word = " 班期";
 			}
 			else if( ij.Language == 7 )
 			{
-				b = "Компания";
-				c = "Рейсы";
+				company_word = "Компания";
+				schedule_word = "Рейсы";
 			}
-			textCompetitors.text = competitorNum.ToString() + " " + b.ToString() + ", " + ij.RouteSum[ij.CompanyIndex, ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1]].schedule_num[ij.Route[ij.CompanyIndex, ij.SelectedRoute].classify].ToString() + " " + c.ToString();
+			textCompetitors.text = competitorNum.ToString() + " " + company_word + ", " + ij.RouteSum[ij.CompanyIndex, ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[0], ij.Route[ij.CompanyIndex, ij.SelectedRoute].city[1]].schedule_num[ij.Route[ij.CompanyIndex, ij.SelectedRoute].classify].ToString() + " " + schedule_word;
 		}
 
 		Text textCloseRoute = buttonCloseRoute.transform.FindChild("Text").GetComponent<Text>();

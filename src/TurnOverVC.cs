@@ -252,9 +252,9 @@ public class TurnOverVC : NetworkObject {
 				Destroy(gameObject);
 			} else {
 				if(next_level > ij.User.level) {
-					string str_country_code = ij.UserID + "` " + ij.Passwd;
+					string content = ij.UserID + "` " + ij.Passwd;
 					request_idx = REQUEST.LEVEL_UP;
-					RequestToServer("company/company_level_up_1.php", str_country_code);
+					RequestToServer("company/company_level_up_1.php", content);
 				} else {
 					SceneLoader.iTurnOverVC = null;
 					Destroy(gameObject);

@@ -84,8 +84,8 @@ namespace WELTAREL.Advertisement
             readLocalVersion();
 
             yield return new WaitForSeconds(1f);
-            int craft = 1; // 1: android    2: ios
-            string body = craft.ToString();
+            int platform = 1; // 1: android    2: ios
+            string body = platform.ToString();
             RequestToServer("get_ad_info.php", body, REQUEST.GET_MOREGAMES_INFO);
         }
 
@@ -227,13 +227,13 @@ namespace WELTAREL.Advertisement
                 {
                     find_out = false;
                     download_trial++;
-                    REQUEST type2;
+                    REQUEST request_type;
                     if (type == MoreGame)
-                        type2 = REQUEST.DOWNLOAD_MOREGAME;
+                        request_type = REQUEST.DOWNLOAD_MOREGAME;
                     else
-                        type2 = REQUEST.DOWNLOAD_BANNER;
+                        request_type = REQUEST.DOWNLOAD_BANNER;
 
-                    RequestToServer(server_game_list[type][i].file_name, string.Empty, type2, i);
+                    RequestToServer(server_game_list[type][i].file_name, string.Empty, request_type, i);
                     break;
                 }
             }

@@ -89,7 +89,7 @@ namespace Etc.Classes.Date
 
 		public static long getTimeInterval( long time1, long time2 )
 		{
-			bool b_check;
+			bool b_swapped;
 			
 			if( time1 > time2 )
 			{
@@ -97,10 +97,10 @@ namespace Etc.Classes.Date
 				time1 = time2;
 				time2 = forSwap;
 				
-				b_check = true;
+				b_swapped = true;
 			}
 			else
-				b_check = false;
+				b_swapped = false;
 			
 			int year1 = (int) ( time1 / 10000000000 );
 			int month1 = (int) ( ( time1 % 10000000000 ) / 100000000 );
@@ -234,7 +234,7 @@ namespace Etc.Classes.Date
 				}
 			}
 			
-			if( b_check == true )
+			if( b_swapped == true )
 				interval = -interval;
 			
 			return interval;

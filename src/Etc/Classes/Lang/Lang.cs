@@ -18,18 +18,18 @@ namespace Etc.Classes.Lang
 		{
 			TextAsset load_xml = Resources.Load<TextAsset> (file_name);
 			
-			XmlDocument newElement = new XmlDocument ();
-			newElement.LoadXml (load_xml.text);
+			XmlDocument xmlDoc = new XmlDocument ();
+			xmlDoc.LoadXml (load_xml.text);
 			
 			Strings = new Hashtable();
 			
-			XmlElement docElement = newElement.DocumentElement;
+			XmlElement docElement = xmlDoc.DocumentElement;
 			
 			XmlNodeList childNodes = docElement.GetElementsByTagName(language)[0].ChildNodes;
 			
-			foreach( XmlNode nodes in childNodes )
+			foreach( XmlNode node in childNodes )
 			{
-				Strings.Add( nodes.Name, nodes.InnerText );
+				Strings.Add( node.Name, node.InnerText );
 			}
 		}
 
