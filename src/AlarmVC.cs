@@ -365,7 +365,7 @@ public class AlarmVC: NetworkObject {
 		alarmScrollLayer.sizeDelta = new Vector2(alarmScrollLayer.sizeDelta.x, rt_alarm.sizeDelta.y * alarm_item_num);
 
 		for (int i = 0; i < total_alarm_obj_num; i++) {
-			GameObject item_obj = Instantiate(pref_alarm_item) as GameObject;                        
+			GameObject item_obj = Instantiate(pref_alarm_item);                        
 			AlarmItem item = item_obj.GetComponent<AlarmItem>();
 			item.deleteBtn.onClick.AddListener(OnDeleteAlarm);
 			item.goBtn.onClick.AddListener(OnGoAlarm);
@@ -573,7 +573,7 @@ public class AlarmVC: NetworkObject {
 		noticeScrollLayer.localPosition = new Vector2(noticeScrollLayer.localPosition.x - rt_notice.sizeDelta.x, noticeScrollLayer.localPosition.y);
 
 		for (int i = 0; i < notice_item_num; i++) {
-			GameObject notice_obj = Instantiate(pref_notice_item) as GameObject;
+			GameObject notice_obj = Instantiate(pref_notice_item);
 			notice_obj.transform.SetParent(noticeScrollLayer.transform);
 			notice_obj.transform.localPosition = new Vector3(rt_notice.localPosition.x + rt_notice.sizeDelta.x * (i+1), rt_notice.localPosition.y, 0);
 			notice_obj.transform.localScale = Vector3.one;                        
@@ -592,7 +592,7 @@ public class AlarmVC: NetworkObject {
 		// through.
 		if (notice_item_num > 1) {
 			GameObject notice_prev_obj = null;
-			notice_prev_obj = Instantiate(pref_notice_item) as GameObject;
+			notice_prev_obj = Instantiate(pref_notice_item);
 			notice_prev_obj.transform.SetParent(noticeScrollLayer.transform);
 			notice_prev_obj.transform.localPosition = new Vector3(rt_notice.localPosition.x + rt_notice.sizeDelta.x * 0, rt_notice.localPosition.y, 0);
 			notice_prev_obj.transform.localScale = Vector3.one;                        
@@ -605,7 +605,7 @@ public class AlarmVC: NetworkObject {
 				notice_prev.newMark.enabled = false;
 			}
 
-			GameObject notice_next_obj = Instantiate(pref_notice_item) as GameObject;
+			GameObject notice_next_obj = Instantiate(pref_notice_item);
 			notice_next_obj.transform.SetParent(noticeScrollLayer.transform);
 			notice_next_obj.transform.localPosition = new Vector3(rt_notice.localPosition.x + rt_notice.sizeDelta.x * (notice_item_num + 1), rt_notice.localPosition.y, 0);
 			notice_next_obj.transform.localScale = Vector3.one;                        

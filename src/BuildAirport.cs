@@ -186,7 +186,7 @@ public class BuildAirport : NetworkObject {
 	
 	protected override void ResponseFromServer (string content)
 	{
-		if ((int)request_idx == (int)REQUEST.BUILD_AIRPORT) {
+		if (request_idx == REQUEST.BUILD_AIRPORT) {
 			string[] content_slice = Regex.Split (content, "` ");
 			
 			if (content_slice [content_slice.Length - 1].Equals ("build_airport_ok")) {

@@ -37,7 +37,7 @@ public class ButtonMoreGame : NetworkObject {
     public void OnMoreGame()
     {
         ij.PlaySound_LoginNewUser();
-        GameObject prefab_add = (GameObject)Resources.Load<GameObject>("MoreGames/MoreGamesVC");
+        GameObject prefab_add = Resources.Load<GameObject>("MoreGames/MoreGamesVC");
         Instantiate(prefab_add);
     }
 }

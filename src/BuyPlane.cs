@@ -57,7 +57,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 		// The 3D overlay is a separate root object, so close() has to destroy it explicitly
 		// alongside this popup.
 		GameObject obj = (GameObject)Resources.Load ("SubView/BuyPlane/BuyPlaneOverlayVC");
-		GameObject obj2 = (GameObject)Instantiate (obj);
+		GameObject obj2 = Instantiate (obj);
 		buy_plane_overlay_vc = obj2.GetComponent<BuyPlaneOverlay> ();
 		buy_plane_overlay_vc.buttonNext.onClick.AddListener (OnSelectModel);
 		buy_plane_overlay_vc.buttonClose.onClick.AddListener (OnClosePlane3D);
@@ -159,7 +159,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 	void setCompanyScrollView ()
 	{
 		for (int i = 0; i < company_list.Count; i++) {
-			GameObject obj = (GameObject)Instantiate (prefabCompanyScrollUnit);	// creating a company unit
+			GameObject obj = Instantiate (prefabCompanyScrollUnit);	// creating a company unit
 			obj.GetComponent <BuyPlaneCompanyUnit> ().imageCompany [0].sprite = (Sprite)Resources.Load ("Sprite/BuyPlane/PlaneCompany/company" + company_list [i]);
 			obj.GetComponent <BuyPlaneCompanyUnit> ().imageCompany [1].sprite = (Sprite)Resources.Load ("Sprite/BuyPlane/PlaneCompany/company" + company_list [i] + "_dn");
 			obj.GetComponent <BuyPlaneCompanyUnit> ().setSeleted (false);
@@ -224,7 +224,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 		// 4 px gap between family buttons; at most Button_Num families can be shown.
 		int button_height = (int)(prefabFamilyUnit.GetComponent <RectTransform> ().rect.height) + 4;
 		for (int i = 0; i < Button_Num; i++) {
-			GameObject obj = (GameObject)Instantiate (prefabFamilyUnit);
+			GameObject obj = Instantiate (prefabFamilyUnit);
 			Transform tr = obj.transform;
 			tr.SetParent (panelFrame);
 			tr.localPosition = new Vector3 (-365, 240 - button_height * i, 0);
@@ -295,7 +295,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 	{
 		float button_width = prefabModelUnit.GetComponent <RectTransform> ().rect.width;
 		for (int i = 0; i < Max_Model_Num; i++) {
-			GameObject obj = (GameObject)Instantiate (prefabModelUnit);
+			GameObject obj = Instantiate (prefabModelUnit);
 			BuyPlaneModelUnit bpmu = obj.GetComponent <BuyPlaneModelUnit> ();
 			bpmu.buttonFrontCost.onClick.AddListener (OnShowPlane3D);
 			bpmu.buttonBackCost.onClick.AddListener (OnShowPlane3D);

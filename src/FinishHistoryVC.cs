@@ -105,7 +105,7 @@ public class FinishHistoryVC : NetworkObject {
 		scroll_item_distance = (int)prefab_scroll_list.GetComponent<RectTransform> ().rect.height + ofs;
 		
 		for (int i = 0; i < max_display_scroll_num; ++i) {
-			GameObject newObj = (GameObject)Instantiate (prefab_scroll_list);
+			GameObject newObj = Instantiate (prefab_scroll_list);
 			
 			newObj.SetActive (true);
 			
@@ -257,7 +257,7 @@ public class FinishHistoryVC : NetworkObject {
 	
 	protected override void ResponseFromServer (string content)
 	{
-		if( (int)request_idx == (int)REQUEST.GET_FINISH_HISTORY_DATA )
+		if( request_idx == REQUEST.GET_FINISH_HISTORY_DATA )
 		{
 			int idx = 0;
 

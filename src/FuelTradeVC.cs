@@ -87,8 +87,8 @@ public class FuelTradeVC : NetworkObject
     {
         now_tab = 0;
 
-        rt_tab_purchase = (RectTransform)tab[0].GetComponent<RectTransform>();
-        rt_tab_sell = (RectTransform)tab[1].GetComponent<RectTransform>();
+        rt_tab_purchase = tab[0].GetComponent<RectTransform>();
+        rt_tab_sell = tab[1].GetComponent<RectTransform>();
 
         on_tab_size = rt_tab_purchase.rect.size;
         off_tab_size = rt_tab_sell.rect.size;
@@ -190,7 +190,7 @@ public class FuelTradeVC : NetworkObject
         // 유류 저장 최대 용량
         fuelStorageCapacity.text = Currency.currency(40 * total_oil_storage) + " Mℓ";
 
-        fuelCapacity.value = (float)ij.HoldingFuel / (40 * total_oil_storage);
+        fuelCapacity.value = ij.HoldingFuel / (40 * total_oil_storage);
 
         // 현재 연료 평균 단가
         fuelAveragePrice.text = "( " + lang_mgr.getString("averagepurchaseprice") + " : $ " + Currency.currencyL(ij.AveFuelPrice) + "/Mℓ )";

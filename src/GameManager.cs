@@ -2732,7 +2732,7 @@ public class GameManager : BaseObject
 		{
 			if(prefabLoadingVC != null)
 			{
-				loading_vc = Instantiate (prefabLoadingVC) as GameObject;
+				loading_vc = Instantiate (prefabLoadingVC);
 			}
 			else
 			{			

@@ -66,7 +66,7 @@ public class LeasePlane : NetworkObject {
 		float w = prefabScrollUnit.GetComponent<RectTransform>().rect.width + 10;
 		
 		for ( int i=0; i<model_list.Count; i++ ) {
-			GameObject tmp_obj = Instantiate(prefabScrollUnit) as GameObject;
+			GameObject tmp_obj = Instantiate(prefabScrollUnit);
 			LeaseModelUnit lmu = tmp_obj.GetComponent<LeaseModelUnit>();
 			
 			lmu.buttonFrontLease.onClick.AddListener(OnSelectModel);

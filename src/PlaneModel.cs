@@ -10,7 +10,7 @@ public class PlaneModel : MonoBehaviour {
 		// Prefab path comes from the selected model's name, so a missing prefab here makes
 		// Instantiate fail.
 		tmp_plane = Resources.Load("Airplane/Modelling/" + gl.PlaneInfo[gl.BuyPlaneIdx].name) as GameObject;
-		tmp_plane = Instantiate(tmp_plane) as GameObject;
+		tmp_plane = Instantiate(tmp_plane);
 		
 		tmp_plane.transform.SetParent(transform);
 		// Scale is relative to model 141's length, so longer planes shrink and all models preview

@@ -1105,8 +1105,8 @@ public class RouteList : NetworkObject {
                     // Example: with a basic fare of 200, fares 300/500/1000 show as
                     // 1.50/1.00/1.00, and a zero fare shows as "-".
                     float fare0 = ij.Route[ij.CompanyIndex, route[k]].fare[0] / (float)basic_fare;
-                    float fare1 = ij.Route[ij.CompanyIndex, route[k]].fare[1] / (float)(basic_fare * 2.5f);
-                    float fare2 = ij.Route[ij.CompanyIndex, route[k]].fare[2] / (float)(basic_fare * 5.0f);
+                    float fare1 = ij.Route[ij.CompanyIndex, route[k]].fare[1] / (basic_fare * 2.5f);
+                    float fare2 = ij.Route[ij.CompanyIndex, route[k]].fare[2] / (basic_fare * 5.0f);
                     if (fare_type == 1) {
                         if (ij.IsCargo == 1) {
                             if(fare0 == 0) {

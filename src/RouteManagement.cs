@@ -1910,7 +1910,7 @@ public class RouteManagement : NetworkObject
 		ij.PlaySound_OpeningPage();
 
 		GameObject childPrefab = Resources.Load("SubView/MakeRoute/RouteTrendVC") as GameObject;
-		GameObject child = (GameObject)Instantiate(childPrefab);
+		GameObject child = Instantiate(childPrefab);
 	}
 
 	// Set Aireplanes
@@ -1928,7 +1928,7 @@ public class RouteManagement : NetworkObject
 			ij.IsNewRoute = false;
 
 			GameObject childPrefab = Resources.Load("SubView/MakeRoute/SelectPlanesVC") as GameObject;
-			GameObject child = (GameObject)Instantiate(childPrefab);
+			GameObject child = Instantiate(childPrefab);
 			childPrefab = null;
 
 			Destroy(this.gameObject.transform.parent.gameObject);
@@ -1944,7 +1944,7 @@ public class RouteManagement : NetworkObject
 		ij.IsNewRoute = false;
 
 		GameObject childPrefab = Resources.Load("SubView/MakeRoute/SelectServiceVC") as GameObject;
-		GameObject child = (GameObject)Instantiate(childPrefab);
+		GameObject child = Instantiate(childPrefab);
 		childPrefab = null;
 
 		Destroy(this.gameObject.transform.parent.gameObject);
@@ -1958,7 +1958,7 @@ public class RouteManagement : NetworkObject
 		ij.IsNewRoute = false;
 
 		GameObject childPrefab = Resources.Load("SubView/MakeRoute/ScheduleFareVC") as GameObject;
-		GameObject child = (GameObject)Instantiate(childPrefab);
+		GameObject child = Instantiate(childPrefab);
 		childPrefab = null;
 
 		Destroy(this.gameObject.transform.parent.gameObject);
@@ -1972,7 +1972,7 @@ public class RouteManagement : NetworkObject
 		ij.MakeRouteIdx = 0;
 
 		GameObject childPrefab = Resources.Load("SubView/CompetitorList/CompetitorListVC") as GameObject;
-		GameObject child = (GameObject)Instantiate(childPrefab);
+		GameObject child = Instantiate(childPrefab);
 		childPrefab = null;
 
 		Destroy(this.gameObject.transform.parent.gameObject);
@@ -2034,7 +2034,7 @@ public class RouteManagement : NetworkObject
 			ij.IsRouteDetailFromPlaneDetail = false;
 
 			GameObject childPrefab = Resources.Load("SubView/PlaneList/PlaneDetailVC") as GameObject;
-			GameObject child = (GameObject)Instantiate(childPrefab);
+			GameObject child = Instantiate(childPrefab);
 			childPrefab = null;
 		}
 		else if( ij.IsRouteDetailFromAllianceMail )
@@ -2042,7 +2042,7 @@ public class RouteManagement : NetworkObject
 			ij.IsRouteDetailFromAllianceMail = false;
 
 			GameObject childPrefab = Resources.Load("SubView/Alliance/AllianceManageVC") as GameObject;
-			GameObject child = (GameObject)Instantiate(childPrefab);
+			GameObject child = Instantiate(childPrefab);
 			childPrefab = null;
 		}
 		else if ( ij.IsRouteDetailFromGameMain )
@@ -2077,7 +2077,7 @@ public class RouteManagement : NetworkObject
 		ij.PlaySound_HelpButton();
 		
 		GameObject childPrefab = Resources.Load("SubView/HelpVC") as GameObject;
-		GameObject child = (GameObject)Instantiate(childPrefab);
+		GameObject child = Instantiate(childPrefab);
 	}
 
 	// ChangeViewByMessageClose
@@ -2090,7 +2090,7 @@ public class RouteManagement : NetworkObject
 			if ( ij.IsRouteDetailFromPlaneDetail )
 			{
 				GameObject childPrefab = Resources.Load("SubView/PlaneList/PlaneDetailVC") as GameObject;
-				GameObject child = (GameObject)Instantiate(childPrefab);
+				GameObject child = Instantiate(childPrefab);
 				childPrefab = null;
 
 				Destroy(this.gameObject.transform.parent.gameObject);
@@ -2102,7 +2102,7 @@ public class RouteManagement : NetworkObject
 			else if( ij.IsRouteDetailFromAllianceMail )
 			{
 				GameObject childPrefab = Resources.Load("SubView/Alliance/AllianceManageVC") as GameObject;
-				GameObject child = (GameObject)Instantiate(childPrefab);
+				GameObject child = Instantiate(childPrefab);
 				child.transform.FindChild("AllianceManage").GetComponent<Animator>().enabled = false;
 				childPrefab = null;
 				Destroy(this.gameObject.transform.parent.gameObject);

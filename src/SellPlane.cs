@@ -92,8 +92,8 @@ public class SellPlane : NetworkObject {
 		if (ij.Plane [0, ij.SelectedPlaneIndex].lifetime_left > 180) {
 			showMessageBox (2, 79);
 		} else { // 사용 중고시장 등록, SetSellPrice창 열기
-			GameObject set_sell_price_vc = (GameObject) Instantiate (Resources.Load<GameObject>("SubView/PlaneList/SetSellPriceVC"));
-			GameObject set_sell_price = (GameObject) set_sell_price_vc.transform.FindChild("SetSellPrice").gameObject;
+			GameObject set_sell_price_vc = Instantiate (Resources.Load<GameObject>("SubView/PlaneList/SetSellPriceVC"));
+			GameObject set_sell_price = set_sell_price_vc.transform.FindChild("SetSellPrice").gameObject;
 			// SetSellPrice calls back OkFromSetSellPrice on this object, so it must get this
 			// object before its OK is pressed.
 			set_sell_price.SendMessage ("SetView", gameObject, SendMessageOptions.DontRequireReceiver);

@@ -598,12 +598,12 @@ public class TitleManager : BaseObject
             else if (request_idx == REQUEST.CHECK_SERVER_1)
             {
                 Global.IP = Global.MainIP;
-                ij.MessageAdd = "[" + www.error.ToString() + "]";
+                ij.MessageAdd = "[" + www.error + "]";
                 showMessageBox(2, 69);
             }
             else
             {
-                ij.MessageAdd = "[" + www.error.ToString() + "]";
+                ij.MessageAdd = "[" + www.error + "]";
                 showMessageBox(2, 69);
             }
         }

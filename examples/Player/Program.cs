@@ -258,7 +258,7 @@ public class Player
             }
             // The prefab is not here: a blank copy stands in for it, with the scripts, on a child of a root
             // "COMPONENT(Clone)" (screens close by destroying their parent).
-            GameObject opened = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(view));
+            GameObject opened = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(view));
             opened.name = view;
             opened.transform.SetParent(new GameObject(view + "(Clone)").transform);
             if (view == "SlotManager" && SceneLoader.AirportScene != null)

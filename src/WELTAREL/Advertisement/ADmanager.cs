@@ -116,7 +116,7 @@ namespace WELTAREL.Advertisement
             {
                 int index = file_name.IndexOf(".");
                 string del_ext = file_name.Substring(0, index);
-                sprite_img = (Sprite)Resources.Load<Sprite>("Moregames/" + del_ext);
+                sprite_img = Resources.Load<Sprite>("Moregames/" + del_ext);
                 if (sprite_img != null)
                     return sprite_img;
 
@@ -218,7 +218,7 @@ namespace WELTAREL.Advertisement
                     // search in resources.
                     int index = server_game_list[type][i].file_name.IndexOf(".");
                     string del_ext = server_game_list[type][i].file_name.Substring(0, index);
-                    Sprite sprite_img = (Sprite)Resources.Load<Sprite>("Moregames/" + del_ext);
+                    Sprite sprite_img = Resources.Load<Sprite>("Moregames/" + del_ext);
                     if (sprite_img != null)
                         found = true;
                 }
@@ -290,7 +290,7 @@ namespace WELTAREL.Advertisement
                 bool found = false;
                 int index = server_game_list[type][i].file_name.IndexOf(".");
                 string del_ext = server_game_list[type][i].file_name.Substring(0, index);
-                Sprite sprite_img = (Sprite)Resources.Load<Sprite>("Moregames/" + del_ext);
+                Sprite sprite_img = Resources.Load<Sprite>("Moregames/" + del_ext);
                 if (sprite_img != null)
                     found = true;
 
