@@ -43,7 +43,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 	private int model_unit_height;				// plane model unit height
 	private int model_count = 0;					// plane model quantity
 
-	private const int Max_Model_Num = 12;			// maximum number of aircraft models to display (4 columns x 3 rows)
+	private const int Max_Model_Num = 12;			// maximum number of aircraft models to display (3 columns x 4 rows)
 
 	private int company_idx = 0;						// selected airline company index
 	private int family_idx = 0;						// selected family flight index
@@ -68,7 +68,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 		company_list = new List<int> ();
 		// Maker ids are used directly as indices here, so they must stay in 0..12; a model in
 		// production counts toward its maker.
-		company_exist = new int[13];
+		company_exist = new int[Global.PLANE_COMPANY_NUM];
 		buttonFamily = new BuyPlaneFamilyUnit[Button_Num];
 		family_list = new List<int> ();
 
@@ -77,13 +77,13 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 		// A model is on sale when time_production <= TurnNum < time_prod_end; the same test recurs
 		// in initIndex, updateFamilyButton and updateModelScrollView and must stay identical in
 		// all four.
-		for (int i = 0; i < 155; i++) {
+		for (int i = 0; i < Global.PLANE_MODEL_NUM; i++) {
 			if (ij.PlaneInfo [i].time_production <= ij.TurnNum && ij.PlaneInfo [i].time_prod_end > ij.TurnNum) {
 				company_exist [ij.PlaneInfo [i].company]++;
 			}
 		}
 
-		for (int j = 0; j < 13; j++) {
+		for (int j = 0; j < Global.PLANE_COMPANY_NUM; j++) {
 			if (company_exist [j] > 0) {
 				company_list.Add (j);
 			}
@@ -139,10 +139,10 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 			company_idx = ij.PlaneInfo [ij.BuyPlaneIdx].company;
 			family_idx = ij.PlaneInfo [ij.BuyPlaneIdx].family;
 		} else {
-			for (int i = 0; i < 13; i++) {
-				for (int j = 0; j < 9; j++) {
+			for (int i = 0; i < Global.PLANE_COMPANY_NUM; i++) {
+				for (int j = 0; j < Global.PLANE_FAMILY_NUM; j++) {
 					if (ij.PlaneFamily [i, j] != null) {
-						for (int k = 0; k < 155; k++) {
+						for (int k = 0; k < Global.PLANE_MODEL_NUM; k++) {
 							if (ij.PlaneInfo [k].company == i && ij.PlaneInfo [k].family == j &&
 								ij.PlaneInfo [k].time_production <= ij.TurnNum && ij.PlaneInfo [k].time_prod_end > ij.TurnNum) {
 								company_idx = i;
@@ -241,9 +241,9 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 	{
 		family_list.Clear ();
 		int button_count = 0;
-		for (int i = 0; i < 9; i++) {
+		for (int i = 0; i < Global.PLANE_FAMILY_NUM; i++) {
 			if (ij.PlaneFamily [company_idx, i] != null) {
-				for (int k = 0; k < 155; k++) {
+				for (int k = 0; k < Global.PLANE_MODEL_NUM; k++) {
 					if (ij.PlaneInfo [k].company == company_idx && ij.PlaneInfo [k].family == i &&
 						ij.PlaneInfo [k].time_production <= ij.TurnNum && ij.PlaneInfo [k].time_prod_end > ij.TurnNum) {
 						// One button per family: the inner loop stops at the first on-sale model
@@ -314,7 +314,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 			model_unit_list [i].gameObject.SetActive (false);
 		}
 		model_count = 0;
-		for (int k = 0; k < 155; k++) {
+		for (int k = 0; k < Global.PLANE_MODEL_NUM; k++) {
 			if (ij.PlaneInfo [k].company == company_idx && ij.PlaneInfo [k].family == family_idx &&
 				ij.PlaneInfo [k].time_production <= ij.TurnNum && ij.PlaneInfo [k].time_prod_end > ij.TurnNum) {
 				// The unit name holds the PlaneInfo index, read back in OnShowPlane3D.
@@ -394,7 +394,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 			showMessageBox (2, 192);	// airplane reservation orders that are idle [50 - 100] units or more
 		} else if (ij.CompanyCash < ij.PlaneInfo [ij.BuyPlaneIdx].price) {
 			showMessageBox (2, 44);		// corporate capital shortage
-		} else if (ij.PlaneNum [0] >= 6000) {
+		} else if (ij.PlaneNum [0] >= Global.PLANE_MAX) {
 			showMessageBox (2, 73);		// Aircraft 6,000 sets or more
 		} else if (ij.PlaneDeliveryTime.Count >= ij.User.order_plane_max) {
 			if (ij.User.order_plane_max == 2) {
@@ -411,7 +411,7 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 			GameObject obj;
 			if (ij.IsCargo == 0) {
 				obj = (GameObject)Resources.Load ("SubView/BuyPlane/SeatConfigurationVC");
-				if (ij.TutorialOn && ij.TutorialIdx == Button_Num) {
+				if (ij.TutorialOn && ij.TutorialIdx == 10) {
 					SceneLoader.tutorialMgr.Next ();
 				}
 			} else {
@@ -477,21 +477,21 @@ public class BuyPlane : NetworkObject {			// airplane purchase popup class
 
 				int s_seat_classification_start_range = 0;	// offer SeatClassification range from beginning year
 				int s_seat_classification_end_range = 1;		// the end of range
-				// Turn-to-year mapping relies on Max_Model_Num being 12, i.e. one turn per month
+				// Turn-to-year mapping: twelve turns a year, one a month
 				// from 1960; later decades allow higher seat types and clear options from the
 				// start index on.
-				if (1960 + ij.TurnNum / Max_Model_Num < 1970) {
+				if (1960 + ij.TurnNum / 12 < 1970) {
 					s_seat_classification_start_range = 0;
 					s_seat_classification_end_range = 1;
-				} else if (1960 + ij.TurnNum / Max_Model_Num >= 1970 && 1960 + ij.TurnNum / Max_Model_Num < 1980) {
+				} else if (1960 + ij.TurnNum / 12 >= 1970 && 1960 + ij.TurnNum / 12 < 1980) {
 					s_seat_classification_start_range = 1;
 					s_seat_classification_end_range = 2;
-				} else if (1960 + ij.TurnNum / Max_Model_Num >= 1980 && 1960 + ij.TurnNum / Max_Model_Num < 1990) {
+				} else if (1960 + ij.TurnNum / 12 >= 1980 && 1960 + ij.TurnNum / 12 < 1990) {
 					s_seat_classification_start_range = 2;
 					s_seat_classification_end_range = 3;
-				} else if (1960 + ij.TurnNum / Max_Model_Num >= 1990) {
+				} else if (1960 + ij.TurnNum / 12 >= 1990) {
 					s_seat_classification_start_range = 4;
-					if (1960 + ij.TurnNum / Max_Model_Num < 2000) {
+					if (1960 + ij.TurnNum / 12 < 2000) {
 						s_seat_classification_end_range = 4;
 					} else {
 						s_seat_classification_end_range = 5;

@@ -142,9 +142,9 @@ public class FuelTradeVC : NetworkObject
 
         // 총 연료량
         total_oil_storage = 0;
-        for (int i = 0; i < 487; i++)
+        for (int i = 0; i < Global.CITY_NUM; i++)
         {  
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < Global.AIRPORT_NUM; j++)
             {
                 total_oil_storage += ij.UserAirport[i,j].fuel_tank;
             }

@@ -786,7 +786,7 @@ public class GameManager : BaseObject
 					ij.FuelPriceHistory[j] = float.Parse (raws[i++]);
 				}
 				
-				for (int j = save_num; j < 60; j++)
+				for (int j = save_num; j < Global.HISTORY_NUM; j++)
 				{
 					ij.ValueAverageHistory[j] = 0;
 					ij.PassengerAverageHistory[j] = 0;
@@ -795,15 +795,15 @@ public class GameManager : BaseObject
 					ij.FuelPriceHistory[j] = 0.0f;
 				}
 				
-				for (int j = 0; j < 60; j++)
+				for (int j = 0; j < Global.HISTORY_NUM; j++)
 				{
 					ij.User.value_history [j] = int.Parse (raws[i++]);
 				}
-				for (int j = 0; j < 60; j++)
+				for (int j = 0; j < Global.HISTORY_NUM; j++)
 				{
 					ij.User.passenger_history [j] = int.Parse (raws[i++]);
 				}
-				for (int j = 0; j < 60; j++)
+				for (int j = 0; j < Global.HISTORY_NUM; j++)
 				{
 					ij.User.cargo_history [j] = int.Parse (raws[i++]);
 				}
@@ -869,9 +869,9 @@ public class GameManager : BaseObject
 			}
 			else if (req_idx == REQUEST.LOAD_USER_DATA_2)
 			{
-				for (int j = 0; j < 487; j++)
+				for (int j = 0; j < Global.CITY_NUM; j++)
 				{
-					for (int k = 0; k < 3; k++)
+					for (int k = 0; k < Global.AIRPORT_NUM; k++)
 					{
 						ij.UserAirport[j,k].owned_slot = 0;
 						ij.UserAirport[j,k].used_slot = 0;
@@ -895,7 +895,7 @@ public class GameManager : BaseObject
 					}
 				}
 				
-				for (int j = 0; j < 4; j++)
+				for (int j = 0; j < Global.SLOT_REQUEST_MAX; j++)
 				{
 					ij.RemainSlotRequestSecond[j] = 0;
 					ij.SlotRequestTime[j] = 0;
@@ -932,7 +932,7 @@ public class GameManager : BaseObject
 					
 					if(start_turn_num >= 0)
 					{
-						for(int k=0; k<3; k++)
+						for(int k=0; k<Global.AIRPORT_NUM; k++)
 						{
 							ij.UserAirport [city_n, k].promotion = promotion_value;
 							ij.UserAirport [city_n, k].promotion_start_turn = start_turn_num;
@@ -955,7 +955,7 @@ public class GameManager : BaseObject
 				ij.PlaneDeliverySecond.Clear();
 				ij.PlaneDeliveryTime.Clear ();
 
-				for (int j = 0; j < 6000; j++)
+				for (int j = 0; j < Global.PLANE_MAX; j++)
 				{
 					ij.Plane[0,j].idx = 0;
 					ij.Plane[0,j].route_idx = -1;
@@ -1021,7 +1021,7 @@ public class GameManager : BaseObject
 			}
 			else if (req_idx == REQUEST.LOAD_USER_DATA_4)
 			{
-				for (int j = 0; j < 4000; j++)
+				for (int j = 0; j < Global.ROUTE_MAX; j++)
 				{
 					ij.Route[0,j].idx = 0;
 				}
@@ -1109,14 +1109,14 @@ public class GameManager : BaseObject
 					ij.CurrentTime = time;
 				}
 				
-				for (int j = 0; j < 487; j++)
+				for (int j = 0; j < Global.CITY_NUM; j++)
 				{
 					ij.City[j].hotel_price = int.Parse (raws [i++]);
 					ij.City[j].travel_agency_price = int.Parse (raws [i++]);
 					ij.City[j].limousine_price = int.Parse (raws [i++]);
 				}
 				
-				for (int j = 0; j < 487; j++)
+				for (int j = 0; j < Global.CITY_NUM; j++)
 				{
 					ij.City[j].exist = int.Parse (raws [i++]);
 					
@@ -1133,9 +1133,9 @@ public class GameManager : BaseObject
 				
 				ij.NewsNum = int.Parse (raws [i++]);
 				
-				if (ij.NewsNum > 30)
+				if (ij.NewsNum > Global.NEWS_MAX)
 				{
-					ij.NewsNum = 30;
+					ij.NewsNum = Global.NEWS_MAX;
 				}
 				
 				for (int j = 0; j < ij.NewsNum; j++)
@@ -1229,9 +1229,9 @@ public class GameManager : BaseObject
 			}
 			else if (req_idx == REQUEST.LOAD_USER_DATA_6)
 			{
-				for (int j = 0; j < 487; j++)
+				for (int j = 0; j < Global.CITY_NUM; j++)
 				{
-					for (int k = 0; k < 3; k++)
+					for (int k = 0; k < Global.AIRPORT_NUM; k++)
 					{
 						ij.AirportInfo[j,k].own = 0;				
 						ij.AirportInfo[j,k].level = -3;
@@ -1420,9 +1420,9 @@ public class GameManager : BaseObject
 			}
 			else if (req_idx == REQUEST.LOAD_USER_DATA_7)
 			{	
-				for (int j = 0; j < 487; j++)
+				for (int j = 0; j < Global.CITY_NUM; j++)
 				{
-					for (int k = 0; k < 487; k++)
+					for (int k = 0; k < Global.CITY_NUM; k++)
 					{
 						for (int l = 0; l < 2; l++)
 						{
@@ -2075,7 +2075,7 @@ public class GameManager : BaseObject
 
 				ij.CurrentRunningPlaneModelNum = 0;
 				
-				for ( int i = 0; i < 155; i++ )
+				for ( int i = 0; i < Global.PLANE_MODEL_NUM; i++ )
 				{
 					if(ij.PlaneInfo[i].time_production <= ij.TurnNum && ij.PlaneInfo[i].time_prod_end > ij.TurnNum && ij.PlaneInfo[i].classnum > 0 && i != 94)
 					{

@@ -49,7 +49,7 @@ public class LeasePlane : NetworkObject {
 		
 		// A model is listed only when it is leasable and the current turn falls in
 		// [time_production, time_prod_end), so the end month itself is excluded.
-		for (int i=0 ; i<155 ; i++) {
+		for (int i=0 ; i<Global.PLANE_MODEL_NUM ; i++) {
 			if( ij.PlaneInfo[i].leasing && ij.PlaneInfo[i].time_production <= ij.TurnNum && ij.PlaneInfo[i].time_prod_end > ij.TurnNum ) {
 				model_list.Add(i);
 			}
@@ -254,7 +254,7 @@ public class LeasePlane : NetworkObject {
 			showMessageBox(2, 44);
 		} else if (lease_limit <= (leased_plane_num + 1)) { // 팔수있는 비행기가 없을 경우
 			showMessageBox(2, 104);
-		} else if (ij.PlaneNum[0] >= 6000) { // 보유항공기수 최대 초과
+		} else if (ij.PlaneNum[0] >= Global.PLANE_MAX) { // 보유항공기수 최대 초과
 			showMessageBox(2, 73);
 		} else if (ij.PlaneDeliveryTime.Count >= ij.User.order_plane_max) {
 			// With exactly 2 order slots, only a notice is shown; otherwise a yes/no box offers to

@@ -98,7 +98,7 @@ public class RouteList : NetworkObject {
     /// Filtered list of indices into ij.Route for the current company. Only the first
     /// total_item_num entries are valid, and the capacity is fixed at 4000 entries.
     /// </summary>
-    private int[] route = new int[4000];
+    private int[] route = new int[Global.ROUTE_MAX];
 	
 	private int selected_route;
 
@@ -626,7 +626,7 @@ public class RouteList : NetworkObject {
                 }
             }
         } else if (sort_by == 2) {
-            int[] distance = new int[4000];
+            int[] distance = new int[Global.ROUTE_MAX];
             int j = 0;
             // Sort 2 puts longer distances first. distance[k] is filled only during the first
             // outer pass (j == 0), which covers every k from 1 upward. Entry 0 is never read from

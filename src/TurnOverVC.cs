@@ -206,7 +206,7 @@ public class TurnOverVC : NetworkObject {
 		
 		ij.PromotionCityNum = 0;
 		
-		for(int i = 0; i < 487; i++) {
+		for(int i = 0; i < Global.CITY_NUM; i++) {
 			if(ij.UserAirport[i, 0].promotion > 0) {
 				ij.PromotionCityNum++;
 			}
