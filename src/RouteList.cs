@@ -730,8 +730,7 @@ public class RouteList : NetworkObject {
             }
         }
 
-        string tx = "Sorting Time : ";
-        Debug.Log(tx + watch.Elapsed.ToString());
+        Debug.Log("Sorting Time : " + watch.Elapsed.ToString());
 
         // Ascending order reverses the ranks as n - 1 - rank. Example with n = 3: [2, 0, 1]
         // becomes [0, 2, 1].

@@ -250,9 +250,6 @@ public class SlotManager : NetworkObject {
     }
 
     void updateView() {
-        int freeSlot = ij.AirportInfo[ij.SelectedCityforAirport, ij.SelectedAirportforAirport].total_slot - ij.AirportInfo[ij.SelectedCityforAirport, ij.SelectedAirportforAirport].used_slot;
-        if (freeSlot < 0) freeSlot = 0;
-
         textRequestSlotNum.text = setNum.ToString();
 
         // The message appears when the chosen amount takes all of the airport's remaining free

@@ -168,7 +168,7 @@ namespace WELTAREL.Advertisement
                             ADdata tmp = new ADdata();
                             tmp.app_id = int.Parse(token_str[index++]);
                             tmp.file_name = token_str[index++];
-                            if (t == 0)
+                            if (t == MoreGame)
                             {
                                 tmp.is_new = (int.Parse(token_str[index++]) > 0) ? true : false;
                             }
@@ -313,7 +313,7 @@ namespace WELTAREL.Advertisement
                 description.Append(server_game_list[type][i].app_id.ToString());
                 description.Append("` ");
                 description.Append(server_game_list[type][i].file_name);
-                if (type == 0)
+                if (type == MoreGame)
                 {
                     if (server_game_list[type][i].is_new)
                         description.Append("` 1");
@@ -345,8 +345,8 @@ namespace WELTAREL.Advertisement
                         // Any other last token leaves the previous lists untouched.
                         if (token_str[token_str.Length - 1].Equals("get_ad_info_ok"))
                         {
-                            server_game_list[0].Clear();
-                            server_game_list[1].Clear();
+                            server_game_list[MoreGame].Clear();
+                            server_game_list[Banner].Clear();
                             int size = int.Parse(token_str[index++]);
                             for (int i = 0; i < size; i++)
                             {
@@ -357,7 +357,7 @@ namespace WELTAREL.Advertisement
                                 tmp.android_url = token_str[index++];
                                 tmp.ios_url = token_str[index++];
                                 if(tmp.app_id != GameID)
-                                    server_game_list[0].Add(tmp);
+                                    server_game_list[MoreGame].Add(tmp);
                             }
                             size = int.Parse(token_str[index++]);
                             for (int i = 0; i < size; i++)
@@ -368,7 +368,7 @@ namespace WELTAREL.Advertisement
                                 tmp.android_url = token_str[index++];
                                 tmp.ios_url = token_str[index++];                                
                                 if (tmp.app_id != GameID)
-                                    server_game_list[1].Add(tmp);
+                                    server_game_list[Banner].Add(tmp);
                             }
 
 
@@ -398,11 +398,11 @@ namespace WELTAREL.Advertisement
                 {
                     if (tex != null)
                     {
-                        int type = 0;
+                        int type = MoreGame;
                         if (request_idx == REQUEST.DOWNLOAD_MOREGAME)
-                            type = 0;
+                            type = MoreGame;
                         else
-                            type = 1;
+                            type = Banner;
                         saveDownloadFile(tex, server_game_list[type][tag].file_name);
                         bool found = false;
                         // Records the entry as cached so the next downloadFile scan skips it; only
@@ -424,7 +424,7 @@ namespace WELTAREL.Advertisement
                             local_game_list[type].Add(tmp);
                         }
 
-                        if (downloadFile(type) && type == 0)
+                        if (downloadFile(type) && type == MoreGame)
                         {
                             download_trial = 0;
                             downloadFile(Banner);
@@ -471,8 +471,7 @@ namespace WELTAREL.Advertisement
             }
             else if (request_idx == REQUEST.GET_MOREGAMES_INFO)
             {
-                string content = www.text;
-                ResponseFromServer(content, request_idx);
+                ResponseFromServer(www.text, request_idx);
             }
             else if (request_idx == REQUEST.DOWNLOAD_MOREGAME || request_idx == REQUEST.DOWNLOAD_BANNER)
             {
