@@ -384,7 +384,7 @@ public class SlotManager : NetworkObject {
     /// <description>Max슬롯 요청</description>
     public void MaxSlot() {
         // This counts upward under the same three caps as the plus button and stops at the first
-        // cap reached, so the result is at most 19.
+        // cap reached, so the result is at most 20.
         int maxSetNum = 0;
         for (int i = 0; i < 20; i++) {
             if (i < (ij.AirportInfo[ij.SelectedCityforAirport, ij.SelectedAirportforAirport].total_slot - ij.AirportInfo[ij.SelectedCityforAirport, ij.SelectedAirportforAirport].used_slot) && i < 20) {
