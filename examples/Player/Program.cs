@@ -107,7 +107,7 @@ public class Player
 
     /// <summary>
     /// The scene table: the root objects Unity would create for each scene, with the names and tags the code looks up.
-    /// Scenes that the first commit's code names but whose content is not written (SelectChannel, RegisterCompany,
+    /// Scenes that the code names but whose content is not written (SelectChannel, RegisterCompany,
     /// SelectMainHub, LandingSimulator) have no roots.
     /// </summary>
     GameObject[] SceneRoots(string scene)

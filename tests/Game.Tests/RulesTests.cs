@@ -1,10 +1,9 @@
-extern alias server;
 using Etc.Classes.Date;
 using Etc.Classes.Lang;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the start jobs rest on: the request encoding, the game clock's dates, the language file,
+/// <summary>The rules the start rests on: the request encoding, the game clock's dates, the language file,
 /// and the login's answers to the server's failure replies.</summary>
 public class RulesTests
 {

@@ -67,8 +67,8 @@ public class SmallPartsTests
             Material seat = new Material { name = "seat (Instance)", color = Color.red };
             Resources.Load<GameObject>("Airplane/Modelling/Model 13").GetComponent<Renderer>().materials = new[] { body, logo, seat };
 
-            BuyPlaneJobsTests.OpenBuyPlane(s);
-            BuyPlaneJobsTests.Preview(s, "13");
+            BuyPlaneTests.OpenBuyPlane(s);
+            BuyPlaneTests.Preview(s, "13");
             Transform model = Player.FindObject("BuyPlane/framePlane3D").transform.Cast<Transform>().Single();
             Assert.Equal("Model 13(Clone)", model.name);
             Assert.Equal(70.5f / 34.5f, model.localScale.x, 4);

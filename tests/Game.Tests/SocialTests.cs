@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>The Google Play Games jobs run from the player: the sign-in through the plug-in's factory, the
 /// leaderboard, and linking the social account at log-in and later from the title.</summary>
-public class SocialJobsTests : IDisposable
+public class SocialTests : IDisposable
 {
     const string TesterSocial = "g1000000001";
 

@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>The airport jobs run from the player: requesting slots (standard, express, cancel) and building an
 /// airport, with the rules they rest on.</summary>
-public class AirportJobsTests
+public class AirportTests
 {
 	/// <summary>Logs the seeded player in and opens the slot screen of an airport from its airport view.</summary>
 	static Session SlotScreen(int city, int airport)

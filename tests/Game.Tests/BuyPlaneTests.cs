@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The plane screens run from the player: browse and buy a new plane, lease one, buy an order slot.</summary>
-public class BuyPlaneJobsTests
+public class BuyPlaneTests
 {
     internal static void OpenBuyPlane(Session s)
     {

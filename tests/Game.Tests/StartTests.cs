@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The jobs of the splash, the title screen, registering and logging in, run from the player.</summary>
-public class StartJobsTests
+public class StartTests
 {
     [Fact]
     public void SplashFadesToTheTitleWhichAsksTheServer()

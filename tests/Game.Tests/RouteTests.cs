@@ -7,7 +7,7 @@ using ServerRoute = server::GameServerStandIn.Route;
 
 /// <summary>The route list and a route's screen, run from the player against the server stand-in's seeded routes,
 /// and the route rules of Global they rest on.</summary>
-public class RouteJobsTests
+public class RouteTests
 {
     // The destination city numbers of the first n rows, in rank order.
     static string Destinations(int n)

@@ -9,7 +9,7 @@ using World = server::GameServerStandIn.World;
 
 /// <summary>The jobs of the game in GameMain, run from the player: the clock and the turn-over, the turn-over result,
 /// the mail check, what finishes when its time comes, maintenance, log-out and the return from the background.</summary>
-public class TurnJobsTests
+public class TurnTests
 {
     /// <summary>The seeded player logged in through the developer login, with the game clock running; the world is
     /// set just before the log-in.</summary>

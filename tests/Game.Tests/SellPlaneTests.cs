@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>The plane sale jobs run from the player: selling now, listing on the used-plane market, and the
 /// renovation threshold.</summary>
-public class SellPlaneJobsTests
+public class SellPlaneTests
 {
     /// <summary>The idx of the player's planes on the server, less the ones given, in the server's order.</summary>
     static int[] PlanesLess(Session s, params int[] sold)

@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>The jobs of the alarm screen (AlarmVC), run from the player: the alarm list, going to an alarm's target,
 /// deleting alarms, the announcements and the tips.</summary>
-public class AlarmJobsTests
+public class AlarmTests
 {
 	static AlarmVC Open(Session s)
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The finish history screen run from the player: the list of finished games and the server's failure.</summary>
-public class FinishHistoryJobsTests
+public class FinishHistoryTests
 {
     static Session SignedIn()
     {

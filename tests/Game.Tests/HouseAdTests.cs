@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>The house-ad jobs run from the player: the lists and their cache, the banner, the more-games button and
 /// the carousel.</summary>
-public class HouseAdJobsTests
+public class HouseAdTests
 {
     static string Data(string file)
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>Fuel trading and the history graphs, run from the player, and the rules they rest on: the buy and sell
 /// caps, the average price, the graphs' scaling and y-axis labels.</summary>
-public class FuelJobsTests
+public class FuelTests
 {
 	static void OpenFuelTrade(Session s)
 	{
